@@ -1,0 +1,23 @@
+namespace Vector.VTP.Control
+{
+	public class IIpV4AdapterList : IObject
+	{
+		private unsafe NativeIpV4AdapterList* mNative;
+
+		public unsafe VtpControl.IIpV4AdapterList** Native()
+		{
+			return (VtpControl.IIpV4AdapterList**)mNative;
+		}
+		public override unsafe ushort Release()
+		{
+			ushort num = base.Release();
+			// Frees the native holder only when the base Release returns zero.
+			if (num == 0)
+			{
+				Module1.delete(mNative, 4u);
+				mNative = null;
+			}
+			return num;
+		}
+	}
+}

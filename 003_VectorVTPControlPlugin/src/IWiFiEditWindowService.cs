@@ -1,0 +1,15 @@
+namespace Vector.VTP.ControlPlugin
+{
+    /// <summary>
+    /// Service for the <see cref="WiFiEditWindow"/>.
+    /// </summary>
+    public interface IWiFiEditWindowService
+    {
+        /// <summary>
+        /// Opens the <see cref="WiFiEditWindow"/>.
+        /// </summary>
+        /// <returns><see cref="bool"/> indicating the same as the result of invoking <see cref="System.Windows.Window.ShowDialog"/> on the window.</returns>
+        bool? ShowDialog(ViewModels.WiFiNetworkViewModel dataContext);
+    }
+
+}

@@ -1,0 +1,40 @@
+namespace Vector.VTP.ControlPlugin.Messages
+{
+    using System.Drawing;
+
+    /// <summary>
+    /// A message
+    /// </summary>
+    internal class PluginStatusMessage : StatusMessage
+    {
+        /// <summary>
+        /// Gets the name of the plugin.
+        /// </summary>
+        /// <value>The name of the plugin.</value>
+        public string PluginName { get; private set; }
+
+        /// <summary>
+        /// Gets the name of the plugin view.
+        /// </summary>
+        /// <value>The name of the plugin view.</value>
+        public string PluginView { get; private set; }
+
+        /// <summary>
+        /// Initializes a new instance of the <see cref="PluginStatusMessage"/> class.
+        /// </summary>
+        /// <param name="statusCode">The status code.</param>
+        /// <param name="pluginName">Name of the plugin.</param>
+        /// <param name="pluginView">The plugin view.</param>
+        /// <param name="title">The title.</param>
+        /// <param name="message">The message.</param>
+        /// <param name="image">The image.</param>
+        public PluginStatusMessage(int statusCode, string pluginName, string pluginView, string title, string message, Bitmap image)
+            : base(statusCode, title, message, image)
+        {
+            // The plugin name and view say which plugin view raised the status. The base fields
+            // are set first, through the protected constructor, so no sender is recorded.
+            this.PluginName = pluginName;
+            this.PluginView = pluginView;
+        }
+    }
+}
