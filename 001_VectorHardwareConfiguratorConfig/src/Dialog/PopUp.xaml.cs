@@ -70,7 +70,7 @@ namespace Vector.HardwareConfigurator.ConfigurationInterface.Dialog
 
 			#region Set component's behavior
 			//=================================
-			if (btnOption == ButtonOptions.Ok)
+			if (btnOption == ButtonOptions.OK)
 			{
 				this.btnOk.Visibility = System.Windows.Visibility.Visible;
 				this.btnOk.Focus();
@@ -128,7 +128,7 @@ namespace Vector.HardwareConfigurator.ConfigurationInterface.Dialog
 		{
 			// Default 'close option' will be "Cancel"
 			// if the user close the dialog by the close button in the title bar.
-			if (this.Answer == CloseOptions.None)
+			if (this.Answer == CloseOptions.NotSet)
 				this.Answer = CloseOptions.Cancel;
 		}
 		private void Yes_Click(object sender, RoutedEventArgs e)

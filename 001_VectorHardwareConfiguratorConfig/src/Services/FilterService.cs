@@ -14,7 +14,7 @@ namespace Vector.HardwareConfigurator.ConfigurationInterface.Services
     {
         private readonly ObservableCollection<Uplink> mUplinks;
         
-        private readonly FilterPorts mFilterPorts = new FilterPorts(null);
+        private readonly FilterPorts mFilterPorts = new FilterPorts((Filter)null);
 
         private IEnumerable<Filter> AllFilters => mUplinks.SelectMany(u => u.FiltersWithProperty);
 

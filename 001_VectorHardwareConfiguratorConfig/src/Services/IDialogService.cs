@@ -1,7 +1,6 @@
 using Microsoft.Win32;
 using System.Windows;
 using Vector.HardwareConfigurator.ConfigurationInterface.Dialog;
-using Vector.HardwareConfigurator.ConfigurationInterface.Dialog.Info;
 using Vector.HardwareConfigurator.ConfigurationInterface.Help;
 using Vector.HardwareConfigurator.ConfigurationInterface.Utils;
 using Vector.HardwareConfigurator.ConfigurationInterface.View;
@@ -15,14 +14,14 @@ namespace Vector.HardwareConfigurator.ConfigurationInterface.Services
     /// </summary>
     public interface IDialogService
     {
-        (bool?, string) ShowOpenFileDialog(string filter);
+        (bool? result, string filename) ShowOpenFileDialog(string filter);
 
-        (bool?, string) ShowSaveFileDialog(string filter, string path);
+        (bool? result, string filename) ShowSaveFileDialog(string filter, string path);
 
-        (bool?, CloseOptions) ShowPopUp(string output, ButtonOptions option = ButtonOptions.OK, string title = null, string SymbolName = null, HelpReference.URL? helpURL = null);
+        (bool? result, CloseOptions answer) ShowPopUp(string output, ButtonOptions option = ButtonOptions.OK, string title = null, string SymbolName = null, HelpReference.URL? helpURL = null);
 
-        (bool?, CloseOptions) ShowErrorPopUp(string output);
+        (bool? result, CloseOptions answer) ShowErrorPopUp(string output);
 
-        (bool?, CloseOptions) ShowInfoPopUp(string output);
+        (bool? result, CloseOptions answer) ShowInfoPopUp(string output);
     }
 }

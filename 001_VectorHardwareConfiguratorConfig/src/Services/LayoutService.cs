@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Collections.Specialized;
 using System.Linq;
-using Vector.HardwareConfigurator.ConfigurationInterface.Configuration;
 using Vector.HardwareConfigurator.ConfigurationInterface.Dialog;
 using Vector.HardwareConfigurator.ConfigurationInterface.Item.Common;
 using Vector.HardwareConfigurator.ConfigurationInterface.Item.Model;

@@ -2,7 +2,6 @@ using Microsoft.Win32;
 using System;
 using Vector.HardwareConfigurator.ConfigurationInterface.Dialog;
 using Vector.HardwareConfigurator.ConfigurationInterface.Item.Common;
-using Vector.HardwareConfigurator.ConfigurationInterface.Item.Control;
 using Vector.HardwareConfigurator.ConfigurationInterface.Item.Model;
 using Vector.HardwareConfigurator.ConfigurationInterface.Item.Util;
 using System.Xml.Schema;

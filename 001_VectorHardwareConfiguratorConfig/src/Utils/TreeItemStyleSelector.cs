@@ -1,7 +1,6 @@
 using System;
 using System.Windows;
 using System.Windows.Controls;
-using Vector.HardwareConfigurator.ConfigurationInterface.TreeNodeItem;
 
 namespace Vector.HardwareConfigurator.ConfigurationInterface.Utils
 {

@@ -44,7 +44,7 @@ namespace Vector.HardwareConfigurator.ConfigurationInterface.ViewModel
             mHardwareService = hardwareService;
             // The placeholder is created without a network, separate from the loaded networks, so
             // it always exists even when the layout is empty.
-            PlaceholderNetworkViewModel = networkVmFactory.CreateNetworkViewModel();
+            PlaceholderNetworkViewModel = networkVmFactory.CreateNetworkViewModel(null);
         }
 
         /// <summary>

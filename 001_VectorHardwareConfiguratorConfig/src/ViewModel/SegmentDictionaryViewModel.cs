@@ -11,6 +11,7 @@ using GalaSoft.MvvmLight;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
+using Segment = Vector.HardwareConfigurator.ConfigurationInterface.Item.Model.Segment;
 
 #endregion
 

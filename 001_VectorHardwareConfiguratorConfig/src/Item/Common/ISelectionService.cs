@@ -3,8 +3,9 @@ using Vector.HardwareConfigurator.ConfigurationInterface.ViewModel;
 using System.Windows;
 using System;
 using System.Collections.ObjectModel;
+using Vector.HardwareConfigurator.ConfigurationInterface.Item.Common;
 
-namespace Vector.HardwareConfigurator.ConfigurationInterface.Item.Common
+namespace Vector.HardwareConfigurator.ConfigurationInterface.Services
 {
     /// <summary>
     /// Interface for a class which manages the <see cref="UIElement" />'s, which are selected in the layout area.

@@ -1,7 +1,7 @@
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
-using Func = System.Func<Vector.HardwareConfigurator.ConfigurationInterface.Tab.TabType, bool>;
+using Func = System.Func<Vector.HardwareConfigurator.ConfigurationInterface.Item.Common.TabType, bool>;
 using System.Windows.Data;
 
 namespace Vector.HardwareConfigurator.ConfigurationInterface.Item.Common

@@ -6,7 +6,6 @@ using Vector.HardwareConfigurator.ConfigurationInterface.Utils;
 using Model = Vector.HardwareConfigurator.Model.Utils;
 using Vector.HardwareConfigurator.ConfigurationInterface.Item.Common;
 using AllUserControl = Vector.HardwareConfigurator.ConfigurationInterface.AllUserControl;
-using GlobalData = Vector.HardwareConfigurator.ConfigurationInterface.Utils.Singleton<Vector.HardwareConfigurator.ConfigurationInterface.Obsolete.GlobalDataObsolete>;
 using Vector.HardwareConfigurator.Model.AbstractDataModel;
 using Vector.HardwareConfigurator.Model.Utils;
 using Vector.HardwareConfigurator.ConfigurationInterface.Item.Util;

@@ -5,7 +5,6 @@ using Vector.HardwareConfigurator.ConfigurationInterface.Utils;
 using Vector.HardwareConfigurator.ConfigurationInterface.Item.Common;
 using Vector.HardwareConfigurator.ConfigurationInterface.Obsolete;
 using Vector.HardwareConfigurator.ConfigurationInterface.Services;
-using Vector.HardwareConfigurator.ConfigurationInterface.Item.Util.Serialization;
 
 namespace Vector.HardwareConfigurator.ConfigurationInterface.Item.Model
 {

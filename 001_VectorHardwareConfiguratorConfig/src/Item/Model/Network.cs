@@ -10,15 +10,12 @@ using Vector.HardwareConfigurator.ConfigurationInterface.Utils;
 using Vector.HardwareConfigurator.ConfigurationInterface.Item.Util;
 using System.Windows.Controls;
 using System.Windows;
-using Vector.HardwareConfigurator.ConfigurationInterface.AllUserControl.View.View.Schematic.Item;
 using System.Windows.Threading;
 using System.Xml.Serialization;
 using Vector.HardwareConfigurator.Model.SerializerXML;
 
-using GlobalData = Vector.HardwareConfigurator.ConfigurationInterface.Utils.Singleton<Vector.HardwareConfigurator.ConfigurationInterface.Obsolete.GlobalDataObsolete>;
 using Vector.HardwareConfigurator.ConfigurationInterface.Utils.Event;
 using System.ComponentModel.DataAnnotations;
-using Vector.HardwareConfigurator.ConfigurationInterface.Item.Util.Serialization;
 
 namespace Vector.HardwareConfigurator.ConfigurationInterface.Item.Model
 {

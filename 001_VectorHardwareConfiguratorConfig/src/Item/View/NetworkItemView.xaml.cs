@@ -4,7 +4,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using Vector.HardwareConfigurator.ConfigurationInterface.Item.Common;
-using Vector.HardwareConfigurator.ConfigurationInterface.Item.PresentationModel;
 using Vector.HardwareConfigurator.ConfigurationInterface.Item.ViewModel;
 
 namespace Vector.HardwareConfigurator.ConfigurationInterface.Item.View

@@ -3,7 +3,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Linq;
 using Vector.HardwareConfigurator.ConfigurationInterface.Item.Common;
-using Vector.HardwareConfigurator.ConfigurationInterface.Item.PresentationModel;
 using Vector.HardwareConfigurator.ConfigurationInterface.Item.ViewModel;
 using System.Windows.Input;
 using ActiproSoftware.Windows.Controls.Editors;

@@ -3,7 +3,6 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using Vector.HardwareConfigurator.ConfigurationInterface.Item.Common;
-using Vector.HardwareConfigurator.ConfigurationInterface.Item.PresentationModel;
 using Vector.HardwareConfigurator.ConfigurationInterface.Item.ViewModel;
 using Vector.HardwareConfigurator.ConfigurationInterface.Utils;
 

@@ -8,7 +8,6 @@ using Vector.HardwareConfigurator.ConfigurationInterface.Item.Common;
 using Vector.HardwareConfigurator.ConfigurationInterface.Item.Model;
 using Vector.HardwareConfigurator.ConfigurationInterface.Services;
 using Vector.HardwareConfigurator.ConfigurationInterface.Utils.Factory;
-using Vector.HardwareConfigurator.ConfigurationInterface.WPF;
 
 namespace Vector.HardwareConfigurator.ConfigurationInterface.Item.ViewModel
 {
@@ -220,7 +219,7 @@ namespace Vector.HardwareConfigurator.ConfigurationInterface.Item.ViewModel
                         if(mSegmentViewModelFactory == null)
                             SegmentViewModels.Insert(e.NewStartingIndex, new SegmentViewModel(segment));
                         else
-                            SegmentViewModels.Insert(e.NewStartingIndex, mSegmentViewModelFactory.CreateSegmentViewModel(segment));
+                            SegmentViewModels.Insert(e.NewStartingIndex, mSegmentViewModelFactory.CreateSegmentViewModel(segment, false));
 
                     }
                     break;
@@ -244,7 +243,7 @@ namespace Vector.HardwareConfigurator.ConfigurationInterface.Item.ViewModel
                         if(mSegmentViewModelFactory == null)
                             SegmentViewModels.Insert(e.NewStartingIndex, new SegmentViewModel(segment));
                         else
-                            SegmentViewModels.Insert(e.NewStartingIndex, mSegmentViewModelFactory.CreateSegmentViewModel(segment));
+                            SegmentViewModels.Insert(e.NewStartingIndex, mSegmentViewModelFactory.CreateSegmentViewModel(segment, false));
                     }
                     break;
 

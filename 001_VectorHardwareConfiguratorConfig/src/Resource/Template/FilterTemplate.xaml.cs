@@ -961,7 +961,7 @@ namespace Vector.HardwareConfigurator.ConfigurationInterface.Resource.Template
                     {
                         // Return forces validation, which may rewrite Value. The caret is then
                         // placed from the resulting text.
-                        prop.Validate(force: true);
+                        prop.Validate(true);
                         // move the caret to the end of the text box
                         txt.CaretIndex = prop.Value.Length;
                     }
@@ -982,7 +982,7 @@ namespace Vector.HardwareConfigurator.ConfigurationInterface.Resource.Template
                 if (txt.DataContext is FilterProperty prop)
                 {
                     // Validate the message id
-                    prop.Validate(force: true);
+                    prop.Validate(true);
                 }
             }
         }

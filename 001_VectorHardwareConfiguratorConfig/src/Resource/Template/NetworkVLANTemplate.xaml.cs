@@ -12,8 +12,6 @@ using System.Windows.Input;
 using System.Windows.Media;
 using Vector.HardwareConfigurator.ConfigurationInterface.Item.Model;
 using Vector.HardwareConfigurator.ConfigurationInterface.Item.Util;
-using Vector.HardwareConfigurator.ConfigurationInterface.Item.View.Resource.Cursor;
-using Vector.HardwareConfigurator.ConfigurationInterface.Resource.Cursor;
 using Vector.HardwareConfigurator.ConfigurationInterface.Utils;
 using Vector.HardwareConfigurator.ConfigurationInterface.View;
 using Vector.HardwareConfigurator.ConfigurationInterface.ViewModel;
