@@ -1,0 +1,449 @@
+// Stand-in for the device's RPC service proxies (IDL namespace VTPModule: Globals.CreateProxy,
+// PlatformManager, WiFiManager, RemoteCoreManager); not the device's services. Each call works on
+// the in-memory SimulatedDevice of the proxy's endpoint and returns a StatusCode as int.
+namespace VTPModule
+{
+    using System;
+    using System.Collections.Generic;
+    using System.Linq;
+    using VectorLightRPCNet;
+    using Version = VectorLightRPCNet.Version;
+
+    public static class Globals
+    {
+        private static readonly Dictionary<string, Func<ORB, uint, ServantProxy>> sServices = new Dictionary<string, Func<ORB, uint, ServantProxy>>
+        {
+            { "PlatformManager", (orb, handle) => new PlatformManager(orb, handle) },
+            { "WiFiManager", (orb, handle) => new WiFiManager(orb, handle) },
+            { "RemoteCoreManager", (orb, handle) => new RemoteCoreManager(orb, handle) }
+        };
+
+        /// <summary>
+        /// Creates the proxy of the named service on an open connection.
+        /// </summary>
+        public static int? CreateProxy<T>(ORB orbObject, uint connectionHandle, string name, ref T proxy, out Version version) where T : ServantProxy
+        {
+            version = null;
+            if (orbObject == null || !orbObject.IsConnected(connectionHandle))
+            {
+                return ServantProxy.ConnectionClosed;
+            }
+
+            Func<ORB, uint, ServantProxy> create;
+            if (name == null || !sServices.TryGetValue(name, out create) || !(create(orbObject, connectionHandle) is T created))
+            {
+                return (int)StatusCode.NotSupported;
+            }
+
+            proxy = created;
+            version = new Version(1, 0);
+            return (int)StatusCode.SUCCESS;
+        }
+    }
+
+    /// <summary>
+    /// Base of the service proxies: runs a call on the endpoint's device under its lock.
+    /// </summary>
+    public abstract class DeviceServiceProxy : ServantProxy
+    {
+        protected DeviceServiceProxy(ORB orb, uint connectionHandle) : base(orb, connectionHandle)
+        {
+        }
+
+        protected int Run(Func<SimulatedDevice, StatusCode> call)
+        {
+            var endpoint = Reachable ? Endpoint : null;
+            if (endpoint == null)
+            {
+                return ConnectionClosed;
+            }
+
+            var device = SimulatedDevice.At(endpoint);
+            lock (device)
+            {
+                return (int)call(device);
+            }
+        }
+    }
+
+    /// <summary>
+    /// Admin password, admin lock and access mask of the device.
+    /// </summary>
+    public class PlatformManager : DeviceServiceProxy
+    {
+        internal PlatformManager(ORB orb, uint connectionHandle) : base(orb, connectionHandle)
+        {
+        }
+
+        public int CheckConnection()
+        {
+            return Run(device => StatusCode.SUCCESS);
+        }
+
+        /// <summary>
+        /// The old password must match once a password is set.
+        /// </summary>
+        public int ChangeAdminPassword(string oldPassword, string newPassword)
+        {
+            return Run(device =>
+            {
+                if (device.AdminPassword != null && device.AdminPassword != oldPassword)
+                {
+                    return StatusCode.ACCESS_DENIED;
+                }
+
+                device.AdminPassword = newPassword;
+                return StatusCode.SUCCESS;
+            });
+        }
+
+        public int IsAdminPasswordSet(out bool isSet)
+        {
+            var set = false;
+            var status = Run(device =>
+            {
+                set = !string.IsNullOrEmpty(device.AdminPassword);
+                return StatusCode.SUCCESS;
+            });
+            isSet = set;
+            return status;
+        }
+
+        public int UnlockAdminAccess(string password)
+        {
+            return Run(device =>
+            {
+                if (string.IsNullOrEmpty(device.AdminPassword) || device.AdminPassword != password)
+                {
+                    return StatusCode.ACCESS_DENIED;
+                }
+
+                device.AdminAccessUnlocked = true;
+                return StatusCode.SUCCESS;
+            });
+        }
+
+        public int LockAdminAccess()
+        {
+            return Run(device =>
+            {
+                device.AdminAccessUnlocked = false;
+                return StatusCode.SUCCESS;
+            });
+        }
+
+        public int IsAdminAccessUnlocked(out bool unlocked)
+        {
+            var isUnlocked = false;
+            var status = Run(device =>
+            {
+                isUnlocked = device.AdminAccessUnlocked;
+                return StatusCode.SUCCESS;
+            });
+            unlocked = isUnlocked;
+            return status;
+        }
+
+        public int GetAccessMask(out AccessMask accessMask)
+        {
+            AccessMask mask = null;
+            var status = Run(device =>
+            {
+                mask = device.AccessMask.Copy();
+                return StatusCode.SUCCESS;
+            });
+            accessMask = mask;
+            return status;
+        }
+
+        /// <summary>
+        /// Only with admin access unlocked.
+        /// </summary>
+        public int SetAccessMask(AccessMask accessMask)
+        {
+            return Run(device =>
+            {
+                if (!device.AdminAccessUnlocked)
+                {
+                    return StatusCode.ACCESS_DENIED;
+                }
+
+                device.AccessMask = (accessMask ?? new AccessMask()).Copy();
+                return StatusCode.SUCCESS;
+            });
+        }
+    }
+
+    /// <summary>
+    /// WLAN mode, profiles, hotspot and connection state of the device's one WLAN adapter (index 0).
+    /// </summary>
+    public class WiFiManager : DeviceServiceProxy
+    {
+        internal WiFiManager(ORB orb, uint connectionHandle) : base(orb, connectionHandle)
+        {
+        }
+
+        public int GetWiFiMode(out WiFiMode mode)
+        {
+            var current = WiFiMode.None;
+            var status = Run(device =>
+            {
+                current = device.WiFiMode;
+                return StatusCode.SUCCESS;
+            });
+            mode = current;
+            return status;
+        }
+
+        public int SetWiFiMode(WiFiMode mode)
+        {
+            return Run(device =>
+            {
+                device.WiFiMode = mode;
+                return StatusCode.SUCCESS;
+            });
+        }
+
+        public int GetHotspotConfiguration(out WiFiHotspotConfiguration configuration)
+        {
+            WiFiHotspotConfiguration hotspot = null;
+            var status = Run(device =>
+            {
+                hotspot = device.Hotspot.Copy();
+                return StatusCode.SUCCESS;
+            });
+            configuration = hotspot;
+            return status;
+        }
+
+        public int SetHotspotConfiguration(WiFiHotspotConfiguration configuration, string password)
+        {
+            return Run(device =>
+            {
+                if (configuration == null)
+                {
+                    return StatusCode.CONFIGURATION_WRITE_ERROR;
+                }
+
+                device.Hotspot = configuration.Copy();
+                device.HotspotPassword = password ?? string.Empty;
+                return StatusCode.SUCCESS;
+            });
+        }
+
+        public int GetAvailableNetworks(uint adapterIndex, out List<WiFiNetwork> networks)
+        {
+            var found = new List<WiFiNetwork>();
+            var status = RunOnAdapter(adapterIndex, device =>
+            {
+                found.AddRange(device.AvailableNetworks.Select(network => network.Copy()));
+                return StatusCode.SUCCESS;
+            });
+            networks = found;
+            return status;
+        }
+
+        public int GetConfigurations(uint adapterIndex, out List<WiFiConfiguration> configurations)
+        {
+            var found = new List<WiFiConfiguration>();
+            var status = RunOnAdapter(adapterIndex, device =>
+            {
+                for (var position = 0; position < device.Profiles.Count; position++)
+                {
+                    if (device.Profiles[position] is WiFiConfiguration configuration)
+                    {
+                        var copy = configuration.Copy();
+                        copy.Position = (uint)position;
+                        found.Add(copy);
+                    }
+                }
+
+                return StatusCode.SUCCESS;
+            });
+            configurations = found;
+            return status;
+        }
+
+        public int GetConfigurations2(uint adapterIndex, out List<WiFiConfiguration2> configurations)
+        {
+            var found = new List<WiFiConfiguration2>();
+            var status = RunOnAdapter(adapterIndex, device =>
+            {
+                for (var position = 0; position < device.Profiles.Count; position++)
+                {
+                    if (device.Profiles[position] is WiFiConfiguration2 configuration)
+                    {
+                        var copy = configuration.Copy();
+                        copy.Position = (uint)position;
+                        found.Add(copy);
+                    }
+                }
+
+                return StatusCode.SUCCESS;
+            });
+            configurations = found;
+            return status;
+        }
+
+        /// <summary>
+        /// Adds the profile at the end, or replaces the one with its ConfigId in place when overwrite is set.
+        /// </summary>
+        public int SetConfiguration(uint adapterIndex, WiFiConfiguration configuration, bool overwrite)
+        {
+            return configuration == null ? (int)StatusCode.CONFIGURATION_WRITE_ERROR
+                : RunOnAdapter(adapterIndex, device => StoreProfile(device, configuration.ConfigId, configuration.Copy(), overwrite));
+        }
+
+        public int SetConfiguration2(uint adapterIndex, WiFiConfiguration2 configuration, bool overwrite)
+        {
+            return configuration == null ? (int)StatusCode.CONFIGURATION_WRITE_ERROR
+                : RunOnAdapter(adapterIndex, device => StoreProfile(device, configuration.ConfigId, configuration.Copy(), overwrite));
+        }
+
+        public int RemoveConfiguration(uint adapterIndex, WiFiConfiguration configuration)
+        {
+            return RunOnAdapter(adapterIndex, device =>
+            {
+                var position = IndexOf(device, configuration != null ? configuration.ConfigId : null);
+                if (position < 0)
+                {
+                    return StatusCode.WiFiManager_CannotDeleteConfiguration;
+                }
+
+                device.Profiles.RemoveAt(position);
+                return StatusCode.SUCCESS;
+            });
+        }
+
+        /// <summary>
+        /// Moves the profile to the zero-based position; the others keep their order.
+        /// </summary>
+        public int SetConfigurationPosition(uint adapterIndex, string configId, uint position)
+        {
+            return RunOnAdapter(adapterIndex, device =>
+            {
+                var current = IndexOf(device, configId);
+                if (current < 0 || position >= device.Profiles.Count)
+                {
+                    return StatusCode.CONFIGURATION_WRITE_ERROR;
+                }
+
+                var profile = device.Profiles[current];
+                device.Profiles.RemoveAt(current);
+                device.Profiles.Insert((int)position, profile);
+                return StatusCode.SUCCESS;
+            });
+        }
+
+        /// <summary>
+        /// In access-point mode the hotspot is the connection; in infrastructure mode the first
+        /// profile, in order, whose network is in reach (a WiFiConfiguration only with AutoConnect).
+        /// </summary>
+        public int GetConnectionStatus(uint adapterIndex, out WiFiConnection connection)
+        {
+            var result = new WiFiConnection { Status = WiFiConnectionStatus.Disconnected };
+            var status = RunOnAdapter(adapterIndex, device =>
+            {
+                if (device.WiFiMode == WiFiMode.AccessPoint)
+                {
+                    result.ProfileName = device.Hotspot.Name;
+                    result.Status = WiFiConnectionStatus.Connected;
+                }
+                else if (device.WiFiMode == WiFiMode.Infrastructure)
+                {
+                    foreach (var profile in device.Profiles)
+                    {
+                        var configuration = profile as WiFiConfiguration;
+                        var configuration2 = profile as WiFiConfiguration2;
+                        var ssid = configuration != null ? configuration.SSID : configuration2.SSID;
+                        if ((configuration == null || configuration.AutoConnect) && device.AvailableNetworks.Any(network => network.SSID == ssid))
+                        {
+                            result.ProfileName = configuration != null ? configuration.ConfigId : configuration2.ConfigId;
+                            result.Status = WiFiConnectionStatus.Connected;
+                            break;
+                        }
+                    }
+                }
+
+                return StatusCode.SUCCESS;
+            });
+            connection = result;
+            return status;
+        }
+
+        private int RunOnAdapter(uint adapterIndex, Func<SimulatedDevice, StatusCode> call)
+        {
+            return adapterIndex == 0 ? Run(call) : (int)StatusCode.NotSupported;
+        }
+
+        private static StatusCode StoreProfile(SimulatedDevice device, string configId, object profile, bool overwrite)
+        {
+            if (string.IsNullOrEmpty(configId))
+            {
+                return StatusCode.CONFIGURATION_WRITE_ERROR;
+            }
+
+            var position = IndexOf(device, configId);
+            if (position < 0)
+            {
+                device.Profiles.Add(profile);
+            }
+            else if (overwrite)
+            {
+                device.Profiles[position] = profile;
+            }
+            else
+            {
+                return StatusCode.CONFIGURATION_ALREADY_SET;
+            }
+
+            return StatusCode.SUCCESS;
+        }
+
+        private static int IndexOf(SimulatedDevice device, string configId)
+        {
+            return device.Profiles.FindIndex(profile =>
+                (profile as WiFiConfiguration)?.ConfigId == configId || (profile as WiFiConfiguration2)?.ConfigId == configId);
+        }
+    }
+
+    /// <summary>
+    /// The device's remote-core settings.
+    /// </summary>
+    public class RemoteCoreManager : DeviceServiceProxy
+    {
+        internal RemoteCoreManager(ORB orb, uint connectionHandle) : base(orb, connectionHandle)
+        {
+        }
+
+        public int LoadRemoteCoreSettings(ref RemoteCoreSettings settings)
+        {
+            RemoteCoreSettings stored = null;
+            var status = Run(device =>
+            {
+                stored = device.RemoteCoreSettings.Copy();
+                return StatusCode.SUCCESS;
+            });
+            if (stored != null)
+            {
+                settings = stored;
+            }
+
+            return status;
+        }
+
+        public int SaveRemoteCoreSettings(RemoteCoreSettings settings)
+        {
+            return Run(device =>
+            {
+                if (settings == null)
+                {
+                    return StatusCode.CONFIGURATION_WRITE_ERROR;
+                }
+
+                device.RemoteCoreSettings = settings.Copy();
+                return StatusCode.SUCCESS;
+            });
+        }
+    }
+}
