@@ -11,9 +11,19 @@ namespace Vector.VTP.Control
 	{
 		protected unsafe VtpControl.VAppPluginInformation* mNative;
 
+		public unsafe AppPluginHandle()
+		{
+			mNative = (VtpControl.VAppPluginInformation*)NativeInterop.AllocNative((uint)sizeof(VtpControl.VAppPluginInformation));
+		}
+
+		~AppPluginHandle()
+		{
+			Dispose(false);
+		}
+
 		private unsafe void ReleaseNative()
 		{
-			Module1.delete(mNative, 512u);
+			NativeInterop.FreeNative(mNative, 512u);
 			// Once released, Native() returns null rather than a freed address.
 			mNative = null;
 		}

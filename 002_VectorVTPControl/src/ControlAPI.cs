@@ -246,6 +246,10 @@ namespace Vector.VTP.Control
                 // Key starts after the 4-byte Root enum. Name follows at 0x202.
                 return new String((char*) ((byte*) mNative + 4));
             }
+            set
+            {
+                NativeInterop.CopyWide((char*) ((byte*) mNative + 4), 255, value);
+            }
         }
 
         public unsafe string Name
@@ -253,6 +257,10 @@ namespace Vector.VTP.Control
             get
             {
                 return new String((char*) ((byte*) mNative + 0x202));
+            }
+            set
+            {
+                NativeInterop.CopyWide((char*) ((byte*) mNative + 0x202), 128, value);
             }
         }
 
@@ -262,6 +270,10 @@ namespace Vector.VTP.Control
             {
                 // Value is ANSI text, unlike Key and Name, which are UTF-16.
                 return new String((sbyte*) ((byte*) mNative + 0x302));
+            }
+            set
+            {
+                NativeInterop.CopyAnsi((sbyte*) ((byte*) mNative + 0x302), 130, value);
             }
         }
 
@@ -386,6 +398,11 @@ namespace Vector.VTP.Control
     public class NativeStartConfigBase : IDisposable
     {
         // Methods
+        public unsafe NativeStartConfigBase()
+        {
+            mNative = (VtpControl.VAppExecutableStartConfiguration*) NativeInterop.AllocNative((uint) sizeof(VtpControl.VAppExecutableStartConfiguration));
+        }
+
         ~NativeStartConfigBase()
         {
             this.Dispose(false);
@@ -394,7 +411,7 @@ namespace Vector.VTP.Control
         private unsafe void ReleaseNative()
         {
             // The size passed here must match the block layout above.
-            Module1.delete((void*) mNative, 520u);
+            NativeInterop.FreeNative((void*) mNative, 520u);
             // After release, Native() returns null instead of the freed address.
             mNative = null;
         }
@@ -473,6 +490,10 @@ namespace Vector.VTP.Control
             {
                 return new String((char*) ((byte*) mNative + 4));
             }
+            set
+            {
+                NativeInterop.CopyWide((char*) ((byte*) mNative + 4), 256, value);
+            }
         }
 
         public unsafe uint RestartOn
@@ -494,6 +515,11 @@ namespace Vector.VTP.Control
     public class NativeExecutableInfoBase : IDisposable
     {
         // Methods
+        public unsafe NativeExecutableInfoBase()
+        {
+            mNative = (VtpControl.VAppExecutableInformation*) NativeInterop.AllocNative((uint) sizeof(VtpControl.VAppExecutableInformation));
+        }
+
         ~NativeExecutableInfoBase()
         {
             this.Dispose(false);
@@ -502,7 +528,7 @@ namespace Vector.VTP.Control
         private unsafe void ReleaseNative()
         {
             // This size must equal the layout total described above.
-            Module1.delete((void*) mNative, 1540u);
+            NativeInterop.FreeNative((void*) mNative, 1540u);
             mNative = null;
         }
 
@@ -559,6 +585,10 @@ namespace Vector.VTP.Control
             {
                 return new String((char*) mNative);
             }
+            set
+            {
+                NativeInterop.CopyWide((char*) mNative, 255, value);
+            }
         }
 
         public unsafe string ExecPath
@@ -566,6 +596,10 @@ namespace Vector.VTP.Control
             get
             {
                 return new String((char*) ((byte*) mNative + 0x1fe));
+            }
+            set
+            {
+                NativeInterop.CopyWide((char*) ((byte*) mNative + 0x1fe), 255, value);
             }
         }
 
@@ -584,11 +618,21 @@ namespace Vector.VTP.Control
                 config.AutoStartMode = (VAutostartMode) (*((int*) ((byte*) mNative + 0x3fc)));
                 return config;
             }
+            set
+            {
+                // Copies the whole start configuration into the embedded block at 0x3FC.
+                *((VtpControl.VAppExecutableStartConfiguration*) ((byte*) mNative + 0x3fc)) = *value.Native();
+            }
         }
     }
     public class NativeProcessInfoBase : IDisposable
     {
         // Methods
+        public unsafe NativeProcessInfoBase()
+        {
+            mNative = (VtpControl.VAppProcessInformation2*) NativeInterop.AllocNative((uint) sizeof(VtpControl.VAppProcessInformation2));
+        }
+
         ~NativeProcessInfoBase()
         {
             this.Dispose(false);
@@ -597,7 +641,7 @@ namespace Vector.VTP.Control
         private unsafe void ReleaseNative()
         {
             // This owns a 1584-byte native block. The size passed to delete must match it.
-            Module1.delete((void*) mNative, 1584u);
+            NativeInterop.FreeNative((void*) mNative, 1584u);
             mNative = null;
         }
 
@@ -700,7 +744,7 @@ namespace Vector.VTP.Control
         [return: MarshalAs(UnmanagedType.U1)]
         public virtual unsafe bool MoveNext()
         {
-            return Module1.EnumeratorMoveNext((NativeEnumeratorHandle*) mEnumerator);
+            return NativeInterop.MoveNext((NativeEnumeratorHandle*) mEnumerator);
         }
 
         public virtual unsafe void Reset()
@@ -723,7 +767,7 @@ namespace Vector.VTP.Control
         // Properties
         public virtual VAppProcessInformation Current
         {
-            get;
+            get { return ReadCurrent(); }
         }
 
         object IEnumerator.Current

@@ -11,9 +11,19 @@ namespace Vector.VTP.Control
 	{
 		protected unsafe VtpControl.VDiskSpaceInfo* mNative;
 
+		public unsafe DiskSpaceHandle()
+		{
+			mNative = (VtpControl.VDiskSpaceInfo*)NativeInterop.AllocNative((uint)sizeof(VtpControl.VDiskSpaceInfo));
+		}
+
+		~DiskSpaceHandle()
+		{
+			Dispose(false);
+		}
+
 		private unsafe void ReleaseNative()
 		{
-			Module1.delete(mNative, 32u);
+			NativeInterop.FreeNative(mNative, 32u);
 			// Once released, Native() returns null rather than a freed address.
 			mNative = null;
 		}

@@ -11,9 +11,19 @@ namespace Vector.VTP.Control
 	{
 		protected unsafe VtpControl.VFileItem* mNative;
 
+		public unsafe FileItemHandle()
+		{
+			mNative = (VtpControl.VFileItem*)NativeInterop.AllocNative((uint)sizeof(VtpControl.VFileItem));
+		}
+
+		~FileItemHandle()
+		{
+			Dispose(false);
+		}
+
 		private unsafe void ReleaseNative()
 		{
-			Module1.delete(mNative, 516u);
+			NativeInterop.FreeNative(mNative, 516u);
 			// Once released, Native() returns null rather than a freed address.
 			mNative = null;
 		}

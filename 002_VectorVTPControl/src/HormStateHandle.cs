@@ -11,9 +11,19 @@ namespace Vector.VTP.Control
 	{
 		protected unsafe VtpControl.VHormState* mNative;
 
+		public unsafe HormStateHandle()
+		{
+			mNative = (VtpControl.VHormState*)NativeInterop.AllocNative((uint)sizeof(VtpControl.VHormState));
+		}
+
+		~HormStateHandle()
+		{
+			Dispose(false);
+		}
+
 		private unsafe void ReleaseNative()
 		{
-			Module1.delete(mNative, 3u);
+			NativeInterop.FreeNative(mNative, 3u);
 			// Once released, Native() returns null rather than a freed address.
 			mNative = null;
 		}

@@ -14,7 +14,7 @@ namespace Vector.VTP.Control
 			// Frees the native holder only when the base Release returns zero.
 			if (num == 0)
 			{
-				Module1.delete(mNative, 4u);
+				NativeInterop.FreeNative(mNative, 4u);
 				mNative = null;
 			}
 			return num;

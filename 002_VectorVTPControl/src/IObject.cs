@@ -16,5 +16,23 @@ namespace Vector.VTP.Control
 		{
 			mObject = null;
 		}
+
+		/// <summary>
+		/// Adds a reference to the native object (vtable slot 0).
+		/// </summary>
+		public virtual unsafe ushort AddRef()
+		{
+			return mObject == null ? (ushort)0 : mObject->lpVtbl->AddRef(mObject);
+		}
+
+		/// <summary>
+		/// Drops the wrapper's one reference to the native object (vtable slot 1) and lets go of it.
+		/// </summary>
+		public virtual unsafe ushort Release()
+		{
+			ushort remaining = mObject == null ? (ushort)0 : mObject->lpVtbl->Release(mObject);
+			mObject = null;
+			return remaining;
+		}
 	}
 }

@@ -11,9 +11,19 @@ namespace Vector.VTP.Control
 	{
 		protected unsafe VtpControl.VImageInformation* mNative;
 
+		public unsafe ImageInfoHandle()
+		{
+			mNative = (VtpControl.VImageInformation*)NativeInterop.AllocNative((uint)sizeof(VtpControl.VImageInformation));
+		}
+
+		~ImageInfoHandle()
+		{
+			Dispose(false);
+		}
+
 		private unsafe void ReleaseNative()
 		{
-			Module1.delete(mNative, 257u);
+			NativeInterop.FreeNative(mNative, 257u);
 			// Once released, Native() returns null rather than a freed address.
 			mNative = null;
 		}

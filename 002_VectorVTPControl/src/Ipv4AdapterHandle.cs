@@ -11,9 +11,19 @@ namespace Vector.VTP.Control
 	{
 		protected unsafe VtpControl.VIpv4Adapter* mNative;
 
+		public unsafe Ipv4AdapterHandle()
+		{
+			mNative = (VtpControl.VIpv4Adapter*)NativeInterop.AllocNative((uint)sizeof(VtpControl.VIpv4Adapter));
+		}
+
+		~Ipv4AdapterHandle()
+		{
+			Dispose(false);
+		}
+
 		private unsafe void ReleaseNative()
 		{
-			Module1.delete(mNative, 276u);
+			NativeInterop.FreeNative(mNative, 276u);
 			// Once released, Native() returns null rather than a freed address.
 			mNative = null;
 		}

@@ -64,13 +64,12 @@ internal static unsafe class NativeInterop
     [DllImport("VtpControlApi", EntryPoint = "GetDiscoveryService")]
     public static extern int GetDiscoveryService(VtpControl.IDiscoveryService** discoveryService);
 
-    [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
     [SuppressUnmanagedCodeSecurity]
-    internal static extern void FreeNative(void* pointer, uint size);
+    internal static void FreeNative(void* pointer, uint size) => Marshal.FreeHGlobal((IntPtr)pointer);
 
     internal static Vector.VTP.Control.NativeIpV4AdapterList* InitAdapterList(Vector.VTP.Control.NativeIpV4AdapterList* list)
     {
-        *(int*)list = 0;
+        list->mNativeList = null;
         return list;
     }
 
@@ -83,7 +82,7 @@ internal static unsafe class NativeInterop
 
     internal static Vector.VTP.Control.NativeNetworkAdapterList* InitAdapterList(Vector.VTP.Control.NativeNetworkAdapterList* list)
     {
-        *(int*)list = 0;
+        list->mNativeList = null;
         return list;
     }
 
@@ -155,17 +154,17 @@ internal static unsafe class NativeInterop
         return nativeString != null ? new string(nativeString) : null;
     }
 
-    // Control event handler: callback root at +4, reference count at +8, 12 bytes in total.
+    // Control event handler: vtable pointer, callback root, reference count (ControlEventHandler).
     internal static void OnControlEvent(Vector.VTP.Control.ControlEventHandler* handler, VtpControl.VControlEvent controlEvent)
     {
         // The native event value is cast straight to the managed enum, so both must keep the same
         // numeric values.
-        GetCallback((ji*)((byte*)handler + 4)).Invoke((Vector.VTP.Control.ControlEvent)controlEvent);
+        GetCallback(&handler->mRoot).Invoke((Vector.VTP.Control.ControlEvent)controlEvent);
     }
 
     internal static ushort AddRef(Vector.VTP.Control.ControlEventHandler* handler)
     {
-        ushort* refCount = (ushort*)((byte*)handler + 8);
+        ushort* refCount = &handler->mRefCount;
         // The count is 16 bits and wraps at 65535. The value returned is the count before the
         // increment, not the new count.
         ushort previous = *refCount;
@@ -175,15 +174,15 @@ internal static unsafe class NativeInterop
 
     internal static ushort Release(Vector.VTP.Control.ControlEventHandler* handler)
     {
-        ushort* refCount = (ushort*)((byte*)handler + 8);
+        ushort* refCount = &handler->mRefCount;
         ushort remaining = (ushort)(*refCount - 1);
         *refCount = remaining;
         // On the last release the GCHandle is freed first, so the delegate becomes collectable.
-        // The 12-byte native block is freed afterwards, and the handler pointer must not be used
+        // The native block is freed afterwards, and the handler pointer must not be used
         // after this.
         if (remaining == 0)
         {
-            FreeCallback((ji*)((byte*)handler + 4));
+            FreeCallback(&handler->mRoot);
             FreeNative(handler, 12u);
             return 0;
         }
@@ -196,7 +195,7 @@ internal static unsafe class NativeInterop
     /// </summary>
     internal static void Destroy(Vector.VTP.Control.ControlEventHandler* handler)
     {
-        FreeCallback((ji*)((byte*)handler + 4));
+        FreeCallback(&handler->mRoot);
     }
 
     [SecuritySafeCritical]
@@ -306,15 +305,15 @@ internal static unsafe class NativeInterop
         return TimeZoneInfo.CreateCustomTimeZone(standardName, baseOffset, standardName, standardName);
     }
 
-    // Change notification handler: callback root at +4.
+    // Change notification handler: vtable pointer, callback root (ChangeNotificationHandler).
     internal static void Notify(Vector.VTP.Control.ChangeNotificationHandler* handler)
     {
-        GetCallback((jy*)((byte*)handler + 4)).Invoke();
+        GetCallback(&handler->mRoot).Invoke();
     }
 
     internal static void Destroy(Vector.VTP.Control.ChangeNotificationHandler* handler)
     {
-        FreeCallback((jy*)((byte*)handler + 4));
+        FreeCallback(&handler->mRoot);
     }
 
     [SecuritySafeCritical]
@@ -377,10 +376,10 @@ internal static unsafe class NativeInterop
         return (int)((x & 0xFFFFu) | 0x80070000u);
     }
 
-    // Installation progress handler: reference count at +20.
+    // Installation progress handler: reference count in NativeInstallationProgressHandler.mRefCount.
     internal static ushort AddRef(Vector.VTP.Control.NativeInstallationProgressHandler* handler)
     {
-        ushort* refCount = (ushort*)((byte*)handler + 20);
+        ushort* refCount = &handler->mRefCount;
         ushort previous = *refCount;
         *refCount = (ushort)(previous + 1);
         return previous;
@@ -409,10 +408,10 @@ internal static unsafe class NativeInterop
     }
 
     [SecuritySafeCritical]
-    internal static Vector.VTP.Control.ProgressNotificationDelegate GetCallback(mg* root)
+    internal static Vector.VTP.Control.ProgressNotificationHandler GetCallback(mg* root)
     {
         GCHandle handle = GCHandle.FromIntPtr(*(IntPtr*)root);
-        return (Vector.VTP.Control.ProgressNotificationDelegate)handle.Target;
+        return (Vector.VTP.Control.ProgressNotificationHandler)handle.Target;
     }
 
     [DebuggerStepThrough]
@@ -424,13 +423,13 @@ internal static unsafe class NativeInterop
         *(IntPtr*)root = IntPtr.Zero;
     }
 
-    internal static mg* SetCallback(mg* root, Vector.VTP.Control.ProgressNotificationDelegate callback)
+    internal static mg* SetCallback(mg* root, Vector.VTP.Control.ProgressNotificationHandler callback)
     {
         *(IntPtr*)root = GCHandle.ToIntPtr(GCHandle.Alloc(callback));
         return root;
     }
 
-    // Log notification handler: callback root at +4, reference count at +8, 12 bytes in total.
+    // Log notification handler: vtable pointer, callback root, reference count (LogNotificationHandler).
     internal static void OnLogEvent(Vector.VTP.Control.LogNotificationHandler* handler, VtpControl.VLogEvent* nativeEvent)
     {
         byte* data = (byte*)nativeEvent;
@@ -447,12 +446,12 @@ internal static unsafe class NativeInterop
         logEvent.mMessage = new string((sbyte*)(data + 212));
         // The managed LogEvent is fully built before the handler is invoked, so the handler never
         // reads native memory directly.
-        GetCallback((jx*)((byte*)handler + 4)).Invoke(logEvent);
+        GetCallback(&handler->mRoot).Invoke(logEvent);
     }
 
     internal static ushort AddRef(Vector.VTP.Control.LogNotificationHandler* handler)
     {
-        ushort* refCount = (ushort*)((byte*)handler + 8);
+        ushort* refCount = &handler->mRefCount;
         ushort previous = *refCount;
         *refCount = (ushort)(previous + 1);
         return previous;
@@ -460,12 +459,12 @@ internal static unsafe class NativeInterop
 
     internal static ushort Release(Vector.VTP.Control.LogNotificationHandler* handler)
     {
-        ushort* refCount = (ushort*)((byte*)handler + 8);
+        ushort* refCount = &handler->mRefCount;
         ushort remaining = (ushort)(*refCount - 1);
         *refCount = remaining;
         if (remaining == 0)
         {
-            FreeCallback((jx*)((byte*)handler + 4));
+            FreeCallback(&handler->mRoot);
             FreeNative(handler, 12u);
             return 0;
         }
@@ -474,7 +473,7 @@ internal static unsafe class NativeInterop
 
     internal static void Destroy(Vector.VTP.Control.LogNotificationHandler* handler)
     {
-        FreeCallback((jx*)((byte*)handler + 4));
+        FreeCallback(&handler->mRoot);
     }
 
     [SecuritySafeCritical]
@@ -499,10 +498,10 @@ internal static unsafe class NativeInterop
         return root;
     }
 
-    // Progress notification handler: callback root at +8, reference count at +12, 16 bytes in total.
+    // Progress notification handler: vtable pointer, callback root, reference count (NativeProgressNotificationHandler).
     internal static ushort AddRef(Vector.VTP.Control.NativeProgressNotificationHandler* handler)
     {
-        ushort* refCount = (ushort*)((byte*)handler + 12);
+        ushort* refCount = &handler->mRefCount;
         ushort previous = *refCount;
         *refCount = (ushort)(previous + 1);
         return previous;
@@ -510,14 +509,12 @@ internal static unsafe class NativeInterop
 
     internal static ushort Release(Vector.VTP.Control.NativeProgressNotificationHandler* handler)
     {
-        // This handler's layout is shifted compared with the 12-byte handlers: the callback root
-        // is at +8, the count at +12, and the block is 16 bytes.
-        ushort* refCount = (ushort*)((byte*)handler + 12);
+        ushort* refCount = &handler->mRefCount;
         ushort remaining = (ushort)(*refCount - 1);
         *refCount = remaining;
         if (remaining == 0)
         {
-            FreeCallback((mg*)((byte*)handler + 8));
+            FreeCallback(&handler->mRoot);
             FreeNative(handler, 16u);
             return 0;
         }
@@ -526,7 +523,7 @@ internal static unsafe class NativeInterop
 
     internal static void Destroy(Vector.VTP.Control.NativeProgressNotificationHandler* handler)
     {
-        FreeCallback((mg*)((byte*)handler + 8));
+        FreeCallback(&handler->mRoot);
     }
 
     [SecuritySafeCritical]
@@ -537,4 +534,197 @@ internal static unsafe class NativeInterop
         // bytes, which matches the in-memory GUID layout.
         return new Guid(*(uint*)data, *(ushort*)(data + 4), *(ushort*)(data + 6), data[8], data[9], data[10], data[11], data[12], data[13], data[14], data[15]);
     }
+
+    #region Helpers of the wrappers (allocation, lists, strings, records, progress handler)
+
+    /// <summary>Allocates a zeroed block; FreeNative frees it.</summary>
+    internal static void* AllocNative(uint size)
+    {
+        byte* block = (byte*)Marshal.AllocHGlobal((int)size);
+        for (uint i = 0; i < size; i++)
+        {
+            block[i] = 0;
+        }
+        return block;
+    }
+
+    /// <summary>Builds a cursor before the first item of a native list (any of the eight cursor names).</summary>
+    internal static T* NewCursor<T>(void* list) where T : unmanaged
+    {
+        Vector.VTP.Control.NativeCursor* cursor = (Vector.VTP.Control.NativeCursor*)AllocNative((uint)sizeof(Vector.VTP.Control.NativeCursor));
+        uint count = 0;
+        if (list != null)
+        {
+            ((VtpControl.IList*)list)->lpVtbl->GetCount((VtpControl.IList*)list, &count);
+        }
+        cursor->Count = (int)count;
+        cursor->Index = -1;
+        cursor->List = list;
+        return (T*)cursor;
+    }
+
+    /// <summary>Advances a cursor; false past the last item.</summary>
+    internal static bool MoveNext<T>(T* cursor) where T : unmanaged
+    {
+        Vector.VTP.Control.NativeCursor* c = (Vector.VTP.Control.NativeCursor*)cursor;
+        return c->Index < c->Count && ++c->Index < c->Count;
+    }
+
+    /// <summary>Copies the item under the cursor into a record block, or writes its object pointer there.</summary>
+    internal static int GetItem<T>(T* cursor, void* item) where T : unmanaged
+    {
+        Vector.VTP.Control.NativeCursor* c = (Vector.VTP.Control.NativeCursor*)cursor;
+        VtpControl.IList* list = (VtpControl.IList*)c->List;
+        return list == null ? unchecked((int)0x80004003) : list->lpVtbl->GetItem(list, (uint)c->Index, item);
+    }
+
+    /// <summary>Releases a native object the wrapper holds (slot 1); null is ignored.</summary>
+    internal static ushort ReleaseObject(void* nativeObject)
+    {
+        return nativeObject == null ? (ushort)0 : ((VtpControl.IObject*)nativeObject)->lpVtbl->Release((VtpControl.IObject*)nativeObject);
+    }
+
+    internal static void strcpy_s(sbyte* destination, uint size, sbyte* source)
+    {
+        uint i = 0;
+        for (; source != null && i + 1 < size && source[i] != 0; i++)
+        {
+            destination[i] = source[i];
+        }
+        destination[i] = 0;
+    }
+
+    /// <summary>Writes a string as UTF-16 into a fixed field of capacity characters (NUL included); null writes "".</summary>
+    internal static void CopyWide(char* destination, int capacity, string value)
+    {
+        int length = value == null ? 0 : Math.Min(value.Length, capacity - 1);
+        for (int i = 0; i < length; i++)
+        {
+            destination[i] = value[i];
+        }
+        destination[length] = '\0';
+    }
+
+    /// <summary>Writes a string as ANSI into a fixed field of capacity bytes (NUL included).</summary>
+    internal static void CopyAnsi(sbyte* destination, int capacity, string value)
+    {
+        IntPtr ansi = Marshal.StringToHGlobalAnsi(value);
+        strcpy_s(destination, (uint)capacity, (sbyte*)ansi);
+        Marshal.FreeHGlobal(ansi);
+    }
+
+    /// <summary>Reads a string that a slot writes into a caller buffer (buffer, length); grows the buffer once when asked to.</summary>
+    internal static int ReadString<T>(T* self, delegate* unmanaged[Cdecl]<T*, char*, uint*, int> slot, out string value) where T : unmanaged
+    {
+        uint length = 256;
+        char* small = stackalloc char[256];
+        int hr = slot(self, small, &length);
+        if (hr == unchecked((int)0x8007007A))
+        {
+            fixed (char* large = new char[length])
+            {
+                hr = slot(self, large, &length);
+                value = hr >= 0 ? new string(large) : null;
+            }
+            return hr;
+        }
+        value = hr >= 0 ? new string(small) : null;
+        return hr;
+    }
+
+    internal static Version ToVersion(VtpControl.VVersionInfo* info)
+    {
+        return new Version(info->Major, info->Minor, info->Build, info->Patch);
+    }
+
+    internal static VtpControl.VVersionInfo FromVersion(Version version)
+    {
+        return new VtpControl.VVersionInfo { Major = version.Major, Minor = version.Minor, Build = Math.Max(version.Build, 0), Patch = Math.Max(version.Revision, 0) };
+    }
+
+    internal static DateTime ToDateTime(_SYSTEMTIME* time)
+    {
+        return new DateTime(time->wYear, time->wMonth, time->wDay, time->wHour, time->wMinute, time->wSecond, time->wMilliseconds, DateTimeKind.Utc);
+    }
+
+    internal static _SYSTEMTIME ToSystemTime(DateTime time)
+    {
+        time = time.ToUniversalTime();
+        return new _SYSTEMTIME { wYear = (ushort)time.Year, wMonth = (ushort)time.Month, wDayOfWeek = (ushort)time.DayOfWeek, wDay = (ushort)time.Day,
+            wHour = (ushort)time.Hour, wMinute = (ushort)time.Minute, wSecond = (ushort)time.Second, wMilliseconds = (ushort)time.Millisecond };
+    }
+
+    /// <summary>The counterpart of ToTimeZoneInfo: bias, names and the daylight rule in force now.</summary>
+    internal static void FromTimeZoneInfo(TimeZoneInfo zone, _TIME_ZONE_INFORMATION* info)
+    {
+        info->Bias = -(int)zone.BaseUtcOffset.TotalMinutes;
+        CopyWide(info->StandardName, 32, zone.StandardName);
+        CopyWide(info->DaylightName, 32, zone.DaylightName);
+        DateTime now = DateTime.UtcNow;
+        foreach (TimeZoneInfo.AdjustmentRule rule in zone.GetAdjustmentRules())
+        {
+            if (zone.SupportsDaylightSavingTime && rule.DateStart <= now && now <= rule.DateEnd)
+            {
+                info->DaylightBias = -(int)rule.DaylightDelta.TotalMinutes;
+                info->DaylightDate = ToSystemTime(rule.DaylightTransitionStart);
+                info->StandardDate = ToSystemTime(rule.DaylightTransitionEnd);
+            }
+        }
+    }
+
+    private static _SYSTEMTIME ToSystemTime(TimeZoneInfo.TransitionTime transition)
+    {
+        DateTime time = transition.TimeOfDay;
+        return new _SYSTEMTIME { wYear = transition.IsFixedDateRule ? (ushort)1 : (ushort)0, wMonth = (ushort)transition.Month,
+            wDayOfWeek = (ushort)transition.DayOfWeek, wDay = (ushort)(transition.IsFixedDateRule ? transition.Day : transition.Week),
+            wHour = (ushort)time.Hour, wMinute = (ushort)time.Minute, wSecond = (ushort)time.Second, wMilliseconds = (ushort)time.Millisecond };
+    }
+
+    [UnmanagedFunctionPointer(CallingConvention.Cdecl)]
+    private delegate ushort ProgressHandlerCount(Vector.VTP.Control.NativeProgressNotificationHandler* handler);
+
+    [UnmanagedFunctionPointer(CallingConvention.Cdecl)]
+    private delegate int ProgressHandlerNotify(Vector.VTP.Control.NativeProgressNotificationHandler* handler, ushort progress, int status);
+
+    private static readonly object sProgressLock = new object();
+    private static readonly ProgressHandlerCount sProgressAddRef = handler => { lock (sProgressLock) { return AddRef(handler); } };
+    private static readonly ProgressHandlerCount sProgressRelease = handler => { lock (sProgressLock) { return Release(handler); } };
+    private static readonly ProgressHandlerNotify sProgressNotify = OnProgress;
+    private static readonly void** sProgressVtbl = NewProgressVtbl();
+
+    private static void** NewProgressVtbl()
+    {
+        void** vtbl = (void**)AllocNative((uint)(3 * sizeof(void*)));
+        vtbl[0] = (void*)Marshal.GetFunctionPointerForDelegate(sProgressAddRef);
+        vtbl[1] = (void*)Marshal.GetFunctionPointerForDelegate(sProgressRelease);
+        vtbl[2] = (void*)Marshal.GetFunctionPointerForDelegate(sProgressNotify);
+        return vtbl;
+    }
+
+    private static int OnProgress(Vector.VTP.Control.NativeProgressNotificationHandler* handler, ushort progress, int status)
+    {
+        Vector.VTP.Control.VtpResult result = GetCallback(&handler->mRoot).Invoke(progress, new Vector.VTP.Control.VtpResult(status));
+        return result != null ? (int)result : status;
+    }
+
+    /// <summary>
+    /// Builds the IProgressNotificationHandler that a Start… call receives; it holds one reference for the caller, who
+    /// releases it once the native call has taken its own.
+    /// </summary>
+    internal static VtpControl.IProgressNotificationHandler* CreateProgressHandler(Vector.VTP.Control.ProgressNotificationHandler callback)
+    {
+        Vector.VTP.Control.NativeProgressNotificationHandler* handler = (Vector.VTP.Control.NativeProgressNotificationHandler*)AllocNative((uint)sizeof(Vector.VTP.Control.NativeProgressNotificationHandler));
+        handler->mVtbl = sProgressVtbl;
+        SetCallback(&handler->mRoot, callback ?? ((progress, status) => status));
+        handler->mRefCount = 1;
+        return (VtpControl.IProgressNotificationHandler*)handler;
+    }
+
+    /// <summary>Drops the caller's reference of a handler from CreateProgressHandler.</summary>
+    internal static void ReleaseProgressHandler(VtpControl.IProgressNotificationHandler* handler)
+    {
+        sProgressRelease((Vector.VTP.Control.NativeProgressNotificationHandler*)handler);
+    }
+
+    #endregion
 }

@@ -11,9 +11,19 @@ namespace Vector.VTP.Control
 	{
 		protected unsafe VtpControl.VOsInformation* mNative;
 
+		public unsafe OsInfoHandle()
+		{
+			mNative = (VtpControl.VOsInformation*)NativeInterop.AllocNative((uint)sizeof(VtpControl.VOsInformation));
+		}
+
+		~OsInfoHandle()
+		{
+			Dispose(false);
+		}
+
 		private unsafe void ReleaseNative()
 		{
-			Module1.delete(mNative, 129u);
+			NativeInterop.FreeNative(mNative, 129u);
 			// Once released, Native() returns null rather than a freed address.
 			mNative = null;
 		}

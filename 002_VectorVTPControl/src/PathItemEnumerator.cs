@@ -13,7 +13,7 @@ namespace Vector.VTP.Control
 
 		public virtual VPathItem Current
 		{
-			get;
+			get { return ReadCurrent(); }
 		}
 
 		Object System.Collections.IEnumerator.Current
@@ -29,7 +29,7 @@ namespace Vector.VTP.Control
 		{
 			// The enumerator is handed over as an iterator pointer, so both native types must
 			// share one layout.
-			return Module1.MoveNextPathItem((NativePathItemIterator*)mEnumerator);
+			return NativeInterop.MoveNext((NativePathItemIterator*)mEnumerator);
 		}
 
 		/// <summary>

@@ -11,9 +11,19 @@ namespace Vector.VTP.Control
 	{
 		protected unsafe VtpControl.VPathItem* mNative;
 
+		public unsafe PathItemHandle()
+		{
+			mNative = (VtpControl.VPathItem*)NativeInterop.AllocNative((uint)sizeof(VtpControl.VPathItem));
+		}
+
+		~PathItemHandle()
+		{
+			Dispose(false);
+		}
+
 		private unsafe void ReleaseNative()
 		{
-			Module1.delete(mNative, 514u);
+			NativeInterop.FreeNative(mNative, 514u);
 			// Once released, Native() returns null rather than a freed address.
 			mNative = null;
 		}

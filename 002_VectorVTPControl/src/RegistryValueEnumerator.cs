@@ -13,7 +13,7 @@ namespace Vector.VTP.Control
 
 		public virtual VRegistryValue Current
 		{
-			get;
+			get { return ReadCurrent(); }
 		}
 
 		Object System.Collections.IEnumerator.Current
@@ -29,7 +29,7 @@ namespace Vector.VTP.Control
 		{
 			// The enumerator is handed over as an iterator pointer, so both native types must
 			// share one layout.
-			return Module1.MoveNextRegistryValue((NativeRegistryValueIterator*)mEnumerator);
+			return NativeInterop.MoveNext((NativeRegistryValueIterator*)mEnumerator);
 		}
 
 		/// <summary>

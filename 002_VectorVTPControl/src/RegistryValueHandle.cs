@@ -11,9 +11,19 @@ namespace Vector.VTP.Control
 	{
 		protected unsafe VtpControl.VRegistryValue* mNative;
 
+		public unsafe RegistryValueHandle()
+		{
+			mNative = (VtpControl.VRegistryValue*)NativeInterop.AllocNative((uint)sizeof(VtpControl.VRegistryValue));
+		}
+
+		~RegistryValueHandle()
+		{
+			Dispose(false);
+		}
+
 		private unsafe void ReleaseNative()
 		{
-			Module1.delete(mNative, 908u);
+			NativeInterop.FreeNative(mNative, 908u);
 			// Once released, Native() returns null rather than a freed address.
 			mNative = null;
 		}

@@ -36,9 +36,8 @@ namespace Vector.VTP.Control
 				// 510 bytes or at most 255 characters.
 				info.Alias = new string((char*)((byte*)mNative + 8));
 				info.ExecPath = new string((char*)((byte*)mNative + 518));
-				info.StartOptions.CmdLineArgs = new string((char*)((byte*)mNative + 1032));
-				info.StartOptions.RestartOn = (uint)(*(int*)((byte*)mNative + 1544));
-				info.StartOptions.AutoStartMode = (VAutostartMode)(*(int*)((byte*)mNative + 1028));
+				// StartOptions copies on every get, so the start configuration is built first and then assigned.
+				info.StartOptions = new VAppExecutableStartConfiguration((VAutostartMode)(*(int*)((byte*)mNative + 1028)), new string((char*)((byte*)mNative + 1032)), (uint)(*(int*)((byte*)mNative + 1544)));
 				return info;
 			}
 		}

@@ -37,7 +37,7 @@ namespace Vector.VTP.Control
     {
       // The enumerator pointer is passed on as an AppExecutableNativeList*; that cast relies on
       // the two native layouts agreeing.
-      return NativeFunctions.MoveNextAppExecutable((AppExecutableNativeList*)mEnumerator);
+      return NativeInterop.MoveNext((AppExecutableNativeList*)mEnumerator);
     }
 
     /// <summary>
@@ -127,11 +127,16 @@ namespace Vector.VTP.Control
   {
     protected unsafe VtpControl.VIpv4Config* mNative;
 
+    public unsafe Ipv4ConfigBase()
+    {
+      mNative = (VtpControl.VIpv4Config*)NativeInterop.AllocNative((uint)sizeof(VtpControl.VIpv4Config));
+    }
+
     private unsafe void ReleaseNative()
     {
       // The native block is released as 16 bytes; this must match the size of the native
       // VIpv4Config.
-      NativeFunctions.Delete(mNative, 16u);
+      NativeInterop.FreeNative(mNative, 16u);
       // Nulling the pointer means a second Dispose passes null to Delete.
       mNative = null;
     }
@@ -274,7 +279,7 @@ namespace msclr.interop
 
     private unsafe void FreePointer()
     {
-      NativeFunctions.Free(_ptr);
+      NativeInterop.FreeNative(_ptr, 0u);
     }
 
     protected virtual void Dispose(bool disposing)

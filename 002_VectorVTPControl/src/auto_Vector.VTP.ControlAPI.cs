@@ -185,7 +185,7 @@ namespace Vector.VTP.Control
 				uint				SIZE 	= 64;
 				// A null value yields a null source pointer for strcpy_s.
 				IntPtr				ptr 	= System.Runtime.InteropServices.Marshal.StringToHGlobalAnsi(value);
-				NativeFunctions.strcpy_s(((VtpControl.VAppChannelAssignment*)mNative)->AppName, SIZE, (sbyte*)ptr.ToPointer());
+				NativeInterop.strcpy_s(((VtpControl.VAppChannelAssignment*)mNative)->AppName, SIZE, (sbyte*)ptr.ToPointer());
 				// The temporary ANSI copy is freed only after strcpy_s has copied it into the
 				// native field.
 				System.Runtime.InteropServices.Marshal.FreeHGlobal(ptr);
@@ -282,7 +282,7 @@ namespace Vector.VTP.Control
 		{
 		// The enumerator pointer is passed on as a NetworkAdapterNativeIterator*; that cast relies
 		// on the two native layouts agreeing.
-		return NativeFunctions.MoveNextNetworkAdapter((NetworkAdapterNativeIterator*)mEnumerator);
+		return NativeInterop.MoveNext((NetworkAdapterNativeIterator*)mEnumerator);
 		}
 		public virtual unsafe void Reset()
 		{

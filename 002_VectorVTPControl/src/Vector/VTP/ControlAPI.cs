@@ -4,7 +4,6 @@ using System.Runtime.ExceptionServices;
 using System.Security;
 using Vector.VTP;
 using Vector.VTP.Control;
-using VtpControl;
 
 namespace Vector.VTP
 {
@@ -12,7 +11,7 @@ namespace Vector.VTP
     /// Control API class containing all methods for updating/setting/reading control classes.
     /// </summary>
     /// <include file='..\Utilities\XMLComments\managed.xml' path='docs/doc' />
-    public class ControlAPI
+    public partial class ControlAPI
     {
         /// <summary>
         /// Retrieves a VFileLoggerConfig object with the currently set configurations.
@@ -28,7 +27,7 @@ namespace Vector.VTP
             unsafe {
                 // The cast picks ChannelLogBase's Native() accessor, and the native call fills
                 // that object in place. Nothing is returned through a separate value.
-                var lNativeVtpResult = Module1.GetFileLoggerConfigurationClient(((ChannelLogBase) config).Native());
+                var lNativeVtpResult = NativeInterop.GetFileLoggerConfigurationClient(((ChannelLogBase) config).Native());
                 // The native status is wrapped and returned without being checked here, so callers
                 // must inspect the VtpResult.
                 return new VtpResult(lNativeVtpResult);
@@ -45,7 +44,7 @@ namespace Vector.VTP
             unsafe {
                 // A null config makes the Native() call throw before native code is reached,
                 // because the cast keeps the null.
-                var lNativeVtpResult = Module1.SetFileLoggerConfigurationClient(((ChannelLogBase) config).Native());
+                var lNativeVtpResult = NativeInterop.SetFileLoggerConfigurationClient(((ChannelLogBase) config).Native());
                 return new VtpResult(lNativeVtpResult);
             }
         }
@@ -62,7 +61,7 @@ namespace Vector.VTP
             unsafe {
                 // The cast picks DeviceLogBase's Native() accessor, and the native call fills that
                 // object in place.
-                var lNativeVtpResult = Module1.GetDebuggerLoggerConfigurationClient(((DeviceLogBase) config).Native());
+                var lNativeVtpResult = NativeInterop.GetDebuggerLoggerConfigurationClient(((DeviceLogBase) config).Native());
                 return new VtpResult(lNativeVtpResult);
             }
         }
@@ -76,7 +75,7 @@ namespace Vector.VTP
         {
             unsafe {
                 // A null config makes the Native() call throw before native code is reached.
-                var lNativeVtpResult = Module1.SetDebuggerLoggerConfigurationClient(((DeviceLogBase) config).Native());
+                var lNativeVtpResult = NativeInterop.SetDebuggerLoggerConfigurationClient(((DeviceLogBase) config).Native());
                 return new VtpResult(lNativeVtpResult);
             }
         }
