@@ -145,7 +145,7 @@ static void add_app(const char *id, const char *name, int hidden, int partition,
     w_from_utf8(x->Alias, 255, alias); w_from_utf8(x->ExecPath, 255, exe);
     x->StartOptions.AutoStartMode = mode;
     VRegistryValue *r = &app->regs[app->regCount++];
-    r->Root = 1; r->Type = 1;
+    r->Root = 2; r->Type = 1;   /* local machine, string */
     w_from_utf8(r->Key, 255, "SOFTWARE\\VtpApps"); w_from_utf8(r->Name, 128, id);
     a_copy(r->Value, sizeof r->Value, folder);
 }
@@ -279,7 +279,7 @@ static void *job_thread(void *arg)
 }
 int job_report(VtpJob *job, uint16_t progress)
 {
-    usleep(2000);
+    usleep(5000);
     job->progress = progress;
     return job->handler->vtbl->OnProgress(job->handler, progress, VTP_S_OK);
 }
