@@ -198,6 +198,7 @@ struct IControlServiceClientVtbl {
     /* 19 */ HRESULT_T (VTP_CALL *DisableHorm)(IControlServiceClient *self);
     /* 20 */ HRESULT_T (VTP_CALL *RebootDevice)(IControlServiceClient *self);
     /* 21 */ HRESULT_T (VTP_CALL *GetLogFiles)(IControlServiceClient *self, const uint16_t *targetFile);
+    /* 22: *list is NULL on return; the worker fills it before progress 100, so the slot must stay valid until then */
     /* 22 */ HRESULT_T (VTP_CALL *StartGetNetworkAdapterConfiguration)(IControlServiceClient *self, IProgressNotificationHandler *handler, INetworkAdapterList **list);
     /* 23 */ HRESULT_T (VTP_CALL *StartSetNetworkAdapterConfiguration)(IControlServiceClient *self, INetworkAdapter *adapter, IProgressNotificationHandler *handler);
     /* 24 */ HRESULT_T (VTP_CALL *GetAdapterDnsServer)(IControlServiceClient *self, INetworkAdapter *adapter, uint32_t *dnsServer);
