@@ -2,7 +2,7 @@ using System;
 using Vector.VTP.Control;
 using Xunit;
 
-namespace Vector.VTP.ControlAPI.Tests
+namespace Vector.VTP.Control.Tests
 {
     /// <summary>The native records 002 builds and reads, and its error and time-zone rules.</summary>
     public unsafe class NativeRecordTests
