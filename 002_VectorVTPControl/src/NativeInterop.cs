@@ -537,6 +537,15 @@ internal static unsafe class NativeInterop
 
     #region Helpers of the wrappers (allocation, lists, strings, records, progress handler)
 
+    /// <summary>Throws a VtpException for a failed native call (where a constructor cannot return its result).</summary>
+    internal static void Check(int hr)
+    {
+        if (hr < 0)
+        {
+            throw new Vector.VTP.Control.VtpException(hr);
+        }
+    }
+
     /// <summary>Allocates a zeroed block; FreeNative frees it.</summary>
     internal static void* AllocNative(uint size)
     {

@@ -48,15 +48,6 @@ namespace Vector.VTP.Control
                     return new INetworkConnectionInfo((VtpControl.INetworkConnectionInfo*)info);
             }
         }
-
-        /// <summary>Throws a VtpException for a failed native call.</summary>
-        internal static void Check(int hr)
-        {
-            if (hr < 0)
-            {
-                throw new VtpException(hr);
-            }
-        }
     }
 
     public partial class IUsbConnectionInfo
@@ -77,7 +68,7 @@ namespace Vector.VTP.Control
         private static unsafe VtpControl.IUsbConnectionInfo* New()
         {
             VtpControl.IUsbConnectionInfo* info = null;
-            Check(NativeInterop.CreateUsbConnectionInfo(&info));
+            NativeInterop.Check(NativeInterop.CreateUsbConnectionInfo(&info));
             return info;
         }
 
@@ -119,15 +110,15 @@ namespace Vector.VTP.Control
             IPAddress address;
             if (IPAddress.TryParse(ipAddress, out address))
             {
-                Check(NativeInterop.CreateIPConnectionInfo(&info));
-                Check(info->lpVtbl->SetIpV4Address(info, BitConverter.ToUInt32(address.GetAddressBytes(), 0)));
+                NativeInterop.Check(NativeInterop.CreateIPConnectionInfo(&info));
+                NativeInterop.Check(info->lpVtbl->SetIpV4Address(info, BitConverter.ToUInt32(address.GetAddressBytes(), 0)));
             }
             else
             {
-                Check(NativeInterop.CreateHostnameConnectionInfo(&info));
+                NativeInterop.Check(NativeInterop.CreateHostnameConnectionInfo(&info));
                 fixed (char* name = ipAddress)
                 {
-                    Check(info->lpVtbl->SetHostname(info, name));
+                    NativeInterop.Check(info->lpVtbl->SetHostname(info, name));
                 }
             }
             return info;
@@ -179,13 +170,13 @@ namespace Vector.VTP.Control
         public unsafe IInternetConnectionInfo(string serializedRemoteCoreConfig)
             : this(New())
         {
-            Check(SetRemoteCoreFullConfig(serializedRemoteCoreConfig));
+            NativeInterop.Check(SetRemoteCoreFullConfig(serializedRemoteCoreConfig));
         }
 
         private static unsafe VtpControl.IInternetConnectionInfo* New()
         {
             VtpControl.IInternetConnectionInfo* info = null;
-            Check(NativeInterop.CreateInternetConnectionInfo(&info));
+            NativeInterop.Check(NativeInterop.CreateInternetConnectionInfo(&info));
             return info;
         }
 

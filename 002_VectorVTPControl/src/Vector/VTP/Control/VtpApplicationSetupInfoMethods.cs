@@ -8,7 +8,7 @@ namespace Vector.VTP.Control
         public unsafe VtpApplicationSetupInfo()
         {
             VtpControl.IVtpApplicationSetupInfo* setupInfo = null;
-            IConnectionInfo.Check(NativeInterop.CreateVtpApplicationSetupInfo(&setupInfo));
+            NativeInterop.Check(NativeInterop.CreateVtpApplicationSetupInfo(&setupInfo));
             mNative = setupInfo;
         }
 
