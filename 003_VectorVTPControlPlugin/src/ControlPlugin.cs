@@ -22,9 +22,8 @@ namespace Vector.VTP.ControlPlugin
     using GalaSoft.MvvmLight.Ioc;
     using GalaSoft.MvvmLight.Threading;
 
-    using Microsoft.Practices.ServiceLocation;
+    using CommonServiceLocator;
 
-    using Vector.VTP.ControlAPI;
     using Vector.VTP.ControlPlugin.Services;
     using Vector.VTP.ControlPlugin.Services.Models;
     using Vector.VTP.ControlPlugin.ViewModels;
@@ -453,12 +452,7 @@ namespace Vector.VTP.ControlPlugin
         private void PostStatusMessage(View view, string message)
         {
             var title = view != null ? view.Title : string.Empty;
-            var pushMessage = new PluginStatusMessage
-            {
-                PluginName = Name,
-                ViewName = title,
-                StatusMessage = message
-            };
+            var pushMessage = new PluginStatusMessage(200, Name, title, Properties.Resources.ErrorLevelError, message, null);
 
             lock (mCleanupLock)
             {
@@ -1226,7 +1220,7 @@ namespace Vector.VTP.ControlPlugin
                     {
                         Control.VNetworkInterfaceType nwInterfaceType;
                         if (adapter.GetInterfaceType(out nwInterfaceType).Succeeded &&
-                            nwInterfaceType == Control.VNetworkInterfaceType.Ethernet802_3)
+                            nwInterfaceType == Control.VNetworkInterfaceType.EthernetCSMACD)
                         {
                             adminSettingsSupported = true;
                         }
@@ -1535,7 +1529,7 @@ namespace Vector.VTP.ControlPlugin
         {
             // Changing the fast-boot setting calls the device immediately. A failure only posts a
             // message, and the view model keeps the requested value.
-            if (e.PropertyName == nameof(mDeviceSettingsViewModel.HormSettings))
+            if (e.PropertyName == "HormSettings")
             {
                 if (mDeviceSettingsViewModel.HormEnabled)
                 {
@@ -1565,7 +1559,7 @@ namespace Vector.VTP.ControlPlugin
         /// <param name="e"></param>
         private void IpModelOnPropertyChanged(object sender, System.ComponentModel.PropertyChangedEventArgs e)
         {
-            if (e.PropertyName == nameof(mIpModel.AdapterSettings))
+            if (e.PropertyName == "AdapterSettings")
             {
                 // The DNS server is written before the adapter configuration. A DNS failure is
                 // reported, but the adapter update still proceeds.

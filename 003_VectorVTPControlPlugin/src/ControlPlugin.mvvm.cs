@@ -2,6 +2,7 @@ namespace Vector.VTP.ControlPlugin
 {
     using System.Windows;
 
+    using Vector.VTP.ControlPlugin.Messages;
     using Vector.VTP.ControlPlugin.Services;
     using Vector.VTP.ControlPlugin.ViewModels;
     using Vector.VTP.Core.Plugin.AddInViews_V2;
@@ -80,6 +81,68 @@ namespace Vector.VTP.ControlPlugin
             currentHelpId = mRemoteCoreSettingsModel.HelpId;
             UpdateRemoteCoreSettings();
         }
+        #endregion
+
+        #region IPluginView
+
+        /// <summary>
+        /// The host activated one of the views of this plugin.
+        /// </summary>
+        public void ViewActivated(View view)
+        {
+            if (view == null) { return; }
+
+            if (view == GeneralView) { ShowGeneralView(); }
+            else if (view == DeviceSettingsView) { ShowDeviceSettingsView(); }
+            else if (view == IpControlView) { ShowIpControlView(); }
+            else if (view == ApplicationControlView) { ShowApplicationControlView(); }
+            else if (view == ChannelMappingView) { ShowChannelMappingView(); }
+            else if (view == RemoteCoreSettingsView) { ShowRemoteCoreSettingsView(); }
+        }
+
+        /// <summary>
+        /// Leaving the channel mapping with unsaved edits asks whether to write them to the device.
+        /// </summary>
+        public void ViewDeactivated(View view)
+        {
+            if (view != null && view == ChannelMappingView && mChannelMappingViewModel != null && mChannelMappingViewModel.ConfigurationDirty)
+            {
+                ChannelMappingAutoMapping();
+            }
+        }
+
+        /// <summary>
+        /// The host shows a page of its own, so no view of this plugin is visible.
+        /// </summary>
+        public void HostPageShown()
+        {
+            ShowPage();
+        }
+
+        /// <summary>
+        /// Asks the host to show the help topic of the visible view.
+        /// </summary>
+        public void HelpRequested()
+        {
+            mHost?.EventHubService.Publish(new PluginHelpMessage(Name, currentHelpId));
+        }
+
+        #endregion
+
+        #region IAddIn, ISubscriber
+
+        public void Shutdown()
+        {
+            Cleanup();
+        }
+
+        /// <summary>
+        /// The plugin reacts to none of the host's messages; its own messages come back here too.
+        /// </summary>
+        public void OnMessage(IPluginGenericMessage message)
+        {
+        }
+
         #endregion
     }
 }

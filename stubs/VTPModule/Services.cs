@@ -15,7 +15,8 @@ namespace VTPModule
         {
             { "PlatformManager", (orb, handle) => new PlatformManager(orb, handle) },
             { "WiFiManager", (orb, handle) => new WiFiManager(orb, handle) },
-            { "RemoteCoreManager", (orb, handle) => new RemoteCoreManager(orb, handle) }
+            { "RemoteCoreManager", (orb, handle) => new RemoteCoreManager(orb, handle) },
+            { "EthernetManager", (orb, handle) => new EthernetManager(orb, handle) }
         };
 
         /// <summary>

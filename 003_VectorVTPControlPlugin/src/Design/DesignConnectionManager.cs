@@ -118,7 +118,7 @@ namespace Vector.VTP.ControlPlugin.Design
         public DesignConnectionManager()
         {
             this.Connected = true;
-            var connectionInfo = new Control.IUsbConnectionInfo(0x2D, 0);
+            var connectionInfo = new Control.IUsbConnectionInfo(0, 0x2D);
             this.AvailableConnections = new List<Connection>()
             {
                 new UsbConnection(Resources.DefaultUsbDeviceName, connectionInfo)

@@ -1,11 +1,13 @@
 namespace Vector.VTP.ControlPlugin.Messages
 {
+    using System;
     using System.Drawing;
+    using Vector.VTP.Core.Plugin.AddInViews_V2;
 
     /// <summary>
     /// A message
     /// </summary>
-    internal class PluginStatusMessage : StatusMessage
+    internal class PluginStatusMessage : StatusMessage, IPluginGenericMessage
     {
         /// <summary>
         /// Gets the name of the plugin.
@@ -18,6 +20,21 @@ namespace Vector.VTP.ControlPlugin.Messages
         /// </summary>
         /// <value>The name of the plugin view.</value>
         public string PluginView { get; private set; }
+
+        /// <summary>
+        /// Gets or sets a value indicating whether [acknowledged].
+        /// </summary>
+        public bool? Acknowledged { get; set; }
+
+        /// <summary>
+        /// Gets a generic identifier for this message.
+        /// </summary>
+        public string MessageId => "PluginStatus";
+
+        /// <summary>
+        /// Gets the plugin name, the plugin view and the status text, in this order.
+        /// </summary>
+        public object Parameters => new Tuple<string, string, string>(PluginName, PluginView, Notification);
 
         /// <summary>
         /// Initializes a new instance of the <see cref="PluginStatusMessage"/> class.

@@ -41,7 +41,7 @@ namespace Vector.VTP.ControlPlugin.Services
 
         private void HandleDeviceConnectionMessage(DeviceConnectionMessage message)
         {
-            if (message.DeviceConnectionType == DeviceConnectionType.NewConnection)
+            if (message.DeviceConnectionType == DeviceConnectionType.ActiveConnectionChanged)
             {
                 RefreshConnection();
             }

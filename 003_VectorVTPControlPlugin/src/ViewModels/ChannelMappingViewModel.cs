@@ -17,7 +17,7 @@ using Vector.VTP.ControlPlugin.Services.Models;
 using Vector.VTP.Core.Plugin.AddInViews_V2;
 using GalaSoft.MvvmLight;
 using GalaSoft.MvvmLight.Command;
-using Microsoft.Practices.ServiceLocation;
+using CommonServiceLocator;
 using Microsoft.Win32;
 using System.Diagnostics;
 
@@ -756,7 +756,7 @@ namespace Vector.VTP.ControlPlugin.ViewModels
             #region add links to configuration dialogs if Ethernet or time sync channels are available
             // Configuration-dialog links are only shown for non-remote kernels. The launch methods
             // themselves only warn on a remote kernel and still continue.
-            if (!(KernelConnection is RemoteCoreConnection)) // block configuration dialogs for remote kernel, because we don't know, whether it's local or remote
+            if (!(KernelConnection is IRemoteCoreConnection)) // block configuration dialogs for remote kernel, because we don't know, whether it's local or remote
             {
                 bool EditETH = false;
                 bool EditTS = false;
@@ -1352,7 +1352,7 @@ namespace Vector.VTP.ControlPlugin.ViewModels
             using (new WaitCursorService())
             {
                 // block configuration dialogs for remote kernel, because we don't know, whether it's local or remote
-                if (KernelConnection is RemoteCoreConnection)
+                if (KernelConnection is IRemoteCoreConnection)
                     SendStatusMessage(0, Resources.ErrorLevelWarning, Resources.ChannelMappingErrorCfgDialogsNotSupported);
 
                 string CfgExePath = Path.Combine(Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location),
@@ -1418,7 +1418,7 @@ namespace Vector.VTP.ControlPlugin.ViewModels
             using (new WaitCursorService())
             {
                 // block configuration dialogs for remote kernel, because we don't know, whether it's local or remote
-                if (KernelConnection is RemoteCoreConnection)
+                if (KernelConnection is IRemoteCoreConnection)
                     SendStatusMessage(0, Resources.ErrorLevelWarning, Resources.ChannelMappingErrorCfgDialogsNotSupported);
 
                 string CfgExePath = Path.Combine(Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location),

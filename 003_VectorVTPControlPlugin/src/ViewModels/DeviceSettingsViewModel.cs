@@ -4,7 +4,7 @@ using System.Windows;
 using GalaSoft.MvvmLight;
 using GalaSoft.MvvmLight.Command;
 using GalaSoft.MvvmLight.Ioc;
-using Microsoft.Practices.ServiceLocation;
+using CommonServiceLocator;
 using Vector.VTP.ControlPlugin.Services;
 using Vector.VTP.ControlPlugin.Properties;
 

@@ -18,8 +18,7 @@ using GalaSoft.MvvmLight.Command;
 using GalaSoft.MvvmLight.Ioc;
 using GalaSoft.MvvmLight.Messaging;
 using GalaSoft.MvvmLight.Threading;
-using Microsoft.Practices.ServiceLocation;
-using VTPModule = Vector.VTP.Core.VTPIDL.VTP;
+using CommonServiceLocator;
 
 namespace Vector.VTP.ControlPlugin.ViewModels
 {
@@ -284,8 +283,8 @@ namespace Vector.VTP.ControlPlugin.ViewModels
                 // Off through the setter, which writes to the adapter if one is already selected.
                 if (mInterruptModerations == null)
                 {
-                    var interruptModerationOff = new InterruptModeration(VInterruptModerationState.Disable);
-                    var interruptModerationOn = new InterruptModeration(VInterruptModerationState.Enable);
+                    var interruptModerationOff = new InterruptModeration(VInterruptModerationState.Disabled);
+                    var interruptModerationOn = new InterruptModeration(VInterruptModerationState.Enabled);
                     SelectedInterruptModeration = interruptModerationOff;
                     mInterruptModerations = new ObservableCollection<InterruptModeration>
                                             {
@@ -321,11 +320,11 @@ namespace Vector.VTP.ControlPlugin.ViewModels
                     // has no branch and is not written.
                     switch (mSelectedInterruptModeration.InterruptModerationState)
                     {
-                        case VInterruptModerationState.Disable:
+                        case VInterruptModerationState.Disabled:
                             interruptModerationState.DisableInterruptModeration();
                             break;
 
-                        case VInterruptModerationState.Enable:
+                        case VInterruptModerationState.Enabled:
                             interruptModerationState.EnableInterruptModeration();
                             break;
                     }
@@ -344,9 +343,9 @@ namespace Vector.VTP.ControlPlugin.ViewModels
                 // goes through the setter and can write to an already selected adapter.
                 if (mMaximumTransmissionUnits == null)
                 {
-                    var mtu1500 = new MaximumTransmissionUnit(VMtuSize.Standard);
-                    var mtu4074 = new MaximumTransmissionUnit(VMtuSize.VxStarter);
-                    var mtu9000 = new MaximumTransmissionUnit(VMtuSize.VxRemote);
+                    var mtu1500 = new MaximumTransmissionUnit(VMtuSize.Bytes1500);
+                    var mtu4074 = new MaximumTransmissionUnit(VMtuSize.Bytes4074);
+                    var mtu9000 = new MaximumTransmissionUnit(VMtuSize.Bytes9000);
 
                     SelectedMaximumTransmissionUnit = mtu1500;
 
@@ -414,14 +413,14 @@ namespace Vector.VTP.ControlPlugin.ViewModels
                 // IndexOf gives -1 for null or for an adapter not in the list; using that index
                 // for the DNS list would throw.
                 mSelectedNetworkAdapterIndex = mNetworkAdapters.IndexOf(value);
-                WlanVisible = mSelectedNetworkAdapter != null && mSelectedNetworkAdapter.InterfaceType == VNetworkInterfaceType.IEEEWirelessLan;
+                WlanVisible = mSelectedNetworkAdapter != null && mSelectedNetworkAdapter.InterfaceType == VNetworkInterfaceType.WlanIEEE80211;
                 CheckIfCurrentAdapterIsSuitableForCustomDnsServers();
                 RevertSettings();
                 UpdateAdapterInformation();
                 // The advanced section stays hidden unless UpdateAdvancedSettings reads valid
                 // values, and only Ethernet adapters are read.
                 AdvancedSettingsVisible = false;
-                if (mSelectedNetworkAdapter != null && mSelectedNetworkAdapter.InterfaceType == VNetworkInterfaceType.Ethernet)
+                if (mSelectedNetworkAdapter != null && mSelectedNetworkAdapter.InterfaceType == VNetworkInterfaceType.EthernetCSMACD)
                 {
                     UpdateAdvancedSettings();
                 }
@@ -668,7 +667,7 @@ namespace Vector.VTP.ControlPlugin.ViewModels
             // Takes the 8 bytes of the 64-bit value, most significant first, joins them as hex
             // pairs and drops the first 6 characters, which are the two top bytes and their
             // dashes. For example 0x00001A2B3C4D5E6F gives "1A-2B-3C-4D-5E-6F".
-            return String.Join("-", BitConverter.GetBytes(macAddress).Reverse().Select(b => b.ToString("X2"))).Substring(6);
+            return String.Join("-", Enumerable.Reverse(BitConverter.GetBytes(macAddress)).Select(b => b.ToString("X2"))).Substring(6);
         }
 
         public string ConnectionStateToString(VNetworkConnectionState connectionState)
@@ -1559,7 +1558,7 @@ namespace Vector.VTP.ControlPlugin.ViewModels
         {
             switch (message.DeviceConnectionType)
             {
-                case DeviceConnectionType.Established:
+                case DeviceConnectionType.ActiveConnectionChanged:
                 {
                     mDevice = message.Device;
                     break;

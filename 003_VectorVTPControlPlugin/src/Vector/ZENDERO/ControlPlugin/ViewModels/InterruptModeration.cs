@@ -1,8 +1,8 @@
 using System.ComponentModel;
-using Vector.ZENDERO.Control;
-using Vector.ZENDERO.ControlPlugin.Properties;
+using Vector.VTP.Control;
+using Vector.VTP.ControlPlugin.Properties;
 
-namespace Vector.ZENDERO.ControlPlugin.ViewModels
+namespace Vector.VTP.ControlPlugin.ViewModels
 {
     /// <summary>
     /// Display item for one interrupt moderation state. The state is set once in the constructor
@@ -26,7 +26,7 @@ namespace Vector.ZENDERO.ControlPlugin.ViewModels
             {
                 // Only PerformanceOn counts as enabled. Every other value of
                 // VInterruptModerationState gets the disabled label.
-                if (InterruptModerationState == VInterruptModerationState.PerformanceOn)
+                if (InterruptModerationState == VInterruptModerationState.Enabled)
                 {
                     return Resources.NetworkSettingsTabInteruptModerationEnabled;
                 }

@@ -1,9 +1,9 @@
 using System;
 using System.ComponentModel;
-using Vector.ZENDERO.Control;
-using Vector.ZENDERO.ControlPlugin.Properties;
+using Vector.VTP.Control;
+using Vector.VTP.ControlPlugin.Properties;
 
-namespace Vector.ZENDERO.ControlPlugin.ViewModels
+namespace Vector.VTP.ControlPlugin.ViewModels
 {
     public class MaximumTransmissionUnit : INotifyPropertyChanged
     {
