@@ -132,6 +132,11 @@ namespace Vector.VTP.Control
       mNative = (VtpControl.VIpv4Config*)NativeInterop.AllocNative((uint)sizeof(VtpControl.VIpv4Config));
     }
 
+    ~Ipv4ConfigBase()
+    {
+      Dispose(false);
+    }
+
     private unsafe void ReleaseNative()
     {
       // The native block is released as 16 bytes; this must match the size of the native
