@@ -67,8 +67,6 @@ namespace Vector.HardwareConfigurator.ConfigurationCommon
             mDevices = devices.ToList();
         }
 
-        public IEnumerable<XlDevice> Devices => mDevices;
-
         public XL_HWTYPE HwType { get; set; }
 
         public int? DevIndex { get; set; }

@@ -21,10 +21,6 @@ namespace Vector.HardwareConfigurator.ConfigurationCommon
     /// <summary>Identifies one device: its type and serial number.</summary>
     public class XL_DEVICE
     {
-        public XL_DEVICE()
-        {
-        }
-
         public XL_DEVICE(XL_HWTYPE hwType, int serialNumber)
         {
             HwType = hwType;
