@@ -44,7 +44,7 @@ namespace Vector.HardwareConfigurator.ConfigurationInterface
             ShutdownMode = ShutdownMode.OnMainWindowClose;
             window.Show();
 
-            var compositionRoot = new CompositionRoot(xlApiService, new DialogService(() => window), new LoggerService(() => window.LoggerView));
+            var compositionRoot = new CompositionRoot(xlApiService, new SelectionService(), new DialogService(() => window), new LoggerService(() => window.LoggerView));
             string error = compositionRoot.CreateMainViewModel(arguments);
             if (error != null)
             {

@@ -34,7 +34,7 @@ namespace Vector.HardwareConfigurator.ConfigurationInterface.Main
 
         public ILoggerService LoggerService { get; }
 
-        public SelectionService SelectionService { get; }
+        public ISelectionService SelectionService { get; }
 
         public HardwareService HardwareService { get; }
 
@@ -57,9 +57,13 @@ namespace Vector.HardwareConfigurator.ConfigurationInterface.Main
 
         #region Constructor
 
-        public CompositionRoot(IXlApiService xlApiService, IDialogService dialogService, ILoggerService loggerService)
+        /// <summary>
+        /// The services that reach the screen (selection focus, dialogs, the log view) come from the caller.
+        /// </summary>
+        public CompositionRoot(IXlApiService xlApiService, ISelectionService selectionService, IDialogService dialogService, ILoggerService loggerService)
         {
             XlApiService = xlApiService;
+            SelectionService = selectionService;
             DialogService = dialogService;
             LoggerService = loggerService;
 
@@ -67,7 +71,6 @@ namespace Vector.HardwareConfigurator.ConfigurationInterface.Main
             CollectionManager.Instance.Networks = Networks;
             FilterServiceProvider.Instance.FilterService = new FilterService(Uplinks);
 
-            SelectionService = new SelectionService();
             HardwareService = new HardwareService(SelectionService);
             PluginApiService = new PluginAPIService();
             TransformerService = new TransformerService();

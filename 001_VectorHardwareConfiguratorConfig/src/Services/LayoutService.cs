@@ -208,7 +208,7 @@ namespace Vector.HardwareConfigurator.ConfigurationInterface.Services
                         // When the tool itself is connected over an Ethernet uplink on this
                         // connector, disabling it cuts the connection once written, so the
                         // stronger warning with a Yes/No choice is shown.
-                        if (up.Is(Networkinterfaces.ConfigData.Uplink.UplinkType.Ethernet) && mXlApiService.GetConnectionInfo() == ConnectionType.Ethernet)
+                        if (up.Is(Networkinterfaces.ConfigData.Uplink.UplinkType.EthMaster) && mXlApiService.GetConnectionInfo() == ConnectionType.Ethernet)
                         {
                             if (mDialogService.ShowPopUp("Adding the port on connector [" + pp.PhysicalPortNumber + "] will disable the ethernet connection to this device once the configuration is written. In order to connect to this device again remove and reattach the power cable and then connect via USB. Continue?",
                                                        ButtonOptions.YesNo).Item2 == CloseOptions.Yes)
@@ -365,7 +365,7 @@ namespace Vector.HardwareConfigurator.ConfigurationInterface.Services
                         // Only the first channel's port number selects the Ethernet uplink;
                         // without channels the id is null and any uplink offering Ethernet
                         // matches.
-                        UplinkWithType(Networkinterfaces.ConfigData.Uplink.UplinkType.Ethernet, vEthernetUplink.EthChannels.FirstOrDefault()?.PhysicalPortNumber)?.Let(uplinkConfig =>
+                        UplinkWithType(Networkinterfaces.ConfigData.Uplink.UplinkType.EthMaster, vEthernetUplink.EthChannels.FirstOrDefault()?.PhysicalPortNumber)?.Let(uplinkConfig =>
                         {
                             if (vEthernetUplink.Filters is not null)
                             {
@@ -421,11 +421,11 @@ namespace Vector.HardwareConfigurator.ConfigurationInterface.Services
                             filter.AddProperty(filterPorts);
                             break;
                         case Equal e:
-                            // Unknown field names and, for Dir, unknown directions are skipped
+                            // Unknown field names and, for Direction, unknown directions are skipped
                             // without a message.
                             if (Enum.TryParse(e.Field, out FilterType type))
                             {
-                                if (type == FilterType.Dir)
+                                if (type == FilterType.Direction)
                                 {
                                     if (Enum.TryParse(e.Value, out Dir dir))
                                     {
@@ -434,7 +434,7 @@ namespace Vector.HardwareConfigurator.ConfigurationInterface.Services
                                 }
                                 else
                                 {
-                                    if (type == FilterType.Ethertype)
+                                    if (type == FilterType.EtherType)
                                     {
                                         if (int.TryParse(e.Value, out int ethertype))
                                         {
@@ -450,7 +450,7 @@ namespace Vector.HardwareConfigurator.ConfigurationInterface.Services
                                             e.Value = Convert.ToInt32(e.Value, 16).ToString("X");
                                         }
                                     }
-                                    if (type == FilterType.TPCP)
+                                    if (type == FilterType.VanDongenID)
                                     {
                                         if (int.TryParse(e.Value, out int tpcp))
                                         {

@@ -138,9 +138,9 @@ namespace Vector.HardwareConfigurator.ConfigurationInterface.Services
                                     // FDX100 and FDX1000 are added ahead of the paired mode.
                                     if (ss == Networkinterfaces.ConfigData.Eth.Speed.kRsAutoFDX1000)
                                     {
-                                        var vChannelMode = new VChannelMode(phy, supportsMaster, SpeedType.auto, SpeedType.FDX100);
+                                        var vChannelMode = new VChannelMode(phy, supportsMaster, SpeedType.Auto, SpeedType.Speed100MB);
                                         phyPort.ChannelMode.ItemSource.Add(vChannelMode);
-                                        var vChannelMode2 = new VChannelMode(phy, supportsMaster, SpeedType.auto, SpeedType.FDX1000);
+                                        var vChannelMode2 = new VChannelMode(phy, supportsMaster, SpeedType.Auto, SpeedType.GSbMau);
                                         phyPort.ChannelMode.ItemSource.Add(vChannelMode2);
                                     }
                                     VChannelMode vChannelMode1 = new VChannelMode(phy, supportsMaster, EnumMapping.Convert(speed), ss != speed ? (SpeedType?)EnumMapping.Convert(ss) : null);

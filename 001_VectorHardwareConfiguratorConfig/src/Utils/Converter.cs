@@ -32,12 +32,12 @@ namespace Vector.HardwareConfigurator.ConfigurationInterface.Utils
             { return null; }
             switch ((UplinkType)value)
             {
-                // The Ip uplink type uses UsbValue.
-                case UplinkType.Ip:
+                // The USB uplink type uses UsbValue.
+                case UplinkType.USB:
                     return UsbValue;
-                case UplinkType.MirroredPorts:
+                case UplinkType.Mirror:
                     return MirrorValue;
-                case UplinkType.StandardEthernet:
+                case UplinkType.EthMaster:
                     return EthValue;
                 default:
                     return Visibility.Visible;

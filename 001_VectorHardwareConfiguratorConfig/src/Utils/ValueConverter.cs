@@ -243,18 +243,17 @@ namespace Vector.HardwareConfigurator.ConfigurationInterface.Utils
 
             imgName = string.Empty;
 
-            // Each listed case loads a fresh ResourceDictionary from its pack URI. kBroadR_Reach
-            // and kOPEN share the port image. Any other value leaves the key empty and keeps
+            // Each listed case loads a fresh ResourceDictionary from its pack URI. EthMaster
+            // gets the port image. Any other value leaves the key empty and keeps
             // whatever dictionary an earlier call loaded.
             switch (uplink)
             {
-                case UplinkType.kUSB:
+                case UplinkType.USB:
                     this.ResourceDictionnary = new ResourceDictionary();
                     this.ResourceDictionnary.Source = new Uri("pack://application:,,,/Vector.HardwareConfigurator.WPFInterface;component/Resource/Images/Vector/USB.xaml", UriKind.RelativeOrAbsolute);
                     imgName = "IMGUSB";
                     break;
-                case UplinkType.kBroadR_Reach:
-                case UplinkType.kOPEN:
+                case UplinkType.EthMaster:
                     this.ResourceDictionnary = new ResourceDictionary();
                     this.ResourceDictionnary.Source = new Uri("pack://application:,,,/Vector.HardwareConfigurator.WPFInterface;component/Resource/Images/Vector/Port.xaml", UriKind.RelativeOrAbsolute);
                     imgName = "IMGPort";
@@ -277,18 +276,17 @@ namespace Vector.HardwareConfigurator.ConfigurationInterface.Utils
         /// <returns>Value converted into the source type.</returns>
         public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
         {
-            // The canvas Uid maps back to a type, and "IMGPort" always returns kOPEN. A
-            // kBroadR_Reach value therefore comes back as kOPEN after a round trip. A Uid that is
-            // not listed returns null.
+            // The canvas Uid maps back to a type, and "IMGPort" returns EthMaster. A Uid
+            // that is not listed returns null.
             switch (value)
             {
                 case Canvas canvas:
                     switch (canvas.Uid)
                     {
                         case "IMGUSB":
-                            return UplinkType.kUSB;
+                            return UplinkType.USB;
                         case "IMGPort":
-                            return UplinkType.kOPEN;
+                            return UplinkType.EthMaster;
                     }
 
                     break;

@@ -344,7 +344,7 @@ namespace Vector.HardwareConfigurator.ConfigurationInterface.ViewModel
                 {
                     // A device counts as in use when some mapping selects a device with the same
                     // hardware type and serial number.
-                    if (link.SelectedDevice != null && link.SelectedDevice.Device.HwType.XlHwType == device.Item1.HwType.XlHwType
+                    if (link.SelectedDevice != null && link.SelectedDevice.Device.HwType == device.Item1.HwType
                         && link.SelectedDevice.Device.SerialNumber == device.Item1.SerialNumber)
                     {
                         // A device selected by several mappings is added several times. The loop

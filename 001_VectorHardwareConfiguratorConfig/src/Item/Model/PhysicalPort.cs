@@ -93,14 +93,14 @@ namespace Vector.HardwareConfigurator.ConfigurationInterface.Item.Model
         }
 
         /// <summary>
-        /// Legacy mode can be edited only when the selected channel mode runs at 10 or 40 Gbps; it
+        /// Legacy mode can be edited only when the selected channel mode runs at 10 Gbps; it
         /// throws if ChannelMode.ItemSelected is null.
         /// </summary>
         public bool GetPropertyIsEnabled(string propertyName)
         {
             if (propertyName == "ActivateLegacyMode")
             {
-                return (ChannelMode.ItemSelected.Speed == global::Vector.HardwareConfigurator.Model.AbstractDataModel.SpeedType.gbps10 || ChannelMode.ItemSelected.Speed == global::Vector.HardwareConfigurator.Model.AbstractDataModel.SpeedType.gbps40);
+                return ChannelMode.ItemSelected.Speed == global::Vector.HardwareConfigurator.Model.AbstractDataModel.SpeedType.Maximum;
             }
 
             return true;

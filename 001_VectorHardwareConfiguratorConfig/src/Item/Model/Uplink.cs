@@ -258,10 +258,10 @@ namespace Vector.HardwareConfigurator.ConfigurationInterface.Item.Model
         /// </summary>
         private void SetIsActiveFromConnection()
         {
-            // Hardware and Software types are always active; any other type makes the uplink
+            // USB and EthMaster types are always active; any other type makes the uplink
             // inactive.
             IsActive =
-                Connections.ItemSelected == UplinkType.Hardware || Connections.ItemSelected == UplinkType.Software;
+                Connections.ItemSelected == UplinkType.USB || Connections.ItemSelected == UplinkType.EthMaster;
         }
 
         public void Enable()
@@ -279,8 +279,8 @@ namespace Vector.HardwareConfigurator.ConfigurationInterface.Item.Model
         /// </summary>
         private void OnPortAdded(object caller, Port p)
         {
-            // Only EAP-capable uplinks track mirrored ports; each new port starts unmirrored.
-            if (Connections.Contains(UplinkType.EAP))
+            // Only mirror-capable uplinks track mirrored ports; each new port starts unmirrored.
+            if (Connections.Contains(UplinkType.Mirror))
             {
                 MirroredPorts.Add(new MirroredElement(p, false));
             }
@@ -596,7 +596,7 @@ namespace Vector.HardwareConfigurator.ConfigurationInterface.Item.Model
                 case "IsActive":
                     // IsActive can be edited by hand only for types that do not set it
                     // automatically.
-                    return Connections.ItemSelected != UplinkType.Hardware && Connections.ItemSelected != UplinkType.Software;
+                    return Connections.ItemSelected != UplinkType.USB && Connections.ItemSelected != UplinkType.EthMaster;
                 
                 default:
                     break;

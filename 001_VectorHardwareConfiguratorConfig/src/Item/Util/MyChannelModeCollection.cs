@@ -80,13 +80,13 @@ namespace Vector.HardwareConfigurator.ConfigurationInterface.Item.Util
         }
 
         /// <summary>
-        /// True only for a Master or Slave connector whose clock role is auto-detect; ItemSelected
+        /// True only for an automotive (DSUB or BASEBP) connector whose clock role is auto-detect; ItemSelected
         /// must not be null.
         /// </summary>
         public bool IsMasterSlaveAutoDetect()
         {
-            if ((ItemSelected.Connector == ConnectorType.Master || ItemSelected.Connector == ConnectorType.Slave) 
-                && ItemSelected.MasterSlave == BrClockType.MasterSlaveAutoDetect)
+            if ((ItemSelected.Connector == ConnectorType.DSUB || ItemSelected.Connector == ConnectorType.BASEBP) 
+                && ItemSelected.MasterSlave == BrClockType.Auto)
                 return true;
             else
                 return false;
@@ -134,16 +134,14 @@ namespace Vector.HardwareConfigurator.ConfigurationInterface.Item.Util
             if (autoNegotiation == AutoNegotiationCapability.AutoNegotiationSpeed)
             {
                 item = ItemSource.FirstOrDefault(a =>
-                                 ((a.Connector == Connector) || 
-                                 ((a.Connector == ConnectorType.Master) && (Connector == ConnectorType.Slave))) &&
+                                 (a.Connector == Connector) &&
                                  a.MasterSlave == masterSlave &&
                                  a.Speed == speed);
             }
             else
             {
                 item = ItemSource.FirstOrDefault(a =>
-                                        ((a.Connector == Connector) || 
-                                        ((a.Connector == ConnectorType.Master) && (Connector == ConnectorType.Slave))) && 
+                                        (a.Connector == Connector) &&
                                         a.MasterSlave == masterSlave && 
                                         a.Speed == speed && 
                                         a.AutoNegotiation == autoNegotiation);

@@ -77,7 +77,7 @@ namespace Vector.HardwareConfigurator.ConfigurationInterface.Item.Util
             // MasterSlave and the speed list are present.
             if (string.Empty.Equals(mOutput))
             {
-                if (PhyType == PhyType.AutomotivePhy)
+                if (PhyType == PhyType.ethernet)
                 {
                     if ((MasterSlave == null) || (AllSupportedSpeed.Count() == 0))
                     {
@@ -144,14 +144,14 @@ namespace Vector.HardwareConfigurator.ConfigurationInterface.Item.Util
             {
                 case ConnectorType.DSUB:
                 case ConnectorType.BASEBP:
-                    this.PhyType = PhyType.AutomotivePhy;
+                    this.PhyType = PhyType.ethernet;
                     this.MasterSlave = xmlChannelAttributes.MasterSlave;
                     // Throws if no PHY in the list is an automotive PHY, because MyPhy is then
                     // null.
                     this.AllSupportedSpeed = this.MyPhy.Speeds.Select(x => x.Convert());
                     break;
                 case ConnectorType.RJ45:
-                    this.PhyType = PhyType.StandardPhy;
+                    this.PhyType = PhyType.rs;
                     // Each capability overwrites the last, so only the final entry in the list
                     // stays as AutoNegotiationSpeed.
                     foreach (var speedNegotiation in xmlChannelAttributes.AutoNegotiationCapabilities)
@@ -406,10 +406,10 @@ namespace Vector.HardwareConfigurator.ConfigurationInterface.Item.Util
             // With Master/Slave auto detect, every supported speed is listed, for example "IEEE
             // 100/1000Base-T1".
             string localOutPut = "IEEE "
-                + (this.MasterSlave == BrClockType.MasterSlaveAuto ? this.AllSupportedSpeed.Select(ConvertDSUBSpeed)
+                + (this.MasterSlave == BrClockType.Auto ? this.AllSupportedSpeed.Select(ConvertDSUBSpeed)
                     .Aggregate((a, b) => a + "/" + b) : ConvertDSUBSpeed(this.Speed))
                 + "Base-T1" + (this.BROnly ? " (BR)" : string.Empty);
-            localOutPut += ", " + (this.MasterSlave == BrClockType.MasterSlaveAuto ? "Master/Slave Auto Detect" : this.MasterSlave.ToString());
+            localOutPut += ", " + (this.MasterSlave == BrClockType.Auto ? "Master/Slave Auto Detect" : this.MasterSlave.ToString());
             localOutPut += this.IsMultiPhy ? " (DSUB)" : string.Empty;
 
             return localOutPut;

@@ -283,11 +283,11 @@ namespace Vector.HardwareConfigurator.ConfigurationInterface.Resource.Template
                 {
                     // Port ranges and message direction have their own property types, shown as
                     // combo boxes. All other types use the text-box FilterProperty.
-                    case FilterType.kLogicalNumberRange:
+                    case FilterType.Port:
                         BasicFilterProperty propLog = new FilterPorts(filter);
                         filter.AddProperty(propLog);
                         break;
-                    case FilterType.kMessageDirection:
+                    case FilterType.Direction:
                         BasicFilterProperty propDir = new FilterDirection(filter);
                         filter.AddProperty(propDir);
                         break;
@@ -932,7 +932,7 @@ namespace Vector.HardwareConfigurator.ConfigurationInterface.Resource.Template
         {
             // MAC formatting
             if (key != System.Windows.Input.Key.Delete && key != System.Windows.Input.Key.Back &&
-                        (filter.MyType == FilterType.kMacSource || filter.MyType == FilterType.kMacDestination))
+                        (filter.MyType == FilterType.SrcMac || filter.MyType == FilterType.DestMac))
             {
                 (var newMac, var newCaretIndex) = FormatMAC(filter.Value, textBox.CaretIndex);
 
