@@ -1,0 +1,47 @@
+namespace Vector.VTP.ControlPlugin
+{
+    using System.ComponentModel;
+    using System.Windows;
+
+    using CommonServiceLocator;
+
+    using Vector.VTP.ControlPlugin.Services;
+    using Vector.VTP.ControlPlugin.ViewModels;
+
+    /// <summary>
+    /// The dialog that edits a WLAN profile or the hotspot, shown through the plug-in's window
+    /// service so that it is owned by the host window.
+    /// </summary>
+    public partial class WiFiConfigurationEditWindow : Window, IWiFiEditWindowService
+    {
+        public WiFiConfigurationEditWindow()
+        {
+            InitializeComponent();
+        }
+
+        /// <summary>
+        /// Closes as soon as the view model sets its dialog result (OK or Cancel).
+        /// </summary>
+        public bool? ShowDialog(WiFiNetworkViewModel dataContext)
+        {
+            DataContext = dataContext;
+            PropertyChangedEventHandler closeOnResult = (sender, e) =>
+            {
+                if (e.PropertyName == nameof(WiFiNetworkViewModel.DialogResult) && dataContext.DialogResult.HasValue)
+                {
+                    DialogResult = dataContext.DialogResult;
+                }
+            };
+
+            dataContext.PropertyChanged += closeOnResult;
+            try
+            {
+                return ServiceLocator.Current.GetInstance<IWindowService>().ShowDialog(this);
+            }
+            finally
+            {
+                dataContext.PropertyChanged -= closeOnResult;
+            }
+        }
+    }
+}
