@@ -194,6 +194,8 @@ namespace Vector.VTP.ControlPlugin
 
             mHost = host;
             mHost.EventHubService.Subscribe(this);
+            // Errors that services and view models report as MVVM status messages go to the host's status line.
+            GalaSoft.MvvmLight.Messaging.Messenger.Default.Register<StatusMessage>(this, message => PostStatusMessage(VisibleView, message.Notification));
 
             SimpleIoc.Default.Register(() => mHost);
             // Assumes the IConnectionManager registration already exists in the container.
@@ -373,6 +375,7 @@ namespace Vector.VTP.ControlPlugin
                 if (mHost != null)
                 {
                     mHost.EventHubService.Unsubscribe(this);
+                    GalaSoft.MvvmLight.Messaging.Messenger.Default.Unregister<StatusMessage>(this);
                 }
 
                 CleanupLogging();
