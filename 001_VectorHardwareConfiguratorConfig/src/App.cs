@@ -45,6 +45,8 @@ namespace Vector.HardwareConfigurator.ConfigurationInterface
             window.Show();
 
             var compositionRoot = new CompositionRoot(xlApiService, new SelectionService(), new DialogService(() => window), new LoggerService(() => window.LoggerView));
+            // The device watcher is a thread of its own: it ends with the program.
+            Exit += (sender, args) => compositionRoot.MainViewModel?.StopWatching();
             string error = compositionRoot.CreateMainViewModel(arguments);
             if (error != null)
             {
