@@ -20,7 +20,7 @@ namespace ActiproSoftware.Windows.Controls.Grids.PropertyData
 
          if ( target is INotifyPropertyChanged notifier )
          {
-            PropertyChangedEventManager.AddHandler( notifier, OnTargetPropertyChanged, string.Empty );
+            notifier.PropertyChanged += new TargetListener( this, notifier ).OnPropertyChanged;
          }
          else if ( target != null )
          {
@@ -90,6 +90,33 @@ namespace ActiproSoftware.Windows.Controls.Grids.PropertyData
          if ( string.IsNullOrEmpty( e.PropertyName ) || e.PropertyName == Name )
          {
             OnValueChanged( );
+         }
+      }
+
+      /// <summary>
+      /// Passes the target's changes on while the model lives; a model the grid has dropped is not kept alive by its target.
+      /// </summary>
+      private sealed class TargetListener
+      {
+         private readonly WeakReference<PropertyDescriptorPropertyModel> mModel;
+         private readonly INotifyPropertyChanged mTarget;
+
+         public TargetListener( PropertyDescriptorPropertyModel model, INotifyPropertyChanged target )
+         {
+            mModel = new WeakReference<PropertyDescriptorPropertyModel>( model );
+            mTarget = target;
+         }
+
+         public void OnPropertyChanged( object sender, PropertyChangedEventArgs e )
+         {
+            if ( mModel.TryGetTarget( out PropertyDescriptorPropertyModel model ) )
+            {
+               model.OnTargetPropertyChanged( sender, e );
+            }
+            else
+            {
+               mTarget.PropertyChanged -= OnPropertyChanged;
+            }
          }
       }
 
