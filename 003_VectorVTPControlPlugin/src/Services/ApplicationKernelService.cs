@@ -315,6 +315,7 @@ namespace Vector.VTP.ControlPlugin.Services
             if (!ZipFile.IsZipFile(path, true))
             {
                 error = Resources.ErrorMessageInvalidInstalltionFormat;
+                return;
             }
             else
             {

@@ -133,6 +133,8 @@ namespace Vector.VTP.ControlPlugin.ViewModels
             this.ApplySettingsCommand = new RelayCommand(this.ApplyDisplayedSettings, this.CanApplyDisplayedSettings);
             this.RevertSettingsCommand = new RelayCommand(this.RevertDisplayedSettings, this.CanRevertDisplayedSettings);
             this.SynchronizeCommand = new RelayCommand(() => this.TryStartSynchronize(), this.CanSynchronize);
+
+            CommonServiceLocator.ServiceLocator.Current.GetInstance<IDeviceStateService>().RegisterView(this);
         }
 
         private bool CanApplySettings(VTPModule.RemoteCoreSettings currentSettings)
