@@ -106,7 +106,7 @@ namespace Vector.HardwareConfigurator.ConfigurationInterface.AllUserControl
                     if (this.Target is IDynamicPropertyStateProvider propertyStateProvider)
                     {
                         this.isEnabled = propertyStateProvider.GetPropertyIsEnabled(this.Name);
-                        this.NotifyPropertyChanged("isEnabled");
+                        this.NotifyPropertyChanged("IsEnabled");
                     }
                 }
             }
@@ -117,7 +117,7 @@ namespace Vector.HardwareConfigurator.ConfigurationInterface.AllUserControl
                     if (this.Target is IDynamicPropertyStateProvider propertyStateProvider)
                     {
                         this.isEnabled = propertyStateProvider.GetPropertyIsEnabled(this.Name);
-                        this.NotifyPropertyChanged("isEnabled");
+                        this.NotifyPropertyChanged("IsEnabled");
                     }
                 }
             }
@@ -128,7 +128,7 @@ namespace Vector.HardwareConfigurator.ConfigurationInterface.AllUserControl
                     if (this.Target is IDynamicPropertyStateProvider propertyStateProvider)
                     {
                         this.isEnabled = propertyStateProvider.GetPropertyIsEnabled(this.Name);
-                        this.NotifyPropertyChanged("isEnabled");
+                        this.NotifyPropertyChanged("IsEnabled");
                     }
                 }
             }

@@ -39,7 +39,7 @@ namespace Vector.HardwareConfigurator.ConfigurationInterface.Help
 				}
 				else
 				{
-					System.Windows.Forms.Help.ShowHelp(mFrmDummyHost, Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location) + @".\Help\VectorEthernetDeviceConfig.chm", HelpNavigator.TopicId, ((int)pageToOpen).ToString());
+					System.Windows.Forms.Help.ShowHelp(mFrmDummyHost, Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location) + @"\Help\VectorEthernetDeviceConfig.chm", HelpNavigator.TopicId, ((int)pageToOpen).ToString());
 				}
 			}
 			catch (Exception)

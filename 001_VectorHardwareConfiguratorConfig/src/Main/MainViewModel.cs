@@ -223,7 +223,7 @@ namespace Vector.HardwareConfigurator.ConfigurationInterface.Main
         private readonly IXlApiService mXlApiService;
         private readonly IPersistencyService mPersistencyService;
         private readonly ITransformerService mTransformerService;
-        private readonly Thread watchConnectionToDevice;
+        private Thread watchConnectionToDevice;
 
 
         private string mConfigName = "";
@@ -436,8 +436,7 @@ namespace Vector.HardwareConfigurator.ConfigurationInterface.Main
             InternEventManager.Instance.DirtyEvent += OnDirtyCfg;
 
             // The thread is created here but only started by StartWatching. A .NET Thread object
-            // can be started only once, so after the watcher loop has ended, StartWatching cannot
-            // start it again.
+            // can be started only once, so StartWatching starts a new one after the loop has ended.
             watchConnectionToDevice = new Thread(IsDeviceConnected);
         }
         #endregion
@@ -448,8 +447,8 @@ namespace Vector.HardwareConfigurator.ConfigurationInterface.Main
         /// </summary>
         public void StartWatching()
         {
-            // Watching starts only once, and only when an index and a known device type have been
-            // set. A MainViewModel built without a device therefore never watches.
+            // Watching starts only while no watcher runs, and only when an index and a known device
+            // type have been set. A MainViewModel built without a device therefore never watches.
             if (!watchConnectionToDevice.IsAlive)
             {
                 if (HardwareIndex != -1)
@@ -458,6 +457,7 @@ namespace Vector.HardwareConfigurator.ConfigurationInterface.Main
                     {
                         mLoggerService.WriteLine("Start watching connection to device");
                         mDoWatchConnectionToDevice = true;
+                        watchConnectionToDevice = new Thread(IsDeviceConnected);
                         watchConnectionToDevice.Start();
                     }
                 }

@@ -71,7 +71,7 @@ namespace Vector.HardwareConfigurator.ConfigurationInterface.Services
         public int MaxAvailableVirtualPorts { get => mMaxAvailableVirtualPorts; private set { mMaxAvailableVirtualPorts = value; MaxAvailableVirtualPortsChanged?.Invoke(this, new EventArgs()); } }
         public int MaxAvailablePhysicalPorts { get => mMaxAvailablePhysicalPorts; private set { mMaxAvailablePhysicalPorts = value; MaxAvailablePhysicalPortsChanged?.Invoke(this, new EventArgs()); } }
         public int MaxAvailableSegments { get => mMaxAvailableSegment; private set { mMaxAvailableSegment = value; MaxAvailableSegmentsChanged?.Invoke(this, new EventArgs()); } }
-        public int MaxAvailableVLANs { get => mMaxAvailableVLANs; private set { mMaxAvailableVLANs = value; MaxAvailableVLANsChanged?.Invoke(this, new EventArgs()); } }
+        public int MaxAvailableVLANs { get => mMaxAvailableVLANs; private set { mMaxAvailableVLANs = value; MaxAvailableVLANsChanged?.Invoke(this, new EventArgs()); OnPropertyChanged(this, "MaxAvailableVLANs"); } }
 
         public IEnumerable<Network> Networks { get { return Layout.Networks.AsEnumerable(); } }
         public IEnumerable<Segment> Segments { get { return Layout.Networks.SelectMany(n => n.Segments); } }
@@ -391,10 +391,9 @@ namespace Vector.HardwareConfigurator.ConfigurationInterface.Services
 
         private Uplink UplinkWithType(Networkinterfaces.ConfigData.Uplink.UplinkType type, int? id = null)
         {
-            // The condition groups as (type match and no id) or port match, so when an id is given
-            // the uplink is picked by port alone, whatever its connection type; the picked uplink
-            // then has that type selected.
-            Uplink uplink = Uplinks.FirstOrDefault(u => u.Connections.Contains(type) && !id.HasValue || u.PortIDs.Contains(id));
+            // The uplink must allow the type and, when an id is given, sit on that port; the picked
+            // uplink then has that type selected.
+            Uplink uplink = Uplinks.FirstOrDefault(u => u.Connections.Contains(type) && (!id.HasValue || u.PortIDs.Contains(id)));
             if (uplink != null)
             {
                 uplink.Connections.ItemSelected = type;

@@ -411,7 +411,8 @@ namespace Vector.HardwareConfigurator.ConfigurationInterface.ViewModel
         /// </summary>
         public void ApplyMapping()
         {
-            foreach (var option in Mapping)
+            // Files without a device (the invalid ones, which SetValid ignores) are skipped.
+            foreach (var option in Mapping.Where(m => m.SelectedDevice != null))
             {
                 // Select current device for communication and check its availability
                 mXlApiService.SetHwTypeAndIndex(option.SelectedDevice.SerialNumber);

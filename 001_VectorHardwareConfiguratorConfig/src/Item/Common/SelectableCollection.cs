@@ -25,9 +25,10 @@ namespace Vector.HardwareConfigurator.ConfigurationInterface.Item.Common
         {
             if (!ItemSource.Contains(item))
                 ItemSource.Add(item);
-            // Replaces the collection with a sorted copy, so bindings to the previous ItemSource
-            // instance stop seeing changes; T must be comparable or sorting throws.
+            // Replaces the collection with a sorted copy and announces it, so bindings move to the
+            // new ItemSource instance; T must be comparable or sorting throws.
             ItemSource = new ObservableCollection<T>(ItemSource.OrderBy(x => x));
+            RaisePropertyChanged("ItemSource");
             // Keeps the selection inside the list, falling back to the first item or default when
             // empty.
             if (!ItemSource.Contains(ItemSelected))

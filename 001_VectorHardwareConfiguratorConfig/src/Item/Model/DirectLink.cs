@@ -297,13 +297,13 @@ namespace Vector.HardwareConfigurator.ConfigurationInterface.Item.Model
                 }
                 return SgtType == kTAP;
             }
-            else if ((propertyName.Equals("LTMasterSlave") && !Transparency) ||
-                (hasRelays && PowerOnState == RelayPowerMode.Connected))
+            else if (propertyName.Equals("LTMasterSlave") && (!Transparency ||
+                (hasRelays && PowerOnState == RelayPowerMode.Connected)))
             {
                 return false;
             }
-            else if ((propertyName.Equals("LTMasterPort") && (!Transparency || LTMasterSlave == LTMasterSlaveSelectionType.k_None)) ||
-                (hasRelays && PowerOnState == RelayPowerMode.Connected))
+            else if (propertyName.Equals("LTMasterPort") && (!Transparency || LTMasterSlave == LTMasterSlaveSelectionType.k_None ||
+                (hasRelays && PowerOnState == RelayPowerMode.Connected)))
             {
                 return false;
             }

@@ -20,10 +20,9 @@ namespace Vector.HardwareConfigurator.ConfigurationInterface.Item.Model
         #region Properties
         
         /// <summary>
-        /// Static, so every Switch instance reads and writes the same mode; setting it on one
-        /// switch changes SwitchMode on all of them.
+        /// Each switch keeps its own mode.
         /// </summary>
-        private static FrameForwardType mSwitchMode;
+        private FrameForwardType mSwitchMode;
 
         /// <summary>
         /// How the switch forwards L1 frames.
