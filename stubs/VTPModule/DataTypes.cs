@@ -108,7 +108,6 @@ namespace VTPModule
         public WiFiEncryptionType EncryptionType { get; set; }
         public uint SignalQuality { get; set; }
 
-        internal WiFiNetwork Copy() { return (WiFiNetwork)MemberwiseClone(); }
     }
 
     /// <summary>

@@ -51,7 +51,7 @@ namespace VTPModule
         {
         }
 
-        protected int Run(Func<SimulatedDevice, StatusCode> call)
+        private protected int Run(Func<SimulatedDevice, StatusCode> call)
         {
             var endpoint = Reachable ? Endpoint : null;
             if (endpoint == null)
@@ -232,16 +232,13 @@ namespace VTPModule
             });
         }
 
+        /// <summary>
+        /// The in-memory device has no network in reach.
+        /// </summary>
         public int GetAvailableNetworks(uint adapterIndex, out List<WiFiNetwork> networks)
         {
-            var found = new List<WiFiNetwork>();
-            var status = RunOnAdapter(adapterIndex, device =>
-            {
-                found.AddRange(device.AvailableNetworks.Select(network => network.Copy()));
-                return StatusCode.SUCCESS;
-            });
-            networks = found;
-            return status;
+            networks = new List<WiFiNetwork>();
+            return RunOnAdapter(adapterIndex, device => StatusCode.SUCCESS);
         }
 
         public int GetConfigurations(uint adapterIndex, out List<WiFiConfiguration> configurations)
@@ -337,8 +334,8 @@ namespace VTPModule
         }
 
         /// <summary>
-        /// In access-point mode the hotspot is the connection; in infrastructure mode the first
-        /// profile, in order, whose network is in reach (a WiFiConfiguration only with AutoConnect).
+        /// In access-point mode the hotspot is the connection. The in-memory device has no
+        /// network in reach, so in other modes it is not connected.
         /// </summary>
         public int GetConnectionStatus(uint adapterIndex, out WiFiConnection connection)
         {
@@ -349,21 +346,6 @@ namespace VTPModule
                 {
                     result.ProfileName = device.Hotspot.Name;
                     result.Status = WiFiConnectionStatus.Connected;
-                }
-                else if (device.WiFiMode == WiFiMode.Infrastructure)
-                {
-                    foreach (var profile in device.Profiles)
-                    {
-                        var configuration = profile as WiFiConfiguration;
-                        var configuration2 = profile as WiFiConfiguration2;
-                        var ssid = configuration != null ? configuration.SSID : configuration2.SSID;
-                        if ((configuration == null || configuration.AutoConnect) && device.AvailableNetworks.Any(network => network.SSID == ssid))
-                        {
-                            result.ProfileName = configuration != null ? configuration.ConfigId : configuration2.ConfigId;
-                            result.Status = WiFiConnectionStatus.Connected;
-                            break;
-                        }
-                    }
                 }
 
                 return StatusCode.SUCCESS;

@@ -7,14 +7,14 @@ namespace VTPModule
     /// <summary>
     /// The state of one device: admin access, access mask, WLAN, hotspot and remote-core settings.
     /// </summary>
-    public class SimulatedDevice
+    internal class SimulatedDevice
     {
         private static readonly Dictionary<string, SimulatedDevice> sDevices = new Dictionary<string, SimulatedDevice>();
 
         /// <summary>
         /// The device reached through the endpoint; created on first use.
         /// </summary>
-        public static SimulatedDevice At(string endpoint)
+        internal static SimulatedDevice At(string endpoint)
         {
             lock (sDevices)
             {
@@ -45,10 +45,5 @@ namespace VTPModule
         internal string HotspotPassword = string.Empty;
 
         internal RemoteCoreSettings RemoteCoreSettings = new RemoteCoreSettings();
-
-        /// <summary>
-        /// The wireless networks in the device's reach.
-        /// </summary>
-        public List<WiFiNetwork> AvailableNetworks { get; } = new List<WiFiNetwork>();
     }
 }

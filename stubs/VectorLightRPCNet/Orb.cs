@@ -116,10 +116,5 @@ namespace VectorLightRPCNet
         public int Major { get; private set; }
 
         public int Minor { get; private set; }
-
-        public override string ToString()
-        {
-            return Major + "." + Minor;
-        }
     }
 }

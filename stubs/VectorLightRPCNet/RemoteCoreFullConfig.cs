@@ -13,10 +13,6 @@ namespace VectorLightDrpc.Net
     {
         private readonly Dictionary<string, string> mFields = new Dictionary<string, string>();
 
-        public RemoteCoreFullConfig()
-        {
-        }
-
         /// <summary>
         /// Reads a configuration written by <see cref="Serialize"/>; fields it does not know stay as they are.
         /// </summary>

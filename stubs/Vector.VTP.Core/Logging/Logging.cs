@@ -56,11 +56,6 @@ namespace Vector.VTP.Core.Logging
                 Write("INFO", message);
             }
 
-            public void Error(string message)
-            {
-                Write("ERROR", message);
-            }
-
             public void Dispose()
             {
                 lock (this)
@@ -86,8 +81,6 @@ namespace Vector.VTP.Core.Logging.Logger
     public interface ILogger
     {
         void Info(string message);
-
-        void Error(string message);
     }
 }
 

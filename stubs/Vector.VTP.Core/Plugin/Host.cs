@@ -81,16 +81,6 @@ namespace Vector.VTP.Core.Plugin.AddInViews_V2
 
         public string IpAddress { get; private set; }
     }
-
-    public class RemoteCoreKernelConnection : IRemoteCoreConnection
-    {
-        public RemoteCoreKernelConnection(string serializedConfig)
-        {
-            SerializedConfig = serializedConfig;
-        }
-
-        public string SerializedConfig { get; private set; }
-    }
 }
 
 namespace Vector.VTP.Core.Plugin.AddInViews_V2.Base
