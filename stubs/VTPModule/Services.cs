@@ -5,7 +5,6 @@ namespace VTPModule
 {
     using System;
     using System.Collections.Generic;
-    using System.Linq;
     using VectorLightRPCNet;
     using Version = VectorLightRPCNet.Version;
 
