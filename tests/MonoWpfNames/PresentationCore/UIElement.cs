@@ -1,0 +1,35 @@
+// Test scaffolding for Mono, which has no WPF: an assembly named like the framework's PresentationCore that only
+// declares the names part 001's non-visual classes use in fields and signatures (ISelectionService takes a
+// UIElement, the item view models keep drag and mouse commands, SelectionService focuses a UIElement), so that Mono
+// can load and compile those classes in the tests. It holds no WPF behaviour and is copied only beside the tests;
+// on Windows the framework's own PresentationCore is loaded from the GAC instead.
+using System.Reflection;
+
+[assembly: AssemblyVersion("4.0.0.0")]
+
+namespace System.Windows
+{
+    public interface IInputElement
+    {
+    }
+
+    public class UIElement : IInputElement
+    {
+    }
+
+    public class DragEventArgs
+    {
+    }
+}
+
+namespace System.Windows.Input
+{
+    public class MouseEventArgs
+    {
+    }
+
+    public static class Keyboard
+    {
+        public static IInputElement Focus(IInputElement element) => throw new NotSupportedException("No WPF under Mono.");
+    }
+}
