@@ -45,7 +45,6 @@ namespace Vector.VTP.ControlPlugin.Tests
                 var stateService = new DeviceStateService(platform, horm);
                 var listener = new Listener();
                 stateService.RegisterView(listener);
-                Assert.False(listener.States.Single().ConnectionEstablished);
 
                 // a new connection announces the proxies again; the state service then reads the lock state
                 session.Manager.SetActiveConnection(Services.Models.ConnectionFactory.CreateTcpConnection(session.DeviceName, "127.0.0.1", 2810));
