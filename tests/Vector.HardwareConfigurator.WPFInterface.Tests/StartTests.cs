@@ -3,12 +3,13 @@ using System.IO;
 using Vector.HardwareConfigurator.ConfigurationCommon;
 using Vector.HardwareConfigurator.ConfigurationInterface.Main;
 using Vector.HardwareConfigurator.ConfigurationInterface.Properties;
+using Vector.HardwareConfigurator.ConfigurationInterface.Services;
 using Xunit;
 
 namespace Vector.HardwareConfigurator.WPFInterface.Tests
 {
     /// <summary>
-    /// The program's start: the launcher's arguments, and what the configuration-set dialog is started with.
+    /// The program's start: the launcher's arguments, the device they name, and what the configuration-set dialog is started with.
     /// </summary>
     public class StartTests
     {
@@ -45,6 +46,14 @@ namespace Vector.HardwareConfigurator.WPFInterface.Tests
             StartArguments set = Parse("a.xml", "b.XML");
             Assert.Equal(StartArguments.StartMode.ConfigurationSet, set.Mode);
             Assert.Equal(new[] { "a.xml", "b.XML" }, set.Files);
+        }
+
+        [Fact]
+        public void CreateMainViewModel_RefusesAFileForADeviceThatIsNotConnected()
+        {
+            var root = new CompositionRoot(new XlApiService(new XlDevice(XL_HWTYPE.VN5640, 0, 1234)), new SelectionService(), null, new LoggerServiceMock());
+
+            Assert.Equal(Resources.OpenDeviceByFileErrorDeviceNotFound, root.CreateMainViewModel(Parse("4321", TemplateFile)));
         }
 
         [Fact]
