@@ -92,6 +92,7 @@ namespace Vector.HardwareConfigurator.WPFInterface.Tests
         public void Write_TheLayoutAndFiltersReachTheDevice_AndReadBackTheSame()
         {
             mRoot.LayoutService.Segments.Single().Name = "Backbone";
+            ((Switch)mRoot.LayoutService.Segments.Single()).SwitchMode = FrameForwardType.BufferPerPort;
             UsbUplink.Add(VidFilter("10"));
 
             mMain.WriteHardwareConfigurationCommand.Execute(null);
@@ -99,6 +100,7 @@ namespace Vector.HardwareConfigurator.WPFInterface.Tests
             mMain.ReadHardwareConfigurationCommand.Execute(null);
 
             Assert.Equal("Ethernet1: Backbone(VPort1 Port1 Port2)", Layout());
+            Assert.Equal(FrameForwardType.BufferPerPort, ((Switch)mRoot.LayoutService.Segments.Single()).SwitchMode);
             var vid = (FilterProperty)UsbUplink.Filters.OfType<Filter>().Single().Filters.Single();
             Assert.Equal((FilterType.VID, "10"), (vid.MyType, vid.Value));
             Assert.StartsWith("VN5640_1234_", Path.GetFileName(mRoot.PersistencyService.CurrentDeviceRecentXMLConfigs().Single()));
@@ -117,6 +119,20 @@ namespace Vector.HardwareConfigurator.WPFInterface.Tests
 
             Assert.Same(before, mDevice.Configuration);
             Assert.StartsWith("Filter validation error", mDialogs.Shown.Last());
+        }
+
+        [Fact]
+        public void AddFilterProperty_PastThePortsByteBudget_IsLeftOut()
+        {
+            var filter = new Filter(true);
+            UsbUplink.Add(filter);
+
+            filter.AddProperty(new FilterProperty(FilterType.IPDest, "10.0.0.0", 8, filter));
+            filter.AddProperty(new FilterProperty(FilterType.IPSrc, "10.0.0.0", 8, filter));
+            filter.AddProperty(new FilterProperty(FilterType.VID, "10", null, filter));
+
+            // An address with a prefix takes 16 bytes; a port holds 30.
+            Assert.Equal(new[] { FilterType.VID, FilterType.IPDest }, filter.Filters.Select(property => property.MyType).ToArray());
         }
 
         [Fact]

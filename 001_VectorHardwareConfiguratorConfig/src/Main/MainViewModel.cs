@@ -1556,7 +1556,7 @@ namespace Vector.HardwareConfigurator.ConfigurationInterface.Main
                         ForwardGPTP = (segment as Item.Model.Switch)?.ForwardGPTP == true,
                         PowerOnState = segment.PowerOnState,
                         PowerOffState = segment.PowerOffState,
-                        SwitchFrameForwardType = Model.FrameForwardType.BufferPerPort
+                        SwitchFrameForwardType = (segment as Item.Model.Switch)?.SwitchMode ?? Model.FrameForwardType.BufferPerPort
                     };
 
                     if (!segment.PhysicalPorts.Any())

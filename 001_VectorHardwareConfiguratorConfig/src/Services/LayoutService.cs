@@ -509,7 +509,7 @@ namespace Vector.HardwareConfigurator.ConfigurationInterface.Services
                                            hwVariant.NumberOfPhysicalPortsPerSegment.Value,
                                            hwVariant.NumberOfVirtualPortsPerSegment.Value)
                 {
-                    SwitchMode = Model.AbstractDataModel.FrameForwardType.StoreAndForward
+                    SwitchMode = abstractSegment.SwitchFrameForwardType
                 };
 
                 (segment as Item.Model.Switch).ForwardGPTP = abstractSegment.ForwardGPTP;
