@@ -1,6 +1,5 @@
 // Stand-in for the data classes and enums of the device's RPC interface (IDL namespace VTPModule);
-// not the device's IDL. Where the plug-in's files name one enum member in several ways, each name
-// is given, the later ones as aliases of the first.
+// not the device's IDL.
 namespace VTPModule
 {
     /// <summary>
@@ -23,11 +22,9 @@ namespace VTPModule
 
     public enum WiFiMode
     {
-        None = 0,
-        Off = None,
-        Infrastructure = 1,
-        WiFiClient = Infrastructure,
-        AccessPoint = 2
+        None,
+        Infrastructure,
+        AccessPoint
     }
 
     public enum WiFiSecurityType
@@ -36,9 +33,7 @@ namespace VTPModule
         WiFiSecurityTypeWep,
         WiFiSecurityTypeWpaPsk,
         WiFiSecurityTypeWpa2Psk,
-        WiFiSecurityTypeWpaEnterprise,
-        WPA2PSK = WiFiSecurityTypeWpa2Psk,
-        Group1Compatible = WiFiSecurityTypeWpa2Psk
+        WiFiSecurityTypeWpaEnterprise
     }
 
     public enum WiFiEncryptionType
@@ -46,8 +41,7 @@ namespace VTPModule
         WiFiEncryptionTypeNone,
         WiFiEncryptionTypeWep,
         WiFiEncryptionTypeTkip,
-        WiFiEncryptionTypeAes,
-        None1 = WiFiEncryptionTypeNone
+        WiFiEncryptionTypeAes
     }
 
     public enum WiFiConnectionStatus
@@ -58,9 +52,7 @@ namespace VTPModule
         WiFiConnectionStatusDisconnected,
         WiFiConnectionStatusAssociating,
         WiFiConnectionStatusDiscovering,
-        WiFiConnectionStatusAuthenticating,
-        Connected = WiFiConnectionStatusConnected,
-        Disconnected = WiFiConnectionStatusDisconnected
+        WiFiConnectionStatusAuthenticating
     }
 
     public enum WiFiFrequency

@@ -19,7 +19,7 @@ namespace Vector.VTP.ControlPlugin.Design
         {
             if (callback != null)
             {
-                callback.Invoke(0, WiFiMode.WiFiClient);
+                callback.Invoke(0, WiFiMode.Infrastructure);
             }
         }
 
@@ -67,9 +67,9 @@ namespace Vector.VTP.ControlPlugin.Design
         {
             List<WiFiNetwork> networks = new List<WiFiNetwork>()
             {
-                new WiFiNetwork() {SSID = "TestSSID", SecurityEnabled = true, SecurityType = WiFiSecurityType.WPA2PSK, SignalQuality = 45},
-                new WiFiNetwork() {SSID = "CustomerSSID", SecurityEnabled = true, SecurityType = WiFiSecurityType.WPA2PSK, SignalQuality = 45},
-                new WiFiNetwork() {SSID = "Fritz", SecurityEnabled = true, SecurityType = WiFiSecurityType.WPA2PSK, SignalQuality = 45},
+                new WiFiNetwork() {SSID = "TestSSID", SecurityEnabled = true, SecurityType = WiFiSecurityType.WiFiSecurityTypeWpa2Psk, SignalQuality = 45},
+                new WiFiNetwork() {SSID = "CustomerSSID", SecurityEnabled = true, SecurityType = WiFiSecurityType.WiFiSecurityTypeWpa2Psk, SignalQuality = 45},
+                new WiFiNetwork() {SSID = "Fritz", SecurityEnabled = true, SecurityType = WiFiSecurityType.WiFiSecurityTypeWpa2Psk, SignalQuality = 45},
             };
 
             callback.Invoke(0, networks);
@@ -142,7 +142,7 @@ namespace Vector.VTP.ControlPlugin.Design
         /// <param name="callback">The callback.</param>
         public void GetCurrentWiFiConnection(ServiceCallback<WiFiConnection> callback)
         {
-            callback.Invoke(0, new WiFiConnection() { ProfileName = "Test", Status = WiFiConnectionStatus.Connected });
+            callback.Invoke(0, new WiFiConnection() { ProfileName = "Test", Status = WiFiConnectionStatus.WiFiConnectionStatusConnected });
         }
         
         /// <summary>

@@ -76,10 +76,10 @@ namespace Vector.VTP.ControlPlugin.Services
             // RpcManager is read at that later point.
             var message = new Request(() =>
             {
-                // If RpcManager is null, the status stays null and the callback gets WiFiMode.Off
+                // If RpcManager is null, the status stays null and the callback gets WiFiMode.None
                 // with a null status.
                 int? statusCode = null;
-                var mode = WiFiMode.Off;
+                var mode = WiFiMode.None;
                 if (RpcManager != null)
                 {
                     statusCode = RpcManager.GetWiFiMode(out mode);

@@ -1141,7 +1141,7 @@ namespace Vector.VTP.ControlPlugin.ViewModels
         {
             WiFiNetworkViewModel newViewModel = new WiFiNetworkViewModel(mFileIoService)
                                                 {
-                                                    Security = VTPModule.WiFiSecurityType.Group1Compatible
+                                                    Security = VTPModule.WiFiSecurityType.WiFiSecurityTypeWpa2Psk
                                                 };
             OpenEditWindow(newViewModel, AddConfigurationCommand);
         }
@@ -1316,7 +1316,7 @@ namespace Vector.VTP.ControlPlugin.ViewModels
                 {
                     SSID = mDevice,
                     IsHotspotConnection = true,
-                    Security = VTPModule.WiFiSecurityType.Group1Compatible,
+                    Security = VTPModule.WiFiSecurityType.WiFiSecurityTypeWpa2Psk,
                     MultiUserEnabled = false
                 }, SetHotspotCommand);
             }
@@ -1353,7 +1353,7 @@ namespace Vector.VTP.ControlPlugin.ViewModels
                 RefreshNetworkListAsync();
                 if (HotspotNetwork != null)
                 {
-                    HotspotNetwork.ConnectionStatus = VTPModule.WiFiConnectionStatus.Disconnected;
+                    HotspotNetwork.ConnectionStatus = VTPModule.WiFiConnectionStatus.WiFiConnectionStatusDisconnected;
                 }
             }
             else
@@ -1396,7 +1396,7 @@ namespace Vector.VTP.ControlPlugin.ViewModels
                     mService.SetWiFiMode(VTPModule.WiFiMode.None, status => RefreshHotspotConnectionAsync());
                     if (HotspotNetwork != null)
                     {
-                        HotspotNetwork.ConnectionStatus = VTPModule.WiFiConnectionStatus.Disconnected;
+                        HotspotNetwork.ConnectionStatus = VTPModule.WiFiConnectionStatus.WiFiConnectionStatusDisconnected;
                     }
                 }
             }
@@ -1633,13 +1633,13 @@ namespace Vector.VTP.ControlPlugin.ViewModels
                    {
                        Configured = true,
                        Available = isAvailable,
-                       ConnectionStatus = VTPModule.WiFiConnectionStatus.Disconnected,
+                       ConnectionStatus = VTPModule.WiFiConnectionStatus.WiFiConnectionStatusDisconnected,
                        OrderId = config.Position + 1,
                        SSID = config.SSID,
                        Security = config.SecurityType,
                        Encryption = config.EncryptionType,
                        Password = config.Passphrase,
-                       PasswordEncrypted = config.EncryptionType != VTPModule.WiFiEncryptionType.None1,
+                       PasswordEncrypted = config.EncryptionType != VTPModule.WiFiEncryptionType.WiFiEncryptionTypeNone,
                        IsHotspotConnection = config.IsAccessPoint,
                        AutoConnect = config.AutoConnect,
                        SignalQuality = signalQuality
@@ -1652,7 +1652,7 @@ namespace Vector.VTP.ControlPlugin.ViewModels
                    {
                        Configured = true,
                        Available = isAvailable,
-                       ConnectionStatus = VTPModule.WiFiConnectionStatus.Disconnected,
+                       ConnectionStatus = VTPModule.WiFiConnectionStatus.WiFiConnectionStatusDisconnected,
                        OrderId = config.Position + 1,
                        SSID = config.SSID,
                        Security = config.SecurityType,
@@ -1668,11 +1668,11 @@ namespace Vector.VTP.ControlPlugin.ViewModels
                    {
                        Configured = false,
                        Available = true,
-                       ConnectionStatus = VTPModule.WiFiConnectionStatus.Disconnected,
+                       ConnectionStatus = VTPModule.WiFiConnectionStatus.WiFiConnectionStatusDisconnected,
                        SSID = network.SSID,
                        Security = network.SecurityType,
                        Encryption = network.EncryptionType,
-                       PasswordEncrypted = network.EncryptionType != VTPModule.WiFiEncryptionType.None1,
+                       PasswordEncrypted = network.EncryptionType != VTPModule.WiFiEncryptionType.WiFiEncryptionTypeNone,
                        SignalQuality = network.SignalQuality
                    };
         }
@@ -1864,7 +1864,7 @@ namespace Vector.VTP.ControlPlugin.ViewModels
                                          SSID = config.Name,
                                          MaxHotspotUser = config.MaxUser,
                                          MultiUserEnabled = config.MaxUser > 1,
-                                         Security = VTPModule.WiFiSecurityType.Group1Compatible,
+                                         Security = VTPModule.WiFiSecurityType.WiFiSecurityTypeWpa2Psk,
                                          Frequency = config.Frequency,
                                          Channel = config.Channel
                                      };
@@ -1874,7 +1874,7 @@ namespace Vector.VTP.ControlPlugin.ViewModels
             {
                 if (i == (int) VResults.OK && HotspotNetwork != null && connection.ProfileName == HotspotNetwork.SSID)
                 {
-                    HotspotNetwork.ConnectionStatus = VTPModule.WiFiConnectionStatus.Connected;
+                    HotspotNetwork.ConnectionStatus = VTPModule.WiFiConnectionStatus.WiFiConnectionStatusConnected;
                 }
             });
         }
