@@ -879,6 +879,32 @@ namespace Vector.VTP.ControlPlugin
         }
 
         /// <summary>
+        /// Shows a dialog window through the window service; it closes as soon as its view model
+        /// sets the dialog result that <paramref name="dialogResult"/> reads.
+        /// </summary>
+        internal static bool? ShowDialogUntilResult(Window dialog, System.ComponentModel.INotifyPropertyChanged viewModel, Func<bool?> dialogResult)
+        {
+            dialog.DataContext = viewModel;
+            System.ComponentModel.PropertyChangedEventHandler closeOnResult = (sender, e) =>
+            {
+                if (e.PropertyName == "DialogResult" && dialogResult().HasValue)
+                {
+                    dialog.DialogResult = dialogResult();
+                }
+            };
+
+            viewModel.PropertyChanged += closeOnResult;
+            try
+            {
+                return ServiceLocator.Current.GetInstance<Services.IWindowService>().ShowDialog(dialog);
+            }
+            finally
+            {
+                viewModel.PropertyChanged -= closeOnResult;
+            }
+        }
+
+        /// <summary>
         /// Converts the WPF button and icon enums to WinForms ones, so the box can be parented to
         /// the Win32 handle. Unlisted icons fall back to Asterisk. OK and Yes give true, Cancel,
         /// Abort and No give false, and anything else gives null.

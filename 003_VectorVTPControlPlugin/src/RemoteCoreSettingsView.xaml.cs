@@ -6,7 +6,8 @@ namespace Vector.VTP.ControlPlugin
     using Vector.VTP.ControlPlugin.ViewModels;
 
     /// <summary>
-    /// The remote-core tab. Showing it reads the settings from the device; hiding it ends that.
+    /// The remote-core tab. Showing it reads the settings from the device and shows the errors of
+    /// the fields; hiding it ends that.
     /// </summary>
     public partial class RemoteCoreSettingsView : UserControl
     {
@@ -20,6 +21,7 @@ namespace Vector.VTP.ControlPlugin
         private void RemoteCoreSettingsView_Loaded(object sender, RoutedEventArgs e)
         {
             ViewModel.LoadedCommand.Execute(null);
+            ViewModel.TriggerValidation();
         }
 
         private void RemoteCoreSettingsView_Unloaded(object sender, RoutedEventArgs e)

@@ -1,11 +1,7 @@
 namespace Vector.VTP.ControlPlugin
 {
-    using System.ComponentModel;
     using System.Windows;
 
-    using CommonServiceLocator;
-
-    using Vector.VTP.ControlPlugin.Services;
     using Vector.VTP.ControlPlugin.ViewModels;
 
     /// <summary>
@@ -24,24 +20,7 @@ namespace Vector.VTP.ControlPlugin
         /// </summary>
         public bool? ShowDialog(WiFiNetworkViewModel dataContext)
         {
-            DataContext = dataContext;
-            PropertyChangedEventHandler closeOnResult = (sender, e) =>
-            {
-                if (e.PropertyName == nameof(WiFiNetworkViewModel.DialogResult) && dataContext.DialogResult.HasValue)
-                {
-                    DialogResult = dataContext.DialogResult;
-                }
-            };
-
-            dataContext.PropertyChanged += closeOnResult;
-            try
-            {
-                return ServiceLocator.Current.GetInstance<IWindowService>().ShowDialog(this);
-            }
-            finally
-            {
-                dataContext.PropertyChanged -= closeOnResult;
-            }
+            return ControlPlugin.ShowDialogUntilResult(this, dataContext, () => dataContext.DialogResult);
         }
     }
 }

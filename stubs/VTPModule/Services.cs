@@ -242,44 +242,12 @@ namespace VTPModule
 
         public int GetConfigurations(uint adapterIndex, out List<WiFiConfiguration> configurations)
         {
-            var found = new List<WiFiConfiguration>();
-            var status = RunOnAdapter(adapterIndex, device =>
-            {
-                for (var position = 0; position < device.Profiles.Count; position++)
-                {
-                    if (device.Profiles[position] is WiFiConfiguration configuration)
-                    {
-                        var copy = configuration.Copy();
-                        copy.Position = (uint)position;
-                        found.Add(copy);
-                    }
-                }
-
-                return StatusCode.SUCCESS;
-            });
-            configurations = found;
-            return status;
+            return GetProfiles(adapterIndex, out configurations, (profile, position) => { profile = profile.Copy(); profile.Position = position; return profile; });
         }
 
         public int GetConfigurations2(uint adapterIndex, out List<WiFiConfiguration2> configurations)
         {
-            var found = new List<WiFiConfiguration2>();
-            var status = RunOnAdapter(adapterIndex, device =>
-            {
-                for (var position = 0; position < device.Profiles.Count; position++)
-                {
-                    if (device.Profiles[position] is WiFiConfiguration2 configuration)
-                    {
-                        var copy = configuration.Copy();
-                        copy.Position = (uint)position;
-                        found.Add(copy);
-                    }
-                }
-
-                return StatusCode.SUCCESS;
-            });
-            configurations = found;
-            return status;
+            return GetProfiles(adapterIndex, out configurations, (profile, position) => { profile = profile.Copy(); profile.Position = position; return profile; });
         }
 
         /// <summary>
@@ -338,18 +306,40 @@ namespace VTPModule
         /// </summary>
         public int GetConnectionStatus(uint adapterIndex, out WiFiConnection connection)
         {
-            var result = new WiFiConnection { Status = WiFiConnectionStatus.Disconnected };
+            var result = new WiFiConnection { Status = WiFiConnectionStatus.WiFiConnectionStatusDisconnected };
             var status = RunOnAdapter(adapterIndex, device =>
             {
                 if (device.WiFiMode == WiFiMode.AccessPoint)
                 {
                     result.ProfileName = device.Hotspot.Name;
-                    result.Status = WiFiConnectionStatus.Connected;
+                    result.Status = WiFiConnectionStatus.WiFiConnectionStatusConnected;
                 }
 
                 return StatusCode.SUCCESS;
             });
             connection = result;
+            return status;
+        }
+
+        /// <summary>
+        /// Copies of the profiles of one kind, each with its position.
+        /// </summary>
+        private int GetProfiles<T>(uint adapterIndex, out List<T> profiles, Func<T, uint, T> copyAt) where T : class
+        {
+            var found = new List<T>();
+            var status = RunOnAdapter(adapterIndex, device =>
+            {
+                for (var position = 0; position < device.Profiles.Count; position++)
+                {
+                    if (device.Profiles[position] is T profile)
+                    {
+                        found.Add(copyAt(profile, (uint)position));
+                    }
+                }
+
+                return StatusCode.SUCCESS;
+            });
+            profiles = found;
             return status;
         }
 

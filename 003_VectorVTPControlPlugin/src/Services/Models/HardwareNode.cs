@@ -27,18 +27,6 @@ namespace Vector.VTP.ControlPlugin.Services.Models
             this.DriverVersion = driverVersion;
             this.FirmwareVersion = firmwareVersion;
             this.IsAvailable = isAvailable;
-            PropertyChanged += new System.ComponentModel.PropertyChangedEventHandler(OnPropertyChanged);
-        }
-
-        /// <summary>
-        /// A change of Name is also raised as a change of DeviceName.
-        /// </summary>
-        private void OnPropertyChanged(object sender, System.ComponentModel.PropertyChangedEventArgs propertyChangedEventArgs)
-        {
-            if (propertyChangedEventArgs.PropertyName == "Name")
-            {
-                this.OnPropertyChanged("DeviceName");
-            }
         }
 
         public override string TreeNodeName
