@@ -136,6 +136,30 @@ namespace Vector.HardwareConfigurator.WPFInterface.Tests
         }
 
         [Fact]
+        public void LayoutEditing_AddsASegmentWithADictionaryPort_AndDeletingItFreesThePort()
+        {
+            var link = new DirectLink("Link1");
+            PhysicalPort port3 = mRoot.PanelsViewModel.PortDictVm.PhysicalPortViewModels.Select(vm => vm.PhysicalPort).First(p => p.PhysicalPortNumberAsInt == 3);
+
+            mRoot.LayoutService.AddSegment(link, mRoot.LayoutService.Networks.Single());
+            mRoot.LayoutService.AddPort(port3, link);
+            Assert.Equal("Ethernet1: Switch1(VPort1 Port1 Port2), Link1(Port3)", Layout());
+            Assert.Equal(3, mRoot.PanelsViewModel.PortDictVm.UsedPhysicalPorts);
+
+            mRoot.LayoutService.RemoveSegment(link);
+            Assert.Equal(2, mRoot.PanelsViewModel.PortDictVm.UsedPhysicalPorts);
+        }
+
+        [Fact]
+        public void NewConfiguration_EmptiesTheLayout()
+        {
+            mMain.NewConfigurationCommand.Execute(null);
+
+            Assert.Equal("", Layout());
+            Assert.True(mMain.IsDirtyHardware);
+        }
+
+        [Fact]
         public void FactoryReset_ClearsTheDeviceAndTheLayout()
         {
             mMain.FactoryResetCommand.Execute(null);

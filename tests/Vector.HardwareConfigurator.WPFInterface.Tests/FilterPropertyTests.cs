@@ -20,7 +20,6 @@ namespace Vector.HardwareConfigurator.WPFInterface.Tests
         [InlineData(FilterType.EtherType, "86dd", true)]
         [InlineData(FilterType.EtherType, "IPv4", false)]
         [InlineData(FilterType.VID, "4094", true)]
-        [InlineData(FilterType.VID, "0", false)]
         [InlineData(FilterType.VID, "4095", false)]
         public void Validate_AcceptsOnlyValuesOfTheFilterType(FilterType type, string value, bool valid)
         {

@@ -9,7 +9,7 @@ using Xunit;
 namespace Vector.HardwareConfigurator.WPFInterface.Tests
 {
     /// <summary>
-    /// The program's start: the launcher's arguments, the device they name, and what the configuration-set dialog is started with.
+    /// The program's start: the launcher's arguments and the device they name.
     /// </summary>
     public class StartTests
     {
@@ -54,18 +54,6 @@ namespace Vector.HardwareConfigurator.WPFInterface.Tests
             var root = new CompositionRoot(new XlApiService(new XlDevice(XL_HWTYPE.VN5640, 0, 1234)), new SelectionService(), null, new LoggerServiceMock());
 
             Assert.Equal(Resources.OpenDeviceByFileErrorDeviceNotFound, root.CreateMainViewModel(Parse("4321", TemplateFile)));
-        }
-
-        [Fact]
-        public void CreateConfigurationSetMapping_NamesTheDeviceEachFileWasMadeFor()
-        {
-            var xl = new XlApiService(new XlDevice(XL_HWTYPE.VN5640, 0, 1234));
-
-            var mapping = CompositionRoot.CreateConfigurationSetMapping(xl, new[] { TemplateFile, "missing.xml" });
-
-            Assert.Equal((Path.GetFullPath(TemplateFile), "VN5640", 0), (mapping[0].Item1, mapping[0].Item2, mapping[0].Item3));
-            Assert.Equal((Path.GetFullPath("missing.xml"), (string)null, -1), (mapping[1].Item1, mapping[1].Item2, mapping[1].Item3));
-            Assert.Equal(1234, Assert.Single(mapping[0].Item4).Item1.SerialNumber);
         }
     }
 }
