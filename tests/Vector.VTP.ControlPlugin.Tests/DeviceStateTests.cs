@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.Linq;
-using System.Security;
 using System.Threading;
 using Vector.VTP.Control;
 using Vector.VTP.ControlPlugin.Services;
@@ -36,7 +35,7 @@ namespace Vector.VTP.ControlPlugin.Tests
         }
 
         [Fact]
-        public void ListenersLearnConnectionAdminLockAccessMaskAndFastBootMode()
+        public void ListenersLearnTheConnectionAndTheFastBootMode()
         {
             using (var session = new ServiceSession())
             {
@@ -50,30 +49,14 @@ namespace Vector.VTP.ControlPlugin.Tests
                 session.Manager.SetActiveConnection(Services.Models.ConnectionFactory.CreateTcpConnection(session.DeviceName, "127.0.0.1", 2810));
                 listener.WaitFor(s => s.ConnectionEstablished && !s.AdminAccessUnlocked);
 
-                ServiceSession.Await(cb => platform.ChangeAdminPassword(string.Empty, "secret", cb));
-                ServiceSession.Await(cb => platform.UnlockAdminAccess(Secure("secret"), cb));
-                ServiceSession.Await(cb => platform.SetAccessMask(new VTPModule.AccessMask { Mobile = true }, cb));
-                listener.WaitFor(s => s.AdminAccessUnlocked && s.AccessMask.Mobile);
-
                 horm.UpdateHormState(HormState(true));
                 Assert.Equal(DeviceMode.FastBoot, listener.WaitFor(s => true).DeviceMode);
                 horm.UpdateHormState(HormState(false));
                 Assert.Equal(DeviceMode.Configuration, listener.WaitFor(s => true).DeviceMode);
 
-                ServiceSession.Await(cb => platform.LockAdminAccess(cb));
-                var locked = listener.WaitFor(s => !s.AdminAccessUnlocked);
-                Assert.False(locked.AccessMask.Mobile);
-
                 session.Manager.ResetActiveConnection();
                 listener.WaitFor(s => !s.ConnectionEstablished);
             }
-        }
-
-        private static SecureString Secure(string text)
-        {
-            var secure = new SecureString();
-            foreach (var c in text) { secure.AppendChar(c); }
-            return secure;
         }
 
         /// <summary>The HORM state as the device of 002's stand-in reports it after it was switched.</summary>

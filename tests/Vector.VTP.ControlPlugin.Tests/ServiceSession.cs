@@ -1,4 +1,5 @@
 using System;
+using System.Security;
 using System.Threading;
 using System.Threading.Tasks;
 using GalaSoft.MvvmLight.Messaging;
@@ -31,6 +32,13 @@ namespace Vector.VTP.ControlPlugin.Tests
         {
             Manager.Dispose();
             Messenger.Reset();
+        }
+
+        public static SecureString Secure(string text)
+        {
+            var secure = new SecureString();
+            foreach (var c in text) { secure.AppendChar(c); }
+            return secure;
         }
 
         /// <summary>Waits for a service callback and returns its status.</summary>

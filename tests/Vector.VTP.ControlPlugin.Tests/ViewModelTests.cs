@@ -75,6 +75,35 @@ namespace Vector.VTP.ControlPlugin.Tests
             }
         }
 
+        [Fact]
+        public void DeviceSettingsUnlockAdminAccessSetTheAccessMaskAndLockAgain()
+        {
+            using (var session = new ServiceSession())
+            {
+                var platform = RegisterServices(session);
+                ServiceSession.Await(cb => platform.ChangeAdminPassword(string.Empty, "secret", cb));
+                var viewModel = new DeviceSettingsViewModel();
+                // the view model learns that a password is set once its first device state has arrived
+                ServiceSession.Await<bool>(platform.IsAdminPasswordSet);
+
+                viewModel.UnlockAdminAccessCommand.Execute(ServiceSession.Secure("secret"));
+                WaitUntil(() => viewModel.AdminAccessUnlocked);
+                viewModel.WiFiEnabled = true;
+                var mask = ServiceSession.Await<VTPModule.AccessMask>(cb => platform.GetAccessMask(cb)).Result;
+                Assert.Equal((true, false), (mask.WiFi, mask.Mobile));
+
+                viewModel.UnlockAdminAccessCommand.Execute(null);
+                WaitUntil(() => !viewModel.AdminAccessUnlocked && !viewModel.WiFiEnabled);
+                Assert.Equal((0, false), ServiceSession.Await<bool>(platform.IsAdminAccessUnlocked));
+            }
+        }
+
+        private static void WaitUntil(Func<bool> condition)
+        {
+            for (var i = 0; i < 200 && !condition(); i++) { Thread.Sleep(50); }
+            Assert.True(condition());
+        }
+
         private static List<INetworkAdapter> ReadAdapters()
         {
             var done = new ManualResetEventSlim();
