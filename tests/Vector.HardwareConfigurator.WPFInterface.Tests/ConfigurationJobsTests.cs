@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.ComponentModel;
 using System.IO;
 using System.Linq;
 using Google.Protobuf;
@@ -10,6 +11,7 @@ using Vector.HardwareConfigurator.ConfigurationInterface.Item.Common;
 using Vector.HardwareConfigurator.ConfigurationInterface.Item.Model;
 using Vector.HardwareConfigurator.ConfigurationInterface.Item.Util;
 using Vector.HardwareConfigurator.ConfigurationInterface.Main;
+using Vector.HardwareConfigurator.ConfigurationInterface.Properties;
 using Vector.HardwareConfigurator.ConfigurationInterface.Services;
 using Vector.HardwareConfigurator.ConfigurationInterface.ViewModel;
 using Vector.HardwareConfigurator.Model;
@@ -157,6 +159,34 @@ namespace Vector.HardwareConfigurator.WPFInterface.Tests
 
             Assert.Equal("", Layout());
             Assert.True(mMain.IsDirtyHardware);
+        }
+
+        [Fact]
+        public void Closing_WithChangesNotOnTheDevice_AsksFirst_AndCancelKeepsTheWindowOpen()
+        {
+            mRoot.LayoutService.Networks.Single().Name = "Changed";
+            mDialogs.Answer = CloseOptions.Cancel;
+            var closing = new CancelEventArgs();
+
+            mMain.AskBeforeClosingCommand.Execute(closing);
+
+            Assert.True(closing.Cancel);
+            Assert.Equal(Resources.FlashBeforeClosing, mDialogs.Shown.Single());
+        }
+
+        [Fact]
+        public void Vlans_AndAPortsMembership_ReachTheDevice_AndReadBack()
+        {
+            var vlan = new VLan("Cameras", 10);
+            mRoot.LayoutService.Networks.Single().VLans.Add(vlan);
+            mRoot.LayoutService.Ports.First(p => p.Name == "Port1").Membership.Add(vlan);
+
+            mMain.WriteHardwareConfigurationCommand.Execute(null);
+            mRoot.LayoutService.Reset();
+            mMain.ReadHardwareConfigurationCommand.Execute(null);
+
+            Assert.Equal(("Cameras", (ushort?)10), mRoot.LayoutService.Networks.Single().VLansValid.Select(v => (v.Name, v.Identifier)).Single());
+            Assert.Equal("Cameras", mRoot.LayoutService.Ports.First(p => p.Name == "Port1").Membership.Single().Name);
         }
 
         [Fact]
