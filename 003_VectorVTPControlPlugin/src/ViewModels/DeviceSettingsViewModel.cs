@@ -2,7 +2,7 @@ using System;
 using System.Security;
 using System.Windows;
 using GalaSoft.MvvmLight;
-using GalaSoft.MvvmLight.Command;
+using GalaSoft.MvvmLight.CommandWpf;
 using GalaSoft.MvvmLight.Ioc;
 using CommonServiceLocator;
 using Vector.VTP.ControlPlugin.Services;

@@ -14,7 +14,7 @@ using Vector.VTP.ControlPlugin.Properties;
 using Vector.VTP.ControlPlugin.Services;
 using Vector.VTP.ControlPlugin.Services.Models;
 using GalaSoft.MvvmLight;
-using GalaSoft.MvvmLight.Command;
+using GalaSoft.MvvmLight.CommandWpf;
 using GalaSoft.MvvmLight.Ioc;
 using GalaSoft.MvvmLight.Messaging;
 using GalaSoft.MvvmLight.Threading;

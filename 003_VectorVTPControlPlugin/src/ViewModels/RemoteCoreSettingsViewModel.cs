@@ -1,6 +1,6 @@
 namespace Vector.VTP.ControlPlugin.ViewModels
 {
-    using GalaSoft.MvvmLight.Command;
+    using GalaSoft.MvvmLight.CommandWpf;
     using GalaSoft.MvvmLight.Threading;
     using System;
     using System.Threading.Tasks;
