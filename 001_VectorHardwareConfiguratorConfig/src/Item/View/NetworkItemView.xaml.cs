@@ -42,6 +42,12 @@ namespace Vector.HardwareConfigurator.ConfigurationInterface.Item.View
                 e.Handled = true;
                 Rename();
             }
+            // Escape unselects the item; an edit of its name keeps its own Escape.
+            else if (e.Key == Key.Escape)
+            {
+                e.Handled = true;
+                ((SelectableViewModel)DataContext).UnselectionCommand.Execute(null);
+            }
         }
 
         private void Rename()
