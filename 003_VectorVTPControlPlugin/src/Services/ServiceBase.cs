@@ -24,7 +24,7 @@ namespace Vector.VTP.ControlPlugin.Services
             // connection message recreates the proxy.
             Messenger.Default.Register<DeviceConnectionMessage>(this, HandleDeviceConnectionMessage);
 
-            // Covers services created after the device is already connected, when no NewConnection
+            // Covers services created after the device is already connected, when no ActiveConnectionChanged
             // message will come.
             RefreshConnection();
         }

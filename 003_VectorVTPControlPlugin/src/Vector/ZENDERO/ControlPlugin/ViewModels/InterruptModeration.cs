@@ -24,7 +24,7 @@ namespace Vector.VTP.ControlPlugin.ViewModels
         {
             get
             {
-                // Only PerformanceOn counts as enabled. Every other value of
+                // Only Enabled counts as enabled. Every other value of
                 // VInterruptModerationState gets the disabled label.
                 if (InterruptModerationState == VInterruptModerationState.Enabled)
                 {
