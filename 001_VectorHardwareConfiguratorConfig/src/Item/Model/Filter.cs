@@ -87,13 +87,14 @@ namespace Vector.HardwareConfigurator.ConfigurationInterface.Item.Model
         /// <param name="property">The property.</param>
         public void AddProperty(BasicFilterProperty property)
         {
-            // Properties are kept sorted by ascending type with at most one per type; a second
-            // property of an existing type replaces the first instead of being added.
             // A property that takes a port's filters past the byte budget is left out.
             if (!mFilterService.CanAddProperty(this, property))
             {
                 return;
             }
+
+            // Properties are kept sorted by ascending type with at most one per type; a second
+            // property of an existing type replaces the first instead of being added.
             if (!Contains(property.MyType))
             {
                 int index = 0;
