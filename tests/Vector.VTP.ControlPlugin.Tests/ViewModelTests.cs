@@ -27,6 +27,8 @@ namespace Vector.VTP.ControlPlugin.Tests
         /// <summary>Registers the run-time services of the locator for one session, as ViewModelLocator does.</summary>
         private static PlatformManagerService RegisterServices(ServiceSession session)
         {
+            // the view models post to the UI dispatcher: make it this test's thread, whichever thread ran a test before
+            DispatcherHelper.Reset();
             DispatcherHelper.Initialize();
             SimpleIoc.Default.Reset();
             ServiceLocator.SetLocatorProvider(() => SimpleIoc.Default);
