@@ -46,14 +46,7 @@ namespace VTPModule
 
         public int GetAdapterSettings(EthernetAdapterType adapter, out IpAdapterSettings settings)
         {
-            IpAdapterSettings result = null;
-            var status = Run(device =>
-            {
-                result = AdaptersOf(device)[adapter].Copy();
-                return StatusCode.SUCCESS;
-            });
-            settings = result;
-            return status;
+            return Read(device => AdaptersOf(device)[adapter].Copy(), out settings);
         }
 
         /// <summary>

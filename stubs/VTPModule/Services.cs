@@ -64,6 +64,21 @@ namespace VTPModule
                 return (int)call(device);
             }
         }
+
+        /// <summary>
+        /// Reads a value of the endpoint's device; the default value when the device is not reachable.
+        /// </summary>
+        private protected int Read<T>(Func<SimulatedDevice, T> read, out T value)
+        {
+            T result = default(T);
+            var status = Run(device =>
+            {
+                result = read(device);
+                return StatusCode.SUCCESS;
+            });
+            value = result;
+            return status;
+        }
     }
 
     /// <summary>
@@ -99,14 +114,7 @@ namespace VTPModule
 
         public int IsAdminPasswordSet(out bool isSet)
         {
-            var set = false;
-            var status = Run(device =>
-            {
-                set = !string.IsNullOrEmpty(device.AdminPassword);
-                return StatusCode.SUCCESS;
-            });
-            isSet = set;
-            return status;
+            return Read(device => !string.IsNullOrEmpty(device.AdminPassword), out isSet);
         }
 
         public int UnlockAdminAccess(string password)
@@ -134,26 +142,12 @@ namespace VTPModule
 
         public int IsAdminAccessUnlocked(out bool unlocked)
         {
-            var isUnlocked = false;
-            var status = Run(device =>
-            {
-                isUnlocked = device.AdminAccessUnlocked;
-                return StatusCode.SUCCESS;
-            });
-            unlocked = isUnlocked;
-            return status;
+            return Read(device => device.AdminAccessUnlocked, out unlocked);
         }
 
         public int GetAccessMask(out AccessMask accessMask)
         {
-            AccessMask mask = null;
-            var status = Run(device =>
-            {
-                mask = device.AccessMask.Copy();
-                return StatusCode.SUCCESS;
-            });
-            accessMask = mask;
-            return status;
+            return Read(device => device.AccessMask.Copy(), out accessMask);
         }
 
         /// <summary>
@@ -185,14 +179,7 @@ namespace VTPModule
 
         public int GetWiFiMode(out WiFiMode mode)
         {
-            var current = WiFiMode.None;
-            var status = Run(device =>
-            {
-                current = device.WiFiMode;
-                return StatusCode.SUCCESS;
-            });
-            mode = current;
-            return status;
+            return Read(device => device.WiFiMode, out mode);
         }
 
         public int SetWiFiMode(WiFiMode mode)
@@ -206,14 +193,7 @@ namespace VTPModule
 
         public int GetHotspotConfiguration(out WiFiHotspotConfiguration configuration)
         {
-            WiFiHotspotConfiguration hotspot = null;
-            var status = Run(device =>
-            {
-                hotspot = device.Hotspot.Copy();
-                return StatusCode.SUCCESS;
-            });
-            configuration = hotspot;
-            return status;
+            return Read(device => device.Hotspot.Copy(), out configuration);
         }
 
         public int SetHotspotConfiguration(WiFiHotspotConfiguration configuration, string password)
