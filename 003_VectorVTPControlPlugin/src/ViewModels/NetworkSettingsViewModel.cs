@@ -667,7 +667,7 @@ namespace Vector.VTP.ControlPlugin.ViewModels
             // Takes the 8 bytes of the 64-bit value, most significant first, joins them as hex
             // pairs and drops the first 6 characters, which are the two top bytes and their
             // dashes. For example 0x00001A2B3C4D5E6F gives "1A-2B-3C-4D-5E-6F".
-            return String.Join("-", Enumerable.Reverse(BitConverter.GetBytes(macAddress)).Select(b => b.ToString("X2"))).Substring(6);
+            return String.Join("-", BitConverter.GetBytes(macAddress).Reverse().Select(b => b.ToString("X2"))).Substring(6);
         }
 
         public string ConnectionStateToString(VNetworkConnectionState connectionState)
