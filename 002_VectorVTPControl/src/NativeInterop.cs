@@ -154,17 +154,17 @@ internal static unsafe class NativeInterop
         return nativeString != null ? new string(nativeString) : null;
     }
 
-    // Control event handler: vtable pointer, callback root, reference count (ControlEventHandler).
+    // Control event handler: callback root at +4, reference count at +8, 12 bytes in total.
     internal static void OnControlEvent(Vector.VTP.Control.ControlEventHandler* handler, VtpControl.VControlEvent controlEvent)
     {
         // The native event value is cast straight to the managed enum, so both must keep the same
         // numeric values.
-        GetCallback(&handler->mRoot).Invoke((Vector.VTP.Control.ControlEvent)controlEvent);
+        GetCallback((ji*)((byte*)handler + 4)).Invoke((Vector.VTP.Control.ControlEvent)controlEvent);
     }
 
     internal static ushort AddRef(Vector.VTP.Control.ControlEventHandler* handler)
     {
-        ushort* refCount = &handler->mRefCount;
+        ushort* refCount = (ushort*)((byte*)handler + 8);
         // The count is 16 bits and wraps at 65535. The value returned is the count before the
         // increment, not the new count.
         ushort previous = *refCount;
@@ -174,15 +174,15 @@ internal static unsafe class NativeInterop
 
     internal static ushort Release(Vector.VTP.Control.ControlEventHandler* handler)
     {
-        ushort* refCount = &handler->mRefCount;
+        ushort* refCount = (ushort*)((byte*)handler + 8);
         ushort remaining = (ushort)(*refCount - 1);
         *refCount = remaining;
         // On the last release the GCHandle is freed first, so the delegate becomes collectable.
-        // The native block is freed afterwards, and the handler pointer must not be used
+        // The 12-byte native block is freed afterwards, and the handler pointer must not be used
         // after this.
         if (remaining == 0)
         {
-            FreeCallback(&handler->mRoot);
+            FreeCallback((ji*)((byte*)handler + 4));
             FreeNative(handler, 12u);
             return 0;
         }
@@ -195,7 +195,7 @@ internal static unsafe class NativeInterop
     /// </summary>
     internal static void Destroy(Vector.VTP.Control.ControlEventHandler* handler)
     {
-        FreeCallback(&handler->mRoot);
+        FreeCallback((ji*)((byte*)handler + 4));
     }
 
     [SecuritySafeCritical]
@@ -305,15 +305,15 @@ internal static unsafe class NativeInterop
         return TimeZoneInfo.CreateCustomTimeZone(standardName, baseOffset, standardName, standardName);
     }
 
-    // Change notification handler: vtable pointer, callback root (ChangeNotificationHandler).
+    // Change notification handler: callback root at +4.
     internal static void Notify(Vector.VTP.Control.ChangeNotificationHandler* handler)
     {
-        GetCallback(&handler->mRoot).Invoke();
+        GetCallback((jy*)((byte*)handler + 4)).Invoke();
     }
 
     internal static void Destroy(Vector.VTP.Control.ChangeNotificationHandler* handler)
     {
-        FreeCallback(&handler->mRoot);
+        FreeCallback((jy*)((byte*)handler + 4));
     }
 
     [SecuritySafeCritical]
@@ -376,10 +376,10 @@ internal static unsafe class NativeInterop
         return (int)((x & 0xFFFFu) | 0x80070000u);
     }
 
-    // Installation progress handler: reference count in NativeInstallationProgressHandler.mRefCount.
+    // Installation progress handler: reference count at +20.
     internal static ushort AddRef(Vector.VTP.Control.NativeInstallationProgressHandler* handler)
     {
-        ushort* refCount = &handler->mRefCount;
+        ushort* refCount = (ushort*)((byte*)handler + 20);
         ushort previous = *refCount;
         *refCount = (ushort)(previous + 1);
         return previous;
@@ -429,7 +429,7 @@ internal static unsafe class NativeInterop
         return root;
     }
 
-    // Log notification handler: vtable pointer, callback root, reference count (LogNotificationHandler).
+    // Log notification handler: callback root at +4, reference count at +8, 12 bytes in total.
     internal static void OnLogEvent(Vector.VTP.Control.LogNotificationHandler* handler, VtpControl.VLogEvent* nativeEvent)
     {
         byte* data = (byte*)nativeEvent;
@@ -446,12 +446,12 @@ internal static unsafe class NativeInterop
         logEvent.mMessage = new string((sbyte*)(data + 212));
         // The managed LogEvent is fully built before the handler is invoked, so the handler never
         // reads native memory directly.
-        GetCallback(&handler->mRoot).Invoke(logEvent);
+        GetCallback((jx*)((byte*)handler + 4)).Invoke(logEvent);
     }
 
     internal static ushort AddRef(Vector.VTP.Control.LogNotificationHandler* handler)
     {
-        ushort* refCount = &handler->mRefCount;
+        ushort* refCount = (ushort*)((byte*)handler + 8);
         ushort previous = *refCount;
         *refCount = (ushort)(previous + 1);
         return previous;
@@ -459,12 +459,12 @@ internal static unsafe class NativeInterop
 
     internal static ushort Release(Vector.VTP.Control.LogNotificationHandler* handler)
     {
-        ushort* refCount = &handler->mRefCount;
+        ushort* refCount = (ushort*)((byte*)handler + 8);
         ushort remaining = (ushort)(*refCount - 1);
         *refCount = remaining;
         if (remaining == 0)
         {
-            FreeCallback(&handler->mRoot);
+            FreeCallback((jx*)((byte*)handler + 4));
             FreeNative(handler, 12u);
             return 0;
         }
@@ -473,7 +473,7 @@ internal static unsafe class NativeInterop
 
     internal static void Destroy(Vector.VTP.Control.LogNotificationHandler* handler)
     {
-        FreeCallback(&handler->mRoot);
+        FreeCallback((jx*)((byte*)handler + 4));
     }
 
     [SecuritySafeCritical]
@@ -498,7 +498,7 @@ internal static unsafe class NativeInterop
         return root;
     }
 
-    // Progress notification handler: vtable pointer, callback root, reference count (NativeProgressNotificationHandler).
+    // Progress notification handler: callback root at +8, reference count at +12, 16 bytes in total.
     internal static ushort AddRef(Vector.VTP.Control.NativeProgressNotificationHandler* handler)
     {
         ushort* refCount = &handler->mRefCount;
@@ -509,6 +509,8 @@ internal static unsafe class NativeInterop
 
     internal static ushort Release(Vector.VTP.Control.NativeProgressNotificationHandler* handler)
     {
+        // This handler's layout is shifted compared with the 12-byte handlers: the callback root
+        // is at +8, the count at +12, and the block is 16 bytes.
         ushort* refCount = &handler->mRefCount;
         ushort remaining = (ushort)(*refCount - 1);
         *refCount = remaining;

@@ -39,11 +39,11 @@ namespace Vector.VTP.Control
     /// <summary>Slot that native code fills with the adapter list before it reports 100%.</summary>
     public unsafe struct NativeNetworkAdapterList { public VtpControl.INetworkAdapterList* mNativeList; }
 
-    // Callback objects built on the managed side: a vtable pointer first (AddRef, Release, then the callback), then the root.
-    public unsafe struct ControlEventHandler { public void** mVtbl; public ji mRoot; public ushort mRefCount; }
-    public unsafe struct LogNotificationHandler { public void** mVtbl; public jx mRoot; public ushort mRefCount; }
-    public unsafe struct ChangeNotificationHandler { public void** mVtbl; public jy mRoot; }
-    public unsafe struct NativeInstallationProgressHandler { public void** mVtbl; public mf mRoot; public uint mReserved; public ushort mRefCount; }
+    // Callback objects built on the managed side; NativeInterop reads them at the byte offsets its comments give.
+    public struct ControlEventHandler { }
+    public struct LogNotificationHandler { }
+    public struct ChangeNotificationHandler { }
+    public struct NativeInstallationProgressHandler { }
     /// <summary>The IProgressNotificationHandler that 002 hands to every Start… call.</summary>
     public unsafe struct NativeProgressNotificationHandler { public void** mVtbl; public mg mRoot; public ushort mRefCount; }
 
