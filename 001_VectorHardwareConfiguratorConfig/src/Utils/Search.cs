@@ -15,7 +15,7 @@ namespace Vector.HardwareConfigurator.ConfigurationInterface.Utils
         #region Parents
 
         /// <summary>
-        /// Returns the nearest ancestor of type T, or null.
+        /// Returns the element itself or its nearest ancestor of type T, or null.
         /// </summary>
         public static T FindParent<T>(DependencyObject child) where T : DependencyObject
         {
@@ -23,11 +23,11 @@ namespace Vector.HardwareConfigurator.ConfigurationInterface.Utils
         }
 
         /// <summary>
-        /// Returns the nearest ancestor of type T with the given name (any name if null), or null.
+        /// Returns the element itself or its nearest ancestor of type T with the given name (any name if null), or null.
         /// </summary>
         public static T FindParent<T>(DependencyObject child, string name) where T : DependencyObject
         {
-            for (DependencyObject parent = GetParent(child); parent != null; parent = GetParent(parent))
+            for (DependencyObject parent = child; parent != null; parent = GetParent(parent))
             {
                 if (parent is T found && (name == null || (parent as FrameworkElement)?.Name == name))
                     return found;
