@@ -85,6 +85,18 @@ namespace Vector.HardwareConfigurator.ConfigurationInterface.Item.View
             }
         }
 
+        /// <summary>
+        /// Delete removes a layout port from its segment only; a dictionary port is kept, as its menu has no Delete.
+        /// </summary>
+        private void MainBorder_KeyDown(object sender, KeyEventArgs e)
+        {
+            if (e.Key == Key.Delete && !PortViewModel.IsInDictionary)
+            {
+                e.Handled = true;
+                PortViewModel.DeleteCommand.Execute(null);
+            }
+        }
+
         private void Rename()
         {
             // The template is applied by the ContentControl, so the text box is found in the

@@ -54,6 +54,18 @@ namespace Vector.HardwareConfigurator.ConfigurationInterface.Item.View
             }
         }
 
+        /// <summary>
+        /// Delete removes a layout segment only; a dictionary segment is kept, as its menu has no Delete.
+        /// </summary>
+        private void SegmentBorder_KeyDown(object sender, KeyEventArgs e)
+        {
+            if (e.Key == Key.Delete && !SegmentViewModel.IsInDictionary)
+            {
+                e.Handled = true;
+                SegmentViewModel.DeleteCommand.Execute(null);
+            }
+        }
+
         private void Rename()
         {
             // Same template lookup as the selection border; First() throws before the template is
