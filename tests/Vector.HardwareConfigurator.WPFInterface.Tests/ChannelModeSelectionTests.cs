@@ -9,8 +9,8 @@ using Xunit;
 namespace Vector.HardwareConfigurator.WPFInterface.Tests
 {
     /// <summary>
-    /// The channel modes of a physical port: picking the mode a configuration names, falling back
-    /// to the first, undoing a choice, and lowering a speed the PHY cannot run.
+    /// The channel modes of a physical port: picking the mode a configuration names (a BASEBP connector
+    /// takes the DSUB mode), falling back to the first, undoing a choice, and lowering a speed the PHY cannot run.
     /// </summary>
     public class ChannelModeSelectionTests
     {
@@ -36,6 +36,19 @@ namespace Vector.HardwareConfigurator.WPFInterface.Tests
             modes.CancelLastChanges();
             Assert.Same(slave1000, modes.ItemSelected);
             Assert.Equal(2, modes.ItemSource.Count);
+        }
+
+        [Fact]
+        public void SelectItem_ABaseBPConnector_TakesTheDSUBMode()
+        {
+            var slave1000 = new VChannelMode(Automotive, true, SpeedType.GSbMau, BrClockType.Slave);
+            var modes = new MyChannelModeCollection(null);
+            modes.AddItem(new VChannelMode(Automotive, true, SpeedType.Speed100MB, BrClockType.Master));
+            modes.AddItem(slave1000);
+
+            modes.SelectItem(SpeedType.GSbMau, ConnectorType.BASEBP, BrClockType.Slave, AutoNegotiationCapability.AutoNegotiationSpeed);
+
+            Assert.Same(slave1000, modes.ItemSelected);
         }
 
         [Fact]

@@ -153,6 +153,34 @@ namespace Vector.HardwareConfigurator.WPFInterface.Tests
         }
 
         [Fact]
+        public void LayoutEditing_ASegmentMovedToAnotherNetwork_KeepsItsPorts()
+        {
+            var switch1 = mRoot.LayoutService.Segments.Single();
+            var ports = switch1.Ports.ToList();
+            mRoot.LayoutService.AddSegment(new DirectLink("Link1"), null);
+            var other = mRoot.LayoutService.Networks.Last();
+
+            mRoot.LayoutService.AddSegment(switch1, other);
+
+            Assert.Same(other, mRoot.LayoutService.Networks.Single());
+            Assert.Equal(ports, switch1.Ports);
+            Assert.All(ports, port => Assert.Same(switch1, port.LinkedToSegment));
+        }
+
+        [Fact]
+        public void AddToSegment_TheDictionarysVirtualPort_AddsACopyEachTime()
+        {
+            var dictionaryPort = mRoot.PanelsViewModel.PortDictVm.VirtualPortViewModels.Single();
+            var switch1 = mRoot.LayoutService.Segments.Single();
+
+            dictionaryPort.AddCommand.Execute(switch1);
+            dictionaryPort.AddCommand.Execute(switch1);
+
+            Assert.Equal(3, switch1.VirtualPorts.Count);
+            Assert.DoesNotContain(dictionaryPort.Port, switch1.VirtualPorts);
+        }
+
+        [Fact]
         public void NewConfiguration_EmptiesTheLayout()
         {
             mMain.NewConfigurationCommand.Execute(null);

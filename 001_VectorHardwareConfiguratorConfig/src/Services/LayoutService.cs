@@ -125,6 +125,7 @@ namespace Vector.HardwareConfigurator.ConfigurationInterface.Services
         {
             // A segment without a network is new and counts against the limit; one in another
             // network is removed first, which removes its ports, so they must be added again.
+            List<Port> ports = new List<Port>();
             if (segment.Network == null)
             {
                 if (this.SegmentsCount() >= MaxAvailableSegments) { return false; }
@@ -133,6 +134,7 @@ namespace Vector.HardwareConfigurator.ConfigurationInterface.Services
                 return false;
             else
             {
+                ports.AddRange(segment.Ports);
                 RemoveSegment(segment);
             }
 
@@ -147,6 +149,12 @@ namespace Vector.HardwareConfigurator.ConfigurationInterface.Services
             }
 
             segment.LinkToNetwork(network);
+            // The ports' uplinks were off while they were in the segment: they go off again without asking.
+            foreach (Port port in ports)
+            {
+                if (port is PhysicalPort pp) { AddPort(pp, segment, true); }
+                else { AddPort((VirtualPort)port, segment); }
+            }
             mLoggerService.WriteLine(Singleton<Properties.STRResourceManager>.Instance.GetString(Properties.Resources.SegmentAdded, segment is Vector.HardwareConfigurator.ConfigurationInterface.Item.Model.Switch ? "Switch" : "Direct Link", segment.Name, network.Name));
             mSelectionService.Select(segment);
             SegmentAdded?.Invoke(this, segment);

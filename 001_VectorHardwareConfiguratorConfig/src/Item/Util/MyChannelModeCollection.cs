@@ -134,14 +134,16 @@ namespace Vector.HardwareConfigurator.ConfigurationInterface.Item.Util
             if (autoNegotiation == AutoNegotiationCapability.AutoNegotiationSpeed)
             {
                 item = ItemSource.FirstOrDefault(a =>
-                                 (a.Connector == Connector) &&
+                                 ((a.Connector == Connector) || 
+                                 ((a.Connector == ConnectorType.DSUB) && (Connector == ConnectorType.BASEBP))) &&
                                  a.MasterSlave == masterSlave &&
                                  a.Speed == speed);
             }
             else
             {
                 item = ItemSource.FirstOrDefault(a =>
-                                        (a.Connector == Connector) &&
+                                        ((a.Connector == Connector) || 
+                                        ((a.Connector == ConnectorType.DSUB) && (Connector == ConnectorType.BASEBP))) && 
                                         a.MasterSlave == masterSlave && 
                                         a.Speed == speed && 
                                         a.AutoNegotiation == autoNegotiation);

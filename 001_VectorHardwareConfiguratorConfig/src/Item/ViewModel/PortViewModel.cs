@@ -150,14 +150,15 @@ namespace Vector.HardwareConfigurator.ConfigurationInterface.Item.ViewModel
          mAddCommand ?? (mAddCommand = new RelayCommand<Segment>(segment =>
             {
                // Physical ports pass false as the third AddPort argument, as the drop handlers in
-               // SegmentViewModel do. A port of any other type does nothing.
+               // SegmentViewModel do. The dictionary's virtual port adds a copy, as its drag does.
+               // A port of any other type does nothing.
                if (Port is PhysicalPort)
                {
                   mLayoutService.AddPort((PhysicalPort)Port, segment, false);
                }
                else if (Port is VirtualPort)
                {
-                  mLayoutService.AddPort((VirtualPort)Port, segment);
+                  mLayoutService.AddPort(IsInDictionary ? new VirtualPort((VirtualPort)Port) : (VirtualPort)Port, segment);
                }
             }));
 
