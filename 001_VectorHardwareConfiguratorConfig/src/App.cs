@@ -1,5 +1,4 @@
 using System;
-using System.Linq;
 using System.Windows;
 using Vector.HardwareConfigurator.ConfigurationCommon;
 using Vector.HardwareConfigurator.ConfigurationInterface.Dialog;
@@ -24,14 +23,14 @@ namespace Vector.HardwareConfigurator.ConfigurationInterface
         {
             base.OnStartup(e);
 
-            StartArguments arguments = StartArguments.Parse(e.Args, hwType => new XlApiService().ToHwTypeNum(hwType) != XL_HWTYPE.XlHwTypeUndefined);
+            IXlApiService xlApiService = new XlApiService();
+            StartArguments arguments = StartArguments.Parse(e.Args, hwType => xlApiService.ToHwTypeNum(hwType) != XL_HWTYPE.XlHwTypeUndefined);
             if (arguments.Error != null)
             {
                 Stop(arguments.Error);
                 return;
             }
 
-            IXlApiService xlApiService = CreateStandInDevices(arguments);
             if (arguments.Mode == StartArguments.StartMode.ConfigurationSet)
             {
                 new SelectDevice(CompositionRoot.CreateConfigurationSetMapping(xlApiService, arguments.Files), xlApiService).ShowDialog();
@@ -63,26 +62,6 @@ namespace Vector.HardwareConfigurator.ConfigurationInterface
         {
             new DialogService(() => null).ShowErrorPopUp(error);
             Shutdown();
-        }
-
-        /// <summary>
-        /// The XL driver is a stand-in here (stubs/): the devices the arguments name are the ones connected.
-        /// </summary>
-        private static IXlApiService CreateStandInDevices(StartArguments arguments)
-        {
-            var xlApiService = new XlApiService();
-            switch (arguments.Mode)
-            {
-                case StartArguments.StartMode.Device:
-                    return new XlApiService(new XlDevice(xlApiService.ToHwTypeNum(arguments.HardwareType), arguments.HardwareIndex, arguments.SerialNumber));
-                case StartArguments.StartMode.DeviceWithFile:
-                    return new XlApiService(new XlDevice(XL_HWTYPE.VN5640, 0, arguments.SerialNumber));
-                default:
-                    return new XlApiService(arguments.Files.Select(CompositionRoot.ReadInterfaceConfiguration)
-                                                           .Where(configuration => configuration != null)
-                                                           .Select((configuration, index) => new XlDevice(xlApiService.ToHwTypeNum(configuration.GetType().Name), index, configuration.SerialNumber))
-                                                           .ToArray());
-            }
         }
     }
 }

@@ -1,7 +1,9 @@
 // Stand-in for the XL driver and the interface devices behind IXlApiService: a plain stand-in
-// device kept in memory. It is no driver; it lets the configuration program run.
+// device kept in memory, the connected ones listed in ConnectedDevices.txt. It is no driver; it lets the
+// configuration program run.
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using Google.Protobuf;
 using Vector.HardwareConfigurator.XLApi;
@@ -60,7 +62,23 @@ namespace Vector.HardwareConfigurator.ConfigurationCommon
     /// </summary>
     public class XlApiService : IXlApiService
     {
+        /// <summary>The settings file beside this assembly that lists the connected devices.</summary>
+        private const string DevicesFile = "ConnectedDevices.txt";
+
         private readonly List<XlDevice> mDevices;
+
+        /// <summary>
+        /// The connected devices are those of <see cref="DevicesFile"/>: one a line, type, index and serial
+        /// number separated by commas; lines starting with # are comments.
+        /// </summary>
+        public XlApiService()
+            : this(File.ReadAllLines(Path.Combine(Path.GetDirectoryName(typeof(XlApiService).Assembly.Location), DevicesFile))
+                       .Where(line => !string.IsNullOrWhiteSpace(line) && !line.StartsWith("#"))
+                       .Select(line => line.Split(','))
+                       .Select(fields => new XlDevice((XL_HWTYPE)Enum.Parse(typeof(XL_HWTYPE), fields[0].Trim()), int.Parse(fields[1]), int.Parse(fields[2])))
+                       .ToArray())
+        {
+        }
 
         public XlApiService(params XlDevice[] devices)
         {
