@@ -148,7 +148,7 @@ namespace Vector.VTP.ControlPlugin
         private void ApplicationGrid_BeginningEdit(object sender, DataGridBeginningEditEventArgs e)
         {
             var application = e.Row.Item as Application;
-            e.Cancel = application == null || !application.IsEditable;
+            e.Cancel = application == null || application.Type != ApplicationType.UserDefined;
         }
 
         /// <summary>
@@ -177,7 +177,7 @@ namespace Vector.VTP.ControlPlugin
         private void ApplicationGrid_ContextMenuOpening(object sender, ContextMenuEventArgs e)
         {
             var application = ApplicationGrid.SelectedItem as Application;
-            ApplicationGrid.ContextMenu = ViewModel.GetContextMenuApplicationNode(application != null && application.IsEditable);
+            ApplicationGrid.ContextMenu = ViewModel.GetContextMenuApplicationNode(application != null && application.Type == ApplicationType.UserDefined);
         }
 
         #endregion
