@@ -7,7 +7,7 @@ using System.Runtime.CompilerServices;
 using System.Windows.Input;
 using System.Xml;
 using GalaSoft.MvvmLight;
-using GalaSoft.MvvmLight.Command;
+using GalaSoft.MvvmLight.CommandWpf;
 using Vector.VTP.ControlPlugin.Properties;
 using Vector.VTP.ControlPlugin.Services;
 using VTPModule;
