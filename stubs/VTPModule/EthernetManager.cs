@@ -1,6 +1,6 @@
 // Stand-in for the device's ethernet manager RPC service (IDL namespace VTPModule: EthernetManager
-// with its data class); not the device's service. Added by H4 for the plug-in's
-// EthernetManagerService. It keeps the IP settings of the LAN and the WiFi adapter of the in-memory
+// with its data class); not the device's service.
+// It keeps the IP settings of the LAN and the WiFi adapter of the in-memory
 // SimulatedDevice of the proxy's endpoint.
 namespace VTPModule
 {
