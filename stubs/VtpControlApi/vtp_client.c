@@ -200,15 +200,22 @@ static HRESULT_T c_get_assignments(void *s, IAppChannelAssignmentList **list)
     LOCKED(*list = reclist_new(&kAssignListVtbl, g_device.assignments, (uint32_t)g_device.assignmentCount, sizeof(VAppChannelAssignment)));
     return *list ? VTP_S_OK : VTP_E_OUTOFMEMORY;
 }
+/* a row written without hardware (HwType Undef) clears the row: the device keeps no row that has no hardware */
 static HRESULT_T c_set_assignment(void *s, const VAppChannelAssignment *assignment)
 {
     VAppChannelAssignment *row;
+    int clear;
     CHECK_PTR(assignment);
     if (assignment_check(assignment) < 0) return VTP_E_INVALIDARG;
+    clear = assignment->HwType == VXlHw_Undef;
     dev_lock();
-    if ((row = assignment_row(assignment->AppName, assignment->BusType, assignment->AppChannelIdx, 1))) *row = *assignment;
+    row = assignment_row(assignment->AppName, assignment->BusType, assignment->AppChannelIdx, !clear);
+    if (row && clear) {   /* the later rows move up one */
+        g_device.assignmentCount--;
+        memmove(row, row + 1, (size_t)(g_device.assignments + g_device.assignmentCount - row) * sizeof *row);
+    } else if (row) *row = *assignment;
     dev_unlock();
-    return row ? VTP_S_OK : VTP_E_OUTOFMEMORY;
+    return row || clear ? VTP_S_OK : VTP_E_OUTOFMEMORY;
 }
 static HRESULT_T c_set_max_channels(void *s, const uint16_t *appName, const uint16_t *busName, uint32_t maxChannels)
 {
@@ -224,9 +231,7 @@ static HRESULT_T c_set_max_channels(void *s, const uint16_t *appName, const uint
             VAppChannelAssignment *a = &g_device.assignments[i];
             if (strcmp(a->AppName, app) || a->BusType != bit || a->AppChannelIdx < maxChannels) g_device.assignments[kept++] = *a;
         }
-        g_device.assignmentCount = kept;
-        for (uint32_t i = 0; i < maxChannels; i++)
-            if (!assignment_row(app, bit, i, 1)) { hr = VTP_E_OUTOFMEMORY; break; }
+        g_device.assignmentCount = kept;   /* the channels below the maximum keep their rows; none are made without hardware */
         dev_unlock();
     }
     free(app); free(bus);
@@ -313,7 +318,7 @@ static HRESULT_T c_import(void *s, const uint16_t *text)
             hr = VTP_E_INVALIDARG;
         a->BusType = bus_from_name(bus); a->AppChannelIdx = (uint32_t)idx; a->HwType = (int32_t)type;
         a->HwIndex = (uint32_t)index; a->HwChannel = (uint32_t)channel;
-        if (hr >= 0 && (hr = assignment_check(a)) >= 0) count++;
+        if (hr >= 0 && (hr = assignment_check(a)) >= 0 && a->HwType != VXlHw_Undef) count++;   /* rows without hardware are not kept */
         p = end + 1;
     }
     if (hr >= 0)
@@ -392,12 +397,28 @@ static HRESULT_T write_file(const char *path, const void *data, size_t size)
     if (fclose(f) != 0 || written != size) return VTP_E_FAIL;
     return VTP_S_OK;
 }
+/* one tool: <dir>/<folder>/<exe>, a placeholder file with the given text */
+static HRESULT_T write_tool(const char *dir, const char *folder, const char *exe, const char *text, size_t size)
+{
+    char *path = NULL;
+    HRESULT_T hr;
+    if (asprintf(&path, "%s/%s", dir, folder) < 0) return VTP_E_OUTOFMEMORY;
+    hr = mkdir(path, 0777) == 0 || errno == EEXIST ? VTP_S_OK : VTP_HRESULT_FROM_ERRNO(errno);
+    free(path);
+    if (hr < 0) return hr;
+    if (asprintf(&path, "%s/%s/%s", dir, folder, exe) < 0) return VTP_E_OUTOFMEMORY;
+    hr = write_file(path, text, size);
+    free(path);
+    return hr;
+}
+/* the tools go where the plug-in looks for them (its ChannelMappingV3HwConfigEth/TsFolderName and
+   …ExeName under the target folder); each is a placeholder that names the device's hardware */
 static HRESULT_T c_download_tools(void *s, const uint16_t *folder)
 {
     struct stat st;
     HRESULT_T hr;
     CHECK_PTR(folder);
-    char *dir = w_to_utf8(folder), *path = NULL, *text = NULL;
+    char *dir = w_to_utf8(folder), *text = NULL;
     size_t size = 0;
     if (!*dir || stat(dir, &st) != 0 || !S_ISDIR(st.st_mode)) { free(dir); return (HRESULT_T)0x80070003; }
     FILE *f = open_memstream(&text, &size);
@@ -408,9 +429,9 @@ static HRESULT_T c_download_tools(void *s, const uint16_t *folder)
                 g_device.xlDevices[i].hwIndex, g_device.xlDevices[i].channelCount);
     dev_unlock();
     fclose(f);
-    if (asprintf(&path, "%s/V3HWConfigTools.txt", dir) < 0) path = NULL;
-    hr = path ? write_file(path, text, size) : VTP_E_OUTOFMEMORY;
-    free(path); free(text); free(dir);
+    hr = write_tool(dir, "Ethernet Configuration", "ETH_Configuration.exe", text, size);
+    if (hr >= 0) hr = write_tool(dir, "Time Synchronization", "TS_Configuration.exe", text, size);
+    free(text); free(dir);
     return hr;
 }
 

@@ -150,11 +150,14 @@ static void add_app(const char *id, const char *name, int hidden, int partition,
     a_copy(r->Value, sizeof r->Value, folder);
 }
 
-static void add_xl_channel(uint32_t device, uint32_t hwChannel, uint32_t busType, const char *trx)
+/* bus-active capabilities: the bus-type bits with the active bits (bus type << 16); tools: capability
+   bit 36 offers the Ethernet configuration tool, bit 37 the time synchronization tool */
+static void add_xl_channel(uint32_t device, uint32_t hwChannel, uint32_t busType, const char *trx, uint64_t tools)
 {
     s_xl_channel_drv_config_int *c = &g_device.xlChannels[g_device.xlChannelCount];
     c->hwChannel = hwChannel; c->channelIndex = (uint32_t)g_device.xlChannelCount++; c->deviceIndex = device;
-    c->busType = busType; c->channelCapabilities = busType; c->channelBusActiveCapabilities = (uint64_t)busType << 16;
+    c->busType = busType; c->channelCapabilities = busType | tools;
+    c->channelBusActiveCapabilities = busType | (uint64_t)busType << 16;
     c->connectedBusType = busType; c->interfaceVersion = 3; c->currentlyAvailableTimestamps = 1;
     a_copy(c->trxName, sizeof c->trxName, trx);
     g_device.xlDevices[device].channelCount++;
@@ -191,10 +194,11 @@ static void device_init(void)
     a_copy(d->name, sizeof d->name, "VTP device");
     d->driverVersion = (VVersionInfo){ 1, 0, 0, 0 }; d->fwVersion = (VVersionInfo){ 1, 0, 0, 0 };
     d->channelStartIndex = (uint32_t)g_device.xlChannelCount;
-    add_xl_channel(1, 0, VXlBus_Can, "On-board CAN");
-    add_xl_channel(1, 1, VXlBus_Can, "On-board CAN");
-    add_xl_channel(1, 2, VXlBus_Lin, "On-board LIN");
-    add_xl_channel(1, 3, VXlBus_Ethernet, "On-board Ethernet");
+    add_xl_channel(1, 0, VXlBus_Can, "On-board CAN", 0);
+    add_xl_channel(1, 1, VXlBus_Can, "On-board CAN", 0);
+    add_xl_channel(1, 2, VXlBus_Lin, "On-board LIN", 0);
+    add_xl_channel(1, 3, VXlBus_Ethernet, "On-board Ethernet", 1ull << 36);
+    add_xl_channel(1, 4, VXlBus_Ethernet, "On-board Ethernet (time sync)", 1ull << 37);
     add_assignment("CANoe", VXlBus_Can, 0, VXlHw_VtpDevice, 0);
     add_assignment("CANoe", VXlBus_Can, 1, VXlHw_VtpDevice, 1);
 }
