@@ -118,7 +118,7 @@ static HRESULT_T c_os(void *s, VOsInformation *info)
 static HRESULT_T c_hardware(void *s, uint32_t *serial, uint32_t *article, int32_t *type)
 {
     CHECK_PTR(serial && article && type);
-    LOCKED((*serial = g_device.serial, *article = g_device.article, *type = g_device.hardwareType));
+    LOCKED((*serial = g_device.serial, *article = g_device.article, *type = client_hardware_type(s)));
     return VTP_S_OK;
 }
 

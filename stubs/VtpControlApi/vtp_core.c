@@ -482,6 +482,13 @@ HRESULT_T CreateControlServiceClient(IControlServiceConnection *connection, ICon
     return VTP_S_OK;
 }
 
+/* under the lock: the hardware type a USB connection names (its hwType), the device's own type otherwise */
+int32_t client_hardware_type(const void *client)
+{
+    const VtpConnectionInfo *info = ((const VtpClient *)client)->connection->info;
+    return info->type == VConnectionType_Usb && info->hwType > VHW_VNONE && info->hwType <= VHW_VN89XX ? (int32_t)info->hwType : g_device.hardwareType;
+}
+
 HRESULT_T CreateVtpApplicationSetupInfo(IVtpApplicationSetupInfo **setupInfo)
 {
     if (!setupInfo) return VTP_E_POINTER;

@@ -109,5 +109,6 @@ typedef struct VtpSetup {
 void setup_destroy(void *self);
 HRESULT_T app_install(IVtpApplicationSetupInfo *setup, IProgressNotificationHandler *handler);
 extern const IControlServiceClientVtbl kClientVtbl;
+int32_t client_hardware_type(const void *client);   /* under the lock */
 
 #endif
