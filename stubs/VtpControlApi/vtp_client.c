@@ -175,7 +175,7 @@ static const char *bus_name(uint32_t bit)
     return NULL;
 }
 
-/* under the lock: the row of (app, bus, index), made when asked */
+/* under the lock: the row of (app, bus, index), made when asked as a row of the application's configuration */
 static VAppChannelAssignment *assignment_row(const char *app, uint32_t bus, uint32_t index, int make)
 {
     for (int i = 0; i < g_device.assignmentCount; i++) {
@@ -186,7 +186,7 @@ static VAppChannelAssignment *assignment_row(const char *app, uint32_t bus, uint
     VAppChannelAssignment *a = &g_device.assignments[g_device.assignmentCount++];
     memset(a, 0, sizeof *a);
     a_copy(a->AppName, sizeof a->AppName, app);
-    a->BusType = bus; a->AppChannelIdx = index; a->HwType = VXlHw_Undef;
+    a->BusType = bus; a->AppChannelIdx = index; a->HwType = VXlHw_Application_Configuration;
     return a;
 }
 static HRESULT_T assignment_check(const VAppChannelAssignment *a)
@@ -200,22 +200,17 @@ static HRESULT_T c_get_assignments(void *s, IAppChannelAssignmentList **list)
     LOCKED(*list = reclist_new(&kAssignListVtbl, g_device.assignments, (uint32_t)g_device.assignmentCount, sizeof(VAppChannelAssignment)));
     return *list ? VTP_S_OK : VTP_E_OUTOFMEMORY;
 }
-/* a row written without hardware (HwType Undef) clears the row: the device keeps no row that has no hardware */
+/* a row written without hardware (HwType Undef) keeps no hardware: it goes back to the application's configuration */
 static HRESULT_T c_set_assignment(void *s, const VAppChannelAssignment *assignment)
 {
     VAppChannelAssignment *row;
-    int clear;
     CHECK_PTR(assignment);
     if (assignment_check(assignment) < 0) return VTP_E_INVALIDARG;
-    clear = assignment->HwType == VXlHw_Undef;
     dev_lock();
-    row = assignment_row(assignment->AppName, assignment->BusType, assignment->AppChannelIdx, !clear);
-    if (row && clear) {   /* the later rows move up one */
-        g_device.assignmentCount--;
-        memmove(row, row + 1, (size_t)(g_device.assignments + g_device.assignmentCount - row) * sizeof *row);
-    } else if (row) *row = *assignment;
+    if ((row = assignment_row(assignment->AppName, assignment->BusType, assignment->AppChannelIdx, 1))) *row = *assignment;
+    if (row && row->HwType == VXlHw_Undef) row->HwType = VXlHw_Application_Configuration;
     dev_unlock();
-    return row || clear ? VTP_S_OK : VTP_E_OUTOFMEMORY;
+    return row ? VTP_S_OK : VTP_E_OUTOFMEMORY;
 }
 static HRESULT_T c_set_max_channels(void *s, const uint16_t *appName, const uint16_t *busName, uint32_t maxChannels)
 {
@@ -231,7 +226,9 @@ static HRESULT_T c_set_max_channels(void *s, const uint16_t *appName, const uint
             VAppChannelAssignment *a = &g_device.assignments[i];
             if (strcmp(a->AppName, app) || a->BusType != bit || a->AppChannelIdx < maxChannels) g_device.assignments[kept++] = *a;
         }
-        g_device.assignmentCount = kept;   /* the channels below the maximum keep their rows; none are made without hardware */
+        g_device.assignmentCount = kept;
+        for (uint32_t i = 0; i < maxChannels; i++)
+            if (!assignment_row(app, bit, i, 1)) { hr = VTP_E_OUTOFMEMORY; break; }
         dev_unlock();
     }
     free(app); free(bus);
@@ -318,7 +315,8 @@ static HRESULT_T c_import(void *s, const uint16_t *text)
             hr = VTP_E_INVALIDARG;
         a->BusType = bus_from_name(bus); a->AppChannelIdx = (uint32_t)idx; a->HwType = (int32_t)type;
         a->HwIndex = (uint32_t)index; a->HwChannel = (uint32_t)channel;
-        if (hr >= 0 && (hr = assignment_check(a)) >= 0 && a->HwType != VXlHw_Undef) count++;   /* rows without hardware are not kept */
+        if (a->HwType == VXlHw_Undef) a->HwType = VXlHw_Application_Configuration;   /* as c_set_assignment */
+        if (hr >= 0 && (hr = assignment_check(a)) >= 0) count++;
         p = end + 1;
     }
     if (hr >= 0)
