@@ -7,6 +7,7 @@ using GalaSoft.MvvmLight.Ioc;
 using GalaSoft.MvvmLight.Threading;
 using Vector.VTP.Control;
 using Vector.VTP.ControlPlugin.Services;
+using Vector.VTP.ControlPlugin.Services.Models;
 using Vector.VTP.ControlPlugin.ViewModels;
 using Xunit;
 
@@ -156,6 +157,32 @@ namespace Vector.VTP.ControlPlugin.Tests
                 return new ApplicationFacade(owner, a.ApplicationId, a.DisplayName, a.ApplicationVersion, a.IsActive, running.Any(), a.IsExclusive,
                     a.AppInstallPartition == VInstallationPartition.User, a.PluginInformation.Exists, a.ListOfAvailableExecutables, running.SingleOrNull());
             }).ToList();
+        }
+
+        [Fact]
+        public void ChannelMappingAssignsCanOntoACanChannelWithoutWarningAndKeepsADeletedAssignmentDeletedAfterApply()
+        {
+            // WPF registers the pack scheme of the tree's images; Mono has no WPF
+            if (!UriParser.IsKnownScheme("pack")) { UriParser.Register(new GenericUriParser(GenericUriParserOptions.GenericAuthority), "pack", -1); }
+            // no window service: the wrong-bus warning, which asks it, would end the test
+            SimpleIoc.Default.Reset();
+            ServiceLocator.SetLocatorProvider(() => SimpleIoc.Default);
+            var viewModel = new ChannelMappingViewModel { ControlServiceClient = Device.Client };
+            viewModel.GetApplicationConfig();
+            var channels = viewModel.NodeList.Single().TreeNodeChildren.Cast<ChannelNode>().ToList();
+            var canoeCan1 = viewModel.AssignmentList.Single(a => a.ApplicationName == "CANoe" && a.BusType == VXlBusType.XlBusTypeCan && a.AssignmentNumber == 1);
+
+            viewModel.AppChannelEntryUpdate(channels[1], canoeCan1);
+            viewModel.SetApplicationConfig();
+            var assigned = viewModel.AssignmentList.Single(a => a.ApplicationName == "CANoe" && a.BusType == VXlBusType.XlBusTypeCan && a.AssignmentNumber == 1);
+            Assert.Equal(channels[1].Index, assigned.ParentChannel.Index);
+
+            viewModel.SelectedItemTreeView = assigned;
+            // the tree's "Delete" menu item (its handler names WPF's RoutedEventArgs, which the test cannot name)
+            typeof(ChannelMappingViewModel).GetMethod("DeleteSingleAppChannelEntry_Click").Invoke(viewModel, new object[] { null, null });
+            viewModel.SetApplicationConfig();
+            Assert.Null(viewModel.AssignmentList.Single(a => a.ApplicationName == "CANoe" && a.BusType == VXlBusType.XlBusTypeCan && a.AssignmentNumber == 1).ParentChannel);
+            Assert.Single(viewModel.NodeList);
         }
     }
 }
