@@ -170,18 +170,19 @@ namespace Vector.VTP.ControlPlugin.Tests
             var viewModel = new ChannelMappingViewModel { ControlServiceClient = Device.Client };
             viewModel.GetApplicationConfig();
             var channels = viewModel.NodeList.Single().TreeNodeChildren.Cast<ChannelNode>().ToList();
-            var canoeCan1 = viewModel.AssignmentList.Single(a => a.ApplicationName == "CANoe" && a.BusType == VXlBusType.XlBusTypeCan && a.AssignmentNumber == 1);
+            // CANoe CAN 1, as the list holds it after each refresh
+            Func<AssignmentNode> canoeCan1 = () => viewModel.AssignmentList.Single(a => a.ApplicationName == "CANoe" && a.BusType == VXlBusType.XlBusTypeCan && a.AssignmentNumber == 1);
 
-            viewModel.AppChannelEntryUpdate(channels[1], canoeCan1);
+            viewModel.AppChannelEntryUpdate(channels[1], canoeCan1());
             viewModel.SetApplicationConfig();
-            var assigned = viewModel.AssignmentList.Single(a => a.ApplicationName == "CANoe" && a.BusType == VXlBusType.XlBusTypeCan && a.AssignmentNumber == 1);
+            var assigned = canoeCan1();
             Assert.Equal(channels[1].Index, assigned.ParentChannel.Index);
 
             viewModel.SelectedItemTreeView = assigned;
             // the tree's "Delete" menu item (its handler names WPF's RoutedEventArgs, which the test cannot name)
             typeof(ChannelMappingViewModel).GetMethod("DeleteSingleAppChannelEntry_Click").Invoke(viewModel, new object[] { null, null });
             viewModel.SetApplicationConfig();
-            Assert.Null(viewModel.AssignmentList.Single(a => a.ApplicationName == "CANoe" && a.BusType == VXlBusType.XlBusTypeCan && a.AssignmentNumber == 1).ParentChannel);
+            Assert.Null(canoeCan1().ParentChannel);
             Assert.Single(viewModel.NodeList);
         }
     }
