@@ -262,4 +262,31 @@ namespace Vector.HardwareConfigurator.ConfigurationInterface.Utils
             return null;
         }
     }
+
+    /// <summary>
+    /// Joins the bound lists, in their order, into one list of choices that follows their changes;
+    /// a port's blank VLAN entry and its network's valid VLANs make the choices of Default and ForceTagging.
+    /// </summary>
+    public sealed class CollectionsToCompositeConverter : IMultiValueConverter
+    {
+        public object Convert(object[] values, Type targetType,
+            object parameter, System.Globalization.CultureInfo culture)
+        {
+            var choices = new CompositeCollection();
+            foreach (var value in values)
+            {
+                if (value is System.Collections.IEnumerable collection)
+                {
+                    choices.Add(new CollectionContainer() { Collection = collection });
+                }
+            }
+            return choices;
+        }
+
+        public object[] ConvertBack(object value, Type[] targetTypes,
+            object parameter, System.Globalization.CultureInfo culture)
+        {
+            return null;
+        }
+    }
 }
