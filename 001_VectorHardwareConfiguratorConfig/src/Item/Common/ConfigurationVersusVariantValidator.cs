@@ -155,7 +155,7 @@ namespace Vector.HardwareConfigurator.ConfigurationInterface.Item.Common
                         if (portRef != null)
                         {
                             if (!AreXMLChannelAttributesCompatibleWithDeviceChannelAttributes(channel,
-                                                                                             variant.Channels.Where(x => x.PortID == XMLChannelPortNumber).FirstOrDefault(),
+                                                                                             variant == null ? null : variant.Channels.Where(x => x.PortID == XMLChannelPortNumber).FirstOrDefault(),
                                                                                              out error))
                             {
 
