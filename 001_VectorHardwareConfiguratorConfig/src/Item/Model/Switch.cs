@@ -76,6 +76,9 @@ namespace Vector.HardwareConfigurator.ConfigurationInterface.Item.Model
         /// </summary>
         public Switch(Switch src) : base(src)
         {
+            mSwitchMode = src.mSwitchMode;
+            mForwardGPTP = src.mForwardGPTP;
+            SwitchFrameForwardType = src.SwitchFrameForwardType;
         }
         #endregion
 
