@@ -50,6 +50,7 @@ namespace Vector.HardwareConfigurator.ConfigurationInterface.Item.Util
         internal void Update(FilterDirection value)
         {
             base.Update(value);
+            Direction = value.Direction;
         }
 
         public override string ToString()
