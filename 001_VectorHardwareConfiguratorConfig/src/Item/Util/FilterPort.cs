@@ -34,18 +34,20 @@ namespace Vector.HardwareConfigurator.ConfigurationInterface.Item.Util
         }
 
         /// <summary>
-        /// MyNetwork is not copied by either copy constructor, so copies show an empty network in
+        /// MyNetwork is copied by both copy constructors, so copies show the same network in
         /// Name.
         /// </summary>
         public FilterPort(FilterPort src, Filter owner) : base(src, owner)
         {
             MyPort = src.MyPort;
+            MyNetwork = src.MyNetwork;
             IsActiv = src.IsActiv;
         }
 
         public FilterPort(FilterPort src) : base(src)
         {
             MyPort = src.MyPort;
+            MyNetwork = src.MyNetwork;
             IsActiv = src.IsActiv;
         }
 
@@ -61,6 +63,9 @@ namespace Vector.HardwareConfigurator.ConfigurationInterface.Item.Util
         internal void Update(FilterPort value)
         {
             base.Update(value);
+            MyPort = value.MyPort;
+            MyNetwork = value.MyNetwork;
+            IsActiv = value.IsActiv;
         }
 
         public override string ToString()
