@@ -135,6 +135,8 @@ namespace Vector.HardwareConfigurator.ConfigurationInterface.Item.Util
                     break;
                 case FilterType.DestMac:
                 case FilterType.SrcMac:
+                case FilterType.MacInMacDest:
+                case FilterType.MacInMacSrc:
                     PhysicalAddress result;
                     IsValid = ConfigurationCommon.Utils.IsValidMacAddress(Value, out result);
 
