@@ -99,9 +99,10 @@ namespace Vector.HardwareConfigurator.ConfigurationInterface.Item.Util
         internal void SelectItem(SpeedType speed, PhyType phyType, ConnectorType Connector, 
                                 BrClockType? masterSlave, AutoNegotiationCapability? autoNegotiation)
         {
+            VChannelMode item;
             if(autoNegotiation == AutoNegotiationCapability.AutoNegotiationSpeed)
             {
-                ItemSelected = ItemSource.FirstOrDefault(a =>
+                item = ItemSource.FirstOrDefault(a =>
                                 a.PhyType == phyType &&
                                 a.Connector == Connector &&
                                 a.MasterSlave == masterSlave &&
@@ -109,19 +110,20 @@ namespace Vector.HardwareConfigurator.ConfigurationInterface.Item.Util
             }
             else
             {
-                ItemSelected = ItemSource.FirstOrDefault(a =>
+                item = ItemSource.FirstOrDefault(a =>
                                 a.PhyType == phyType &&
                                 a.Connector == Connector &&
                                 a.MasterSlave == masterSlave &&
                                 a.Speed == speed &&
                                 a.AutoNegotiation == autoNegotiation);
             }
-            // ItemSelected is assigned twice when nothing matches, first null then the first
-            // entry, so LastValue ends up null.
-            if (ItemSelected == null)
+            // The fallback goes through a local, so ItemSelected is assigned once and LastValue
+            // stays the prior selection.
+            if (item == null)
             {
-                ItemSelected = ItemSource[0];
+                item = ItemSource[0];
             }
+            ItemSelected = item;
         }
 
         /// <summary>
