@@ -288,9 +288,11 @@ namespace Vector.HardwareConfigurator.ConfigurationInterface.Item.Util
             }
 
             this.mXmlChannelAttributes.Speed = this.Speed;
-            // If the result is Auto, the conversion throws after Speed has already been written
-            // back.
-            this.mXmlChannelAttributes.AutoNegotiationCapabilities.Add(this.ConvertSpeedToNegotiationCapability(this.Speed));
+            // Auto has no negotiation capability, so nothing is added for it.
+            if (this.Speed != SpeedType.Auto)
+            {
+                this.mXmlChannelAttributes.AutoNegotiationCapabilities.Add(this.ConvertSpeedToNegotiationCapability(this.Speed));
+            }
         }
 
         /// <summary>
@@ -390,6 +392,12 @@ namespace Vector.HardwareConfigurator.ConfigurationInterface.Item.Util
                     return "100 Mbit";
                 case SpeedType.GSbMau:
                     return "1 Gbit";
+                case SpeedType.Speed10MB1PPB14:
+                    return "10 Mbit Half-Duplex";
+                case SpeedType.Minimum:
+                    return "100 Mbit Half-Duplex";
+                case SpeedType.Speed1000MBHalf:
+                    return "1 Gbit Half-Duplex";
                 case SpeedType.Speed1PPb6_G:
                     return "2.5 Gbit";
                 case SpeedType.Speed1PPb5_G:
