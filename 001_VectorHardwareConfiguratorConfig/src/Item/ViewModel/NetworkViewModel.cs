@@ -101,6 +101,13 @@ namespace Vector.HardwareConfigurator.ConfigurationInterface.Item.ViewModel
             // A placeholder network has no segments to mirror.
             if (Network != null)
             {
+                foreach (Segment segment in Network.Segments)
+                {
+                    if(mSegmentViewModelFactory == null)
+                        SegmentViewModels.Add(new SegmentViewModel(segment));
+                    else
+                        SegmentViewModels.Add(mSegmentViewModelFactory.CreateSegmentViewModel(segment, false));
+                }
                 Network.Segments.CollectionChanged += Segments_CollectionChanged;
             }
         }
@@ -112,6 +119,10 @@ namespace Vector.HardwareConfigurator.ConfigurationInterface.Item.ViewModel
         public NetworkViewModel(Network network)
         {
             Network = network;
+            foreach (Segment segment in Network.Segments)
+            {
+                SegmentViewModels.Add(new SegmentViewModel(segment));
+            }
             Network.Segments.CollectionChanged += Segments_CollectionChanged;
         }
         
