@@ -278,6 +278,13 @@ namespace Vector.HardwareConfigurator.ConfigurationInterface.Resource.Template
                     }
                 }
 
+                // With no selection a new pass rule is created to hold the property.
+                if (filter == null)
+                {
+                    filter = new Filter(true);
+                    AddFilter(filter);
+                }
+
                 // Tag holds the FilterType set when OpenContextMenu built this submenu item.
                 switch ((FilterType)menuItem.Tag)
                 {
