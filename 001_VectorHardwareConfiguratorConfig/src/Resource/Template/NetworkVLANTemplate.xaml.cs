@@ -125,11 +125,11 @@ namespace Vector.HardwareConfigurator.ConfigurationInterface.Resource.Template
                         var listView = cm.PlacementTarget as ListView;
                         if (listView != null)
                         {
-                            // With a single selection this reads SelectedItem as a VLan, so the
-                            // list must have a selected VLan here. Copy is also disabled at the
+                            // With a single selection this reads SelectedItem as a VLan; with no
+                            // selected VLan copy is disabled. Copy is also disabled at the
                             // limit, since pasting would have no room.
                             copy.IsEnabled = ((listView.SelectedItems.Count > 1) ||
-                                              (!(listView.SelectedItem as VLan).IsPlaceHolder())) &&
+                                              ((listView.SelectedItem as VLan)?.IsPlaceHolder() == false)) &&
                                                  (UsedVLANs < MaxAvailableVLANs);
                         }
                     }
@@ -142,7 +142,7 @@ namespace Vector.HardwareConfigurator.ConfigurationInterface.Resource.Template
                         {
                             // The placeholder row cannot be deleted on its own, but it may be part
                             // of a multi-selection.
-                            delete.IsEnabled = (listView.SelectedItems.Count > 1) || !(listView.SelectedItem as VLan).IsPlaceHolder();
+                            delete.IsEnabled = (listView.SelectedItems.Count > 1) || ((listView.SelectedItem as VLan)?.IsPlaceHolder() == false);
                         }
                     }
 
