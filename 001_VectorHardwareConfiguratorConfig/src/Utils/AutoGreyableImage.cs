@@ -16,7 +16,7 @@ namespace Vector.HardwareConfigurator.ConfigurationInterface.Utils
         private static void OnAutoGreyScaleImageIsEnabledPropertyChanged(DependencyObject source, DependencyPropertyChangedEventArgs args)
         {
             bool isEnabled = System.Convert.ToBoolean(args.NewValue);
-            if (source is AutoGreyableImage image)
+            if (source is AutoGreyableImage image && image.Source != null)
             {
                 if (!isEnabled)
                 {
@@ -30,9 +30,12 @@ namespace Vector.HardwareConfigurator.ConfigurationInterface.Utils
                 }
                 else
                 {
-                    // Re-enabling expects Source to still be the FormatConvertedBitmap set above,
-                    // and restores the bitmap inside it.
-                    image.Source = ((FormatConvertedBitmap)image.Source).Source;
+                    // Re-enabling restores the bitmap inside the FormatConvertedBitmap set above; a
+                    // source first set while disabled is kept as it is.
+                    if (image.Source is FormatConvertedBitmap greyBitmap)
+                    {
+                        image.Source = greyBitmap.Source;
+                    }
                     image.OpacityMask = null;
                 }
             }
