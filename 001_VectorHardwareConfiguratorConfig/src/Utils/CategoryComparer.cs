@@ -38,11 +38,13 @@ namespace Vector.HardwareConfigurator.ConfigurationInterface.Utils
                 return -1;
 
             }
-            // Any ordinary x sorts after a General y.
+            // Any ordinary x sorts after a General y or a second-category y.
             if (y is ICategoryModel)
             {
                 if (((ICategoryModel)y).Name == FIRST_CATEGORY)
                     return 1;// less means push down
+                if (((ICategoryModel)y).Name == SECOND_CATEGORY)
+                    return 1;
 
 
 
