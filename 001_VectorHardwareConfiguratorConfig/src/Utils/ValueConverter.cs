@@ -198,6 +198,7 @@ namespace Vector.HardwareConfigurator.ConfigurationInterface.Utils
         {
             // Value stays an empty template until the first successful conversion replaces it.
             this.Value = new DataTemplate();
+            this.ResourceDictionnary = new ResourceDictionary();
         }
 
         /// <summary>
