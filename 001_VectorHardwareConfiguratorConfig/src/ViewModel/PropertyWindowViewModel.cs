@@ -55,31 +55,27 @@ namespace Vector.HardwareConfigurator.ConfigurationInterface.ViewModel
 
         private void Selection_CollectionChanged(object sender, NotifyCollectionChangedEventArgs e)
         {
-            // Runs on a thread-pool thread, so Source and Filter change off the UI thread and
-            // events that follow each other quickly may finish in any order.
-            Task.Run((Action)(() => {
-
-                if (Equals(NotifyCollectionChangedAction.Add, e.Action))
+            // Runs on the thread that raised the event, so Source and Filter change in the
+            // order in which the events arrive.
+            if (Equals(NotifyCollectionChangedAction.Add, e.Action))
+            {
+                // Only the first added item is shown; the others in the same event are
+                // ignored.
+                object action = e.NewItems[0];
+                if (action is ISelectableModel)
                 {
-                    // Only the first added item is shown; the others in the same event are
-                    // ignored.
-                    object action = e.NewItems[0];
-                    if (action is ISelectableModel)
-                    {
-                        ISelectableModel item = action as ISelectableModel;
-                        Source = item;
-                        // Filter is left unchanged when the selection is cleared.
-                        Filter = item.GetFilterProperty();
-                    }
+                    ISelectableModel item = action as ISelectableModel;
+                    Source = item;
+                    // Filter is left unchanged when the selection is cleared.
+                    Filter = item.GetFilterProperty();
                 }
-                else
-                {
-                    // Any action other than Add, including Remove and Reset, clears the displayed
-                    // source.
-                    Source = null;
-                }
-
-            }));
+            }
+            else
+            {
+                // Any action other than Add, including Remove and Reset, clears the displayed
+                // source.
+                Source = null;
+            }
         }
     }
 }
