@@ -607,21 +607,24 @@ namespace Vector.VTP.ControlPlugin
         {
             StopRefreshTimer();
 
-            if (mClient != null)
+            lock (mCleanupLock)
             {
-                mClient.Release();
-                mClient = null;
-            }
+                if (mClient != null)
+                {
+                    mClient.Release();
+                    mClient = null;
+                }
 
-            if (mConnection != null)
-            {
-                mConnection.Release();
-                mConnection = null;
-            }
+                if (mConnection != null)
+                {
+                    mConnection.Release();
+                    mConnection = null;
+                }
 
-            mImageInfo = null;
-            mOsInfo = null;
-            mHwType = EnumVHardwareType.VNONE;
+                mImageInfo = null;
+                mOsInfo = null;
+                mHwType = EnumVHardwareType.VNONE;
+            }
         }
 
         public void OnConnectionUpdate(IKernelConnection connection)
