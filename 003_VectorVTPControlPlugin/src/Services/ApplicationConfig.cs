@@ -69,9 +69,9 @@ namespace Vector.VTP.ControlPlugin.Services
                 throw new InvalidDataException(string.Format(invalidCharMsg, "Name"));
             }
 
-            if (this.InstallationFolder != null && regex.IsMatch(this.InstallationFolder))
+            if (this.InstallationFolder != null && new Regex(@"[<>:""/|?*.]").IsMatch(this.InstallationFolder))
             {
-                throw new InvalidDataException(string.Format(invalidCharMsg, "InstallationFolder"));
+                throw new InvalidDataException("<InstallationFolder> contains at least one of the following illegal characters [<>:\"/|?*.].");
             }
         }
         #endregion
