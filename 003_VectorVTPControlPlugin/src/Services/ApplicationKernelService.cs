@@ -361,6 +361,11 @@ namespace Vector.VTP.ControlPlugin.Services
 
                             this.mApplicationSetupInfos.Enqueue(setupInfo);
                         }, out error);
+
+                        if (!string.IsNullOrEmpty(error))
+                        {
+                            break;
+                        }
                     }
                 }
             }
