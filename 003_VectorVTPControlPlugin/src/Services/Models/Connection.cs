@@ -26,7 +26,7 @@ namespace Vector.VTP.ControlPlugin.Services.Models
 
 		~Connection()
 		{
-			Dispose(true);
+			Dispose(false);
 		}
 
 		public void Dispose()
