@@ -38,10 +38,11 @@ namespace Vector.VTP.ControlPlugin.Services.Models
             catch (Exception)
             {
                 // The IP info is released before its variable is overwritten by the hostname info.
-                // The port is not set on the hostname path.
+                // The port is also set on the hostname path.
                 connectionInfo.Release();
                 ControlAPI.CreateHostnameConnectionInfo(out connectionInfo);
                 connectionInfo.SetHostname(ipAddress);
+                connectionInfo.Port = (ushort)port;
             }
 
             return new TcpConnection(name, connectionInfo);
