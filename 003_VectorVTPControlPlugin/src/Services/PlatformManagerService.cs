@@ -46,10 +46,12 @@ namespace Vector.VTP.ControlPlugin.Services
 		    {
 		        Messenger.Default.Send(new ServiceNotificationMessage<IPlatformManagerService>(Resources.ProxyServiceUnavailable,
 		            ServiceNotificationType.NotReachable));
-                // Stops the check loop on a failed proxy creation; with no loop waiting, the
-                // auto-reset event stays set and the next started loop runs one check and then
-                // ends.
-                mConnectivityEvent.Set();
+                // Stops a running check loop on a failed proxy creation; with no loop running,
+                // the event is left unset so the next started loop keeps checking.
+                if (mConnectionCheckTask != null && mConnectionCheckTask.Status == TaskStatus.Running)
+                {
+                    mConnectivityEvent.Set();
+                }
             }
         }
 
