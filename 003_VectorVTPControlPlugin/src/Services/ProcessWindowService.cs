@@ -90,6 +90,7 @@ namespace Vector.VTP.ControlPlugin.Services
         protected override void OnClosed(EventArgs e)
         {
             Process.Exited -= OnExited;
+            base.OnClosed(e);
         }
 
         /// <summary>
