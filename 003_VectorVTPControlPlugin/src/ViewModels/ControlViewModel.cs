@@ -348,7 +348,14 @@ namespace Vector.VTP.ControlPlugin.ViewModels
             {
                 // Runs on a thread-pool thread when the assistant exits. It removes the files
                 // CollectSupportFiles extracted for it.
-                Directory.Delete(SupportFileCollectionPath, true);
+                try
+                {
+                    Directory.Delete(SupportFileCollectionPath, true);
+                }
+                catch
+                {
+                    // The folder may still be locked; it is emptied again before the next report.
+                }
             };
         }
 
@@ -492,7 +499,7 @@ namespace Vector.VTP.ControlPlugin.ViewModels
                         dialog.DefaultExt = ".zip";
                         dialog.Filter = "VTP report (.zip)|*.zip";
 
-                        if (dialog.ShowDialog() == true)
+                        if (dispatcher.Invoke<bool?>(() => dialog.ShowDialog()) == true)
                         {
                             plugin.SaveReport(dialog.FileName);
                         }
