@@ -115,8 +115,8 @@ namespace Vector.VTP.ControlPlugin.ViewModels
 
         public bool DeviceHormEnabled
         {
-            // The getter returns the inverse of the stored flag, so reading this property never
-            // gives back the value that was last assigned.
+            // The getter returns the inverse of the stored flag: the view binds IsEnabled of the
+            // IP settings to it, so they can be edited only while HORM is off on the device.
             get { return !mDeviceHormEnabled; }
             set { mDeviceHormEnabled = value; RaisePropertyChanged("DeviceHormEnabled"); }
         }
@@ -1614,8 +1614,9 @@ namespace Vector.VTP.ControlPlugin.ViewModels
                                             {
                                                 UpdateConnectionState(connection);
                                                 // If StopNetworkRefresh ran while the request was in
-                                                // progress, mRefreshTimer is null here.
-                                                mRefreshTimer.Start();
+                                                // progress, mRefreshTimer is null here and polling
+                                                // is not restarted.
+                                                mRefreshTimer?.Start();
                                             });
                                         }
                                     });
