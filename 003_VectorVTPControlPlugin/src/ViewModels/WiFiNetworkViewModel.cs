@@ -111,6 +111,9 @@ namespace Vector.VTP.ControlPlugin.ViewModels
                 // Password validity depends on Security, so bound views must re-query the password
                 // error.
                 RaisePropertyChanged("Password");
+                RaisePropertyChanged("WlanProfilePath");
+                RaisePropertyChanged("UserCredentialsPath");
+                ApplySettingsCommand.RaiseCanExecuteChanged();
                 RaisePropertyChanged("IsWiFiSecurityTypeGroup1");
                 RaisePropertyChanged("IsWiFiSecurityTypeGroup2");
             }
@@ -698,6 +701,7 @@ namespace Vector.VTP.ControlPlugin.ViewModels
                 mSecurity = mSecurity,
                 mPossibleEncryptionTypes = mPossibleEncryptionTypes,
                 mIsHotspotConnection = mIsHotspotConnection,
+                mPossibleSecurityTypes = mPossibleSecurityTypes,
                 mMaxHotspotUser = mMaxHotspotUser,
                 mMultiUserEnabled = mMultiUserEnabled,
                 mFrequency = mFrequency,
