@@ -36,6 +36,11 @@ namespace Vector.HardwareConfigurator.WPFInterface.Tests
             modes.CancelLastChanges();
             Assert.Same(slave1000, modes.ItemSelected);
             Assert.Equal(2, modes.ItemSource.Count);
+
+            modes.SelectItem(SpeedType.Speed10MB, PhyType.ethernet, ConnectorType.DSUB, BrClockType.Master, AutoNegotiationCapability.AutoNegotiationSpeed);
+            Assert.Same(master100, modes.ItemSelected);
+            modes.CancelLastChanges();
+            Assert.Same(slave1000, modes.ItemSelected);
         }
 
         [Fact]
@@ -83,6 +88,25 @@ namespace Vector.HardwareConfigurator.WPFInterface.Tests
             Assert.NotEmpty(error);
             Assert.Equal(SpeedType.Speed100MB, channel.Speed);
             Assert.Equal(AutoNegotiationCapability.SF100BaseT, Assert.Single(channel.AutoNegotiationCapabilities));
+        }
+
+        [Fact]
+        public void IsThereAPhyCompatibleWithMe_LowersAHalfDuplexSpeedToAuto()
+        {
+            var channel = new EthChannel
+            {
+                Speed = SpeedType.Minimum,
+                Connector = ConnectorType.RJ45,
+                AutoNegotiationCapabilities = new List<AutoNegotiationCapability> { AutoNegotiationCapability.HD100BaseT },
+            };
+            var onlyAuto = new Phy(PhyType.rs, Connector.RJ45, new List<Speed> { Speed.RsAuto }, false);
+
+            bool compatible = new VChannelMode(channel, new List<IPHY> { onlyAuto }).IsThereAPhyCompatibleWithMe(out string error);
+
+            Assert.False(compatible);
+            Assert.Contains("100 Mbit Half-Duplex", error);
+            Assert.Equal(SpeedType.Auto, channel.Speed);
+            Assert.Empty(channel.AutoNegotiationCapabilities);
         }
     }
 }

@@ -303,6 +303,8 @@ namespace Vector.HardwareConfigurator.WPFInterface.Tests
 
             Assert.True(compatible.Single().Item3);
             Assert.False(incompatible.Single().Item3);
+            Assert.False(validator.Validate(Serialization.Deserialize(TemplateFile), null, out List<string> errors));
+            Assert.NotEmpty(errors);
         }
 
         [Fact]

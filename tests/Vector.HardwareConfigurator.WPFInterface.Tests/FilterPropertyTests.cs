@@ -17,6 +17,7 @@ namespace Vector.HardwareConfigurator.WPFInterface.Tests
         [InlineData(FilterType.IPDest, "300.0.0.1", false)]
         [InlineData(FilterType.DestMac, "00-1a-2b-3c-4d-5e", true)]
         [InlineData(FilterType.SrcMac, "00:1a:2b", false)]
+        [InlineData(FilterType.MacInMacDest, "00-1a-2b-3c-4d-5e", true)]
         [InlineData(FilterType.EtherType, "86dd", true)]
         [InlineData(FilterType.EtherType, "IPv4", false)]
         [InlineData(FilterType.VID, "4094", true)]

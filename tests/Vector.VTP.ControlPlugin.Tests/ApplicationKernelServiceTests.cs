@@ -22,7 +22,7 @@ namespace Vector.VTP.ControlPlugin.Tests
             + "<ApplicationConfig><Name>TestLogger</Name><DisplayName>Test logger</DisplayName><Version>1.2.3</Version>"
             + @"<Executables><Executable><Alias>logger</Alias><ExecPath>bin\logger.exe</ExecPath><CmdLineArgs>-v</CmdLineArgs><RestartOn>1</RestartOn><AutostartMode>OnAppActivate</AutostartMode></Executable>"
             + @"<Executable><Alias>viewer</Alias><ExecPath>bin\viewer.exe</ExecPath><AutostartMode>Manual</AutostartMode></Executable></Executables>"
-            + "<InstallPartition>User</InstallPartition><Exclusive>false</Exclusive></ApplicationConfig>";
+            + @"<InstallPartition>User</InstallPartition><Exclusive>false</Exclusive><InstallationFolder>Apps\MyApps</InstallationFolder></ApplicationConfig>";
 
         /// <summary>Makes a package: a zip with config.xml and the files folder.</summary>
         private static string MakePackage(string config, bool withFiles = true)

@@ -45,5 +45,14 @@ namespace Vector.VTP.ControlPlugin.Tests
             Assert.Equal(new[] { ("VN8900-A", DeviceConnectionType.ActiveConnectionChanged), ("VN8900-A", DeviceConnectionType.ConnectionBroken) }, announced);
             Messenger.Reset();
         }
+
+        [Fact]
+        public void ATcpConnectionByHostNameKeepsItsPort()
+        {
+            using (var connection = ConnectionFactory.CreateTcpConnection("VN8900-A", "localhost", 5000))
+            {
+                Assert.Equal(5000, ((Vector.VTP.Control.INetworkConnectionInfo)connection.Info).Port);
+            }
+        }
     }
 }
