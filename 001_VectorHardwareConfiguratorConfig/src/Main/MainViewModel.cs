@@ -996,7 +996,7 @@ namespace Vector.HardwareConfigurator.ConfigurationInterface.Main
 
 
         #region Save/Read
-        private (bool isValid, string errorMsg) CheckBeforeFlashing()
+        private (bool hasError, string errorMsg) CheckBeforeFlashing()
         {
             var emptySegments = mLayoutService.Segments.Where(s => !s.PhysicalPorts.Any()).ToList();
             if (emptySegments.Any())
@@ -1153,11 +1153,11 @@ namespace Vector.HardwareConfigurator.ConfigurationInterface.Main
 
         private void WriteTheHardwareConfiguration()
         {
-            var chkFlash = CheckBeforeFlashing();
-            if (chkFlash.isValid)
+            var flashCheck = CheckBeforeFlashing();
+            if (flashCheck.hasError)
             {
-                mDialogService.ShowErrorPopUp(chkFlash.errorMsg);
-                mLoggerService.WriteLine(chkFlash.errorMsg);
+                mDialogService.ShowErrorPopUp(flashCheck.errorMsg);
+                mLoggerService.WriteLine(flashCheck.errorMsg);
 
                 return;
             }
