@@ -132,13 +132,12 @@ namespace Vector.HardwareConfigurator.ConfigurationInterface.Item.Common
 
         /// <summary>
         /// Returns true when every Ethernet channel with a port reference fits the variant; each
-        /// mismatch adds one message to allError. The local isValid is set on a failure, so the
-        /// result is its negation.
+        /// mismatch adds one message to allError.
         /// </summary>
         private bool IsCompatible(IHWVariant variant, out List<string> allError)
         {
             allError = new List<string>();
-            bool isValid = false;
+            bool hasMismatch = false;
             foreach (ConfigurationBase config in mConfiguration.Configurations.EmptyIfNull())
             {
                 if (config as VectorInterfaceConfiguration != null)
@@ -163,13 +162,13 @@ namespace Vector.HardwareConfigurator.ConfigurationInterface.Item.Common
                                 // Message looks like "Port 'Name' [3]: " followed by the reason
                                 // from the channel check.
                                 allError.Add(string.Format("Port '{0}' [{1}]: ", port.Name, channel.PhysicalPortNumber) + error);
-                                isValid = true;
+                                hasMismatch = true;
                             }
                         }
                     }
                 }
             }
-            return !isValid;
+            return !hasMismatch;
         }
 
 
