@@ -333,8 +333,8 @@ namespace Vector.HardwareConfigurator.ConfigurationInterface.ViewModel
             // With checking disabled, the Conflict collection is never filled or cleared here.
             if (!CheckForConflict) return;
 
-            // Remove each physical device from AllDevices, which is needed by a configuration
-            List<Tuple<XL_DEVICE, bool>> unusedDevices = new List<Tuple<XL_DEVICE, bool>>();
+            // Collect each physical device that a mapping selects; they are removed from allDevices below
+            List<Tuple<XL_DEVICE, bool>> usedDevices = new List<Tuple<XL_DEVICE, bool>>();
             // Each tuple pairs a device with a flag. The loop further down skips devices whose
             // flag is false.
             List<Tuple<XL_DEVICE, bool>> allDevices = mXlApiService.GetAllV3CapableDevices();
@@ -349,19 +349,19 @@ namespace Vector.HardwareConfigurator.ConfigurationInterface.ViewModel
                     {
                         // A device selected by several mappings is added several times. The loop
                         // below removes one copy per pass until the list is empty.
-                        unusedDevices.Add(device);
+                        usedDevices.Add(device);
                     }
                 }
             }
 
             // Remove each device from Conflict, whose configuration is not longer loaded
-            while (unusedDevices.Count > 0)
+            while (usedDevices.Count > 0)
             {
-                var item = unusedDevices.ElementAt(0);
+                var item = usedDevices.ElementAt(0);
                 // Devices that a mapping will overwrite are taken out of the candidate list and
                 // out of any existing conflict, since their current networks no longer matter.
                 allDevices.Remove(item);
-                unusedDevices.Remove(item);
+                usedDevices.Remove(item);
                 var identicalConflictNetwork =
                     Conflict.FirstOrDefault(x => x.Device.SerialNumber == item.Item1.SerialNumber
                                                  && x.Device.HwType == item.Item1.HwType);
