@@ -20,10 +20,10 @@ namespace Vector.HardwareConfigurator.ConfigurationInterface.Item.Model
         }
 
         /// <summary>
-        /// A filter created here is non-blocking by default; 255 is passed through to the base
+        /// pass sets IsPass; the default false gives a stop filter. 255 is passed through to the base
         /// filter unchanged.
         /// </summary>
-        public Filter(bool blocking = false) : base(blocking, 255) { }
+        public Filter(bool pass = false) : base(pass, 255) { }
 
         public Filter(Filter src)
             :base(src)
