@@ -221,16 +221,16 @@ namespace Vector.HardwareConfigurator.ConfigurationInterface.Resource.Template
             var network = propGrid.DataObject as Network;
             if (network != null)
             {
-                foreach (var port in mVLANCopyPaste)
+                foreach (var vlan in mVLANCopyPaste)
                 {
                     // Duplicates are skipped, and capacity is checked again for each item, so a
                     // paste stops adding once the limit is reached. UsedVLANs is read afresh on
                     // every pass.
-                    if (!network.ContainsVLansWithSameAttribute(port) && (UsedVLANs < MaxAvailableVLANs))
+                    if (!network.ContainsVLansWithSameAttribute(vlan) && (UsedVLANs < MaxAvailableVLANs))
                     {
                         // Inserts before the last entry so the trailing placeholder row stays at
                         // the end of the list.
-                        network.VLans.Insert(network.VLans.Count - 1, new VLan(port));
+                        network.VLans.Insert(network.VLans.Count - 1, new VLan(vlan));
                     }
                 }
             }
