@@ -36,14 +36,14 @@ namespace Vector.HardwareConfigurator.ConfigurationInterface.Item.Util
             AllPorts.CollectionChanged += AllPorts_CollectionChanged;
 
             // Starts with every physical port of every network segment, all inactive.
-            foreach (var myNetwork in CollectionManager.Instance.Networks.SelectMany(n => n.Segments))
+            foreach (var segment in CollectionManager.Instance.Networks.SelectMany(n => n.Segments))
             {
-                foreach (var myPort in myNetwork.PhysicalPorts)
+                foreach (var port in segment.PhysicalPorts)
                 {
                     AllPorts.Add(
-                        new FilterPort(myPort, Owner)
+                        new FilterPort(port, Owner)
                         {
-                            MyNetwork = myNetwork.Network.Name
+                            MyNetwork = segment.Network.Name
                         });
                 }
             }
