@@ -90,8 +90,8 @@ namespace Vector.HardwareConfigurator.ConfigurationInterface.Services
                 {
                     // A port supports legacy mode if any of its PHYs does.
                     phyPort.SupportLegacyMode |= phy.LegacyMode;
-                    // Master selection is only offered when the channel has more than one PHY.
-                    bool supportsMaster = channel.PHYs.Count > 1;
+                    // With more than one PHY on the channel, each mode's text names its connector (DSUB or RJ45).
+                    bool isMultiPhy = channel.PHYs.Count > 1;
                     if (phy.PhyType == PhyType.ethernet)
                     {
                         bool autoSpeedAlreadyAdded = false;
@@ -109,7 +109,7 @@ namespace Vector.HardwareConfigurator.ConfigurationInterface.Services
                                     autoSpeedAlreadyAdded = true;
                                 }
 
-                                var mode = new VChannelMode(phy, supportsMaster, EnumMapping.Convert(eth), masterType);
+                                var mode = new VChannelMode(phy, isMultiPhy, EnumMapping.Convert(eth), masterType);
                                 phyPort.ChannelMode.ItemSource.Add(mode);
                             }
                         }
@@ -138,19 +138,19 @@ namespace Vector.HardwareConfigurator.ConfigurationInterface.Services
                                     // FDX100 and FDX1000 are added ahead of the paired mode.
                                     if (ss == Networkinterfaces.ConfigData.Eth.Speed.kRsAutoFDX1000)
                                     {
-                                        var vChannelMode = new VChannelMode(phy, supportsMaster, SpeedType.Auto, SpeedType.Speed100MB);
+                                        var vChannelMode = new VChannelMode(phy, isMultiPhy, SpeedType.Auto, SpeedType.Speed100MB);
                                         phyPort.ChannelMode.ItemSource.Add(vChannelMode);
-                                        var vChannelMode2 = new VChannelMode(phy, supportsMaster, SpeedType.Auto, SpeedType.GSbMau);
+                                        var vChannelMode2 = new VChannelMode(phy, isMultiPhy, SpeedType.Auto, SpeedType.GSbMau);
                                         phyPort.ChannelMode.ItemSource.Add(vChannelMode2);
                                     }
-                                    VChannelMode vChannelMode1 = new VChannelMode(phy, supportsMaster, EnumMapping.Convert(speed), ss != speed ? (SpeedType?)EnumMapping.Convert(ss) : null);
+                                    VChannelMode vChannelMode1 = new VChannelMode(phy, isMultiPhy, EnumMapping.Convert(speed), ss != speed ? (SpeedType?)EnumMapping.Convert(ss) : null);
                                     phyPort.ChannelMode.ItemSource.Add(vChannelMode1);
                                 }
                             }
                             else if (speed != Networkinterfaces.ConfigData.Eth.Speed.kRsAutoFDX100
                                 && speed != Networkinterfaces.ConfigData.Eth.Speed.kRsAutoFDX1000)
                             {
-                                VChannelMode vChannelMode = new VChannelMode(phy, supportsMaster, EnumMapping.Convert(speed), null);
+                                VChannelMode vChannelMode = new VChannelMode(phy, isMultiPhy, EnumMapping.Convert(speed), null);
                                 phyPort.ChannelMode.ItemSource.Add(vChannelMode);
                             }
                         }

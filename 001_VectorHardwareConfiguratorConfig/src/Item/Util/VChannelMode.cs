@@ -99,9 +99,9 @@ namespace Vector.HardwareConfigurator.ConfigurationInterface.Item.Util
         /// Passes the configured speed to AutoNegotiationSpeed, so a speed that has no negotiation
         /// capability, Auto included, throws here.
         /// </summary>
-        public VChannelMode(IPHY phy, bool isMuliphy, SpeedType speed, BrClockType clockType)
+        public VChannelMode(IPHY phy, bool isMultiPhy, SpeedType speed, BrClockType clockType)
         {
-            this.IsMultiPhy = isMuliphy;
+            this.IsMultiPhy = isMultiPhy;
             this.PhyType = phy.PhyType;
             this.Connector = phy.ConnectorReal.Convert();
             this.Speed = speed;
@@ -113,9 +113,9 @@ namespace Vector.HardwareConfigurator.ConfigurationInterface.Item.Util
             this.AutoNegotiationSpeed = speed;
         }
 
-        public VChannelMode(IPHY phy, bool isMuliphy, SpeedType speed, SpeedType? autoNegotiationSpeed = null)
+        public VChannelMode(IPHY phy, bool isMultiPhy, SpeedType speed, SpeedType? autoNegotiationSpeed = null)
         {
-            this.IsMultiPhy = isMuliphy;
+            this.IsMultiPhy = isMultiPhy;
             this.PhyType = phy.PhyType;
             this.Connector = phy.ConnectorReal.Convert();
             this.Speed = speed;
