@@ -1842,10 +1842,10 @@ namespace Vector.HardwareConfigurator.ConfigurationInterface.Main
             return true;
         }
 
-        private (List<Model.And> finalArrayList, bool wrongUplinkName) GetFilterListFromUplinks(Item.Model.Uplink uplink)
+        private (List<Model.And> filters, bool hasInvalidFilter) GetFilterListFromUplinks(Item.Model.Uplink uplink)
         {
-            bool wrongUplinkName = false;
-            List<Model.And> finalArrayList = new List<Model.And>();
+            bool hasInvalidFilter = false;
+            List<Model.And> filters = new List<Model.And>();
 
             foreach (Item.Model.Filter filter in uplink.Filters.OfType<Item.Model.Filter>())
             {
@@ -1874,7 +1874,7 @@ namespace Vector.HardwareConfigurator.ConfigurationInterface.Main
                         }
                         else
                         {
-                            wrongUplinkName = true;
+                            hasInvalidFilter = true;
                             validFilter = false;
                         }
                         // A port filter is fully handled here. When active ports exist they form
@@ -1900,18 +1900,18 @@ namespace Vector.HardwareConfigurator.ConfigurationInterface.Main
 
                     // Reached for any property that is neither a port filter, nor a direction
                     // filter, nor a valid value filter.
-                    wrongUplinkName = true;
+                    hasInvalidFilter = true;
                     validFilter = false;
                 }
                 // The non-short-circuit & evaluates both sides, with the same result as &&. A
                 // filter is kept only if it has operators and no invalid property.
                 if (tmpFilter.FilterOperators.Count > 0 & validFilter)
                 {
-                    finalArrayList.Add(tmpFilter);
+                    filters.Add(tmpFilter);
                 }
             }
 
-            return (finalArrayList, wrongUplinkName);
+            return (filters, hasInvalidFilter);
         }
         #endregion
 
