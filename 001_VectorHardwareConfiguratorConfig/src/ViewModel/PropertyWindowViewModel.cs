@@ -61,10 +61,10 @@ namespace Vector.HardwareConfigurator.ConfigurationInterface.ViewModel
             {
                 // Only the first added item is shown; the others in the same event are
                 // ignored.
-                object action = e.NewItems[0];
-                if (action is ISelectableModel)
+                object addedItem = e.NewItems[0];
+                if (addedItem is ISelectableModel)
                 {
-                    ISelectableModel item = action as ISelectableModel;
+                    ISelectableModel item = addedItem as ISelectableModel;
                     Source = item;
                     // Filter is left unchanged when the selection is cleared.
                     Filter = item.GetFilterProperty();
