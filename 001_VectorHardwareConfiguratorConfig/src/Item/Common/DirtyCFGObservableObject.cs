@@ -13,15 +13,15 @@ namespace Vector.HardwareConfigurator.ConfigurationInterface.Item.Common
 	{
 		protected bool Set<T>(ref T field, T newValue = default(T), [CallerMemberName] string propertyName = null)
 		{
-			var input = base.Set<T>(ref field, newValue, propertyName);
-			if (input)
+			var changed = base.Set<T>(ref field, newValue, propertyName);
+			if (changed)
 			{
 				// Looks up the property by the caller's member name; a name that matches no public
 				// property makes IsDefined fail, so Set must be called from a property.
 				if (System.Attribute.IsDefined(this.GetType().GetProperty(propertyName), typeof(DirtyCfgAttribute)))
 					Singleton<InternEventManager>.Instance.FireDirtyCfg();
 			}
-			return input;
+			return changed;
 		}
 	}
 }
