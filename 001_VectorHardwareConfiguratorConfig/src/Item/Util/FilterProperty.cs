@@ -39,7 +39,7 @@ namespace Vector.HardwareConfigurator.ConfigurationInterface.Item.Util
             base(type, owner)
         {
             Validate(false);
-            SetFlag();
+            SetDefaultMask();
         }
         public FilterProperty(FilterType type, string value, ushort? prefix, Filter owner = null) : base(type, owner)
         {
@@ -50,10 +50,10 @@ namespace Vector.HardwareConfigurator.ConfigurationInterface.Item.Util
             }
 
             Validate(false);
-            SetFlag();
+            SetDefaultMask();
         }
 
-        private void SetFlag()
+        private void SetDefaultMask()
         {
             switch (MyType)
             {
