@@ -625,8 +625,8 @@ namespace Vector.HardwareConfigurator.ConfigurationInterface.Services
         {
             List<PhysicalPort> pPortsInCfg = new List<PhysicalPort>();
             var abstractSegments = hwConfiguration.AbstractEthernetConfigurations.SelectMany(x => x.Segments.EmptyIfNull());
-            var audioVideoPorts = abstractSegments.SelectMany(y => y.Ports.EmptyIfNull());
-            var audioVideoPortsUIDs = audioVideoPorts.Select(x => x.UniqueId).ToList();
+            var segmentPorts = abstractSegments.SelectMany(y => y.Ports.EmptyIfNull());
+            var segmentPortUIDs = segmentPorts.Select(x => x.UniqueId).ToList();
 
             foreach (EthChannel ethChannel in hwConfiguration.VectorInterfaceConfigurations.SelectMany(v => v.EthernetConfiguration.EthChannels.EmptyIfNull()))
             {
@@ -658,7 +658,7 @@ namespace Vector.HardwareConfigurator.ConfigurationInterface.Services
 
                     // Channel mode is restored only for channels referenced by a segment port in
                     // the configuration.
-                    if (audioVideoPortsUIDs.Contains(ethChannel.PortRef))
+                    if (segmentPortUIDs.Contains(ethChannel.PortRef))
                     {
                         createPP.ChannelMode.SelectItem(
                          ethChannel.Speed,
