@@ -95,9 +95,9 @@ namespace Vector.HardwareConfigurator.ConfigurationInterface.Services
         /// <summary>
         /// Adds a port.
         /// </summary>
-        /// <param name="vp">The physical port.</param>
+        /// <param name="pp">The physical port.</param>
         /// <param name="segment">The segment.</param>
-        bool AddPort(PhysicalPort vp, Segment segment, bool forceAdd = false);
+        bool AddPort(PhysicalPort pp, Segment segment, bool forceAdd = false);
 
         /// <summary>
         /// Removes a port.
