@@ -99,13 +99,13 @@ namespace Vector.HardwareConfigurator.ConfigurationInterface.ViewModel
         private int mUsedVirtualPorts;
         private int mMaxAvailablePhysicalPort;
         private int mMaxAvailableVirtualPort;
-        public PortDictionaryViewModel(IHardwareService hardwareService, ILayoutService layoutService, VirtualPortViewModelFactory virtualPortViewModelFactory, PhysicalPortViewModelFactory physicalPortViewModelFactory, IPortDictionaryService physicalPortFactory)
+        public PortDictionaryViewModel(IHardwareService hardwareService, ILayoutService layoutService, VirtualPortViewModelFactory virtualPortViewModelFactory, PhysicalPortViewModelFactory physicalPortViewModelFactory, IPortDictionaryService portDictionaryService)
         {
             mHardwareService = hardwareService;
             mLayoutService = layoutService;
             mVirtualPortViewModelFactory = virtualPortViewModelFactory;
             mPhysicalPortViewModelFactory = physicalPortViewModelFactory;
-            mPortDictionaryService = physicalPortFactory;
+            mPortDictionaryService = portDictionaryService;
 
             // The limits stay zero until the service raises MaxAvailablePortsChanged.
             mPortDictionaryService.MaxAvailablePortsChanged += MaxAvailablePortsChanged;
