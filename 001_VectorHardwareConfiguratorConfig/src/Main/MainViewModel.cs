@@ -437,7 +437,7 @@ namespace Vector.HardwareConfigurator.ConfigurationInterface.Main
 
             // The thread is created here but only started by StartWatching. A .NET Thread object
             // can be started only once, so StartWatching starts a new one after the loop has ended.
-            watchConnectionToDevice = new Thread(IsDeviceConnected);
+            watchConnectionToDevice = new Thread(WatchConnectionToDevice);
         }
         #endregion
 
@@ -457,7 +457,7 @@ namespace Vector.HardwareConfigurator.ConfigurationInterface.Main
                     {
                         mLoggerService.WriteLine("Start watching connection to device");
                         mDoWatchConnectionToDevice = true;
-                        watchConnectionToDevice = new Thread(IsDeviceConnected);
+                        watchConnectionToDevice = new Thread(WatchConnectionToDevice);
                         watchConnectionToDevice.Start();
                     }
                 }
@@ -480,7 +480,7 @@ namespace Vector.HardwareConfigurator.ConfigurationInterface.Main
         /// <summary>
         /// Watch if the device is still connected
         /// </summary>
-        private void IsDeviceConnected()
+        private void WatchConnectionToDevice()
         {
             // Runs on the background thread. The check is repeated after the sleep, so a
             // StopWatching call made during the sleep prevents one more device query.
