@@ -124,12 +124,12 @@ namespace Vector.HardwareConfigurator.ConfigurationInterface.Dialog
         /// </summary>
         private void Refresh_Layout(object sender, RoutedEventArgs e)
         {
-            var cb = sender as ListBox;
-            if(cb != null && cb.SelectedItem != null)
+            var listBox = sender as ListBox;
+            if(listBox != null && listBox.SelectedItem != null)
             {
-                if(cb.SelectedItem is MappingFileDevice)
+                if(listBox.SelectedItem is MappingFileDevice)
                 {
-                    this.SelectDeviceSetViewModel.SelectedMappingFileDevice = cb.SelectedItem as MappingFileDevice;
+                    this.SelectDeviceSetViewModel.SelectedMappingFileDevice = listBox.SelectedItem as MappingFileDevice;
                 }
                 else
                 {
@@ -137,7 +137,7 @@ namespace Vector.HardwareConfigurator.ConfigurationInterface.Dialog
                     // that shares its grid cell.
                     this.LayoutConfigLight.Visibility = Visibility.Visible;
                     this.LayoutErrorMessage.Visibility = Visibility.Collapsed;
-                    this.SelectDeviceSetViewModel.SelectedConflictNetwork = cb.SelectedItem as ConflictNetwork;
+                    this.SelectDeviceSetViewModel.SelectedConflictNetwork = listBox.SelectedItem as ConflictNetwork;
                 }
             }
         }

@@ -110,7 +110,7 @@ namespace Vector.HardwareConfigurator.ConfigurationInterface.Item.View
         
         private void MainBorder_MouseLeftButtonUp(object sender, MouseButtonEventArgs e)
         {
-            if (sender is Border option)
+            if (sender is Border border)
             {
                 if (e.ChangedButton == MouseButton.Left)
                 {
@@ -118,7 +118,7 @@ namespace Vector.HardwareConfigurator.ConfigurationInterface.Item.View
                     // so F2 then reaches MainBorder_KeyUp.
                     e.Handled = true;
                 }
-                option.Focus();
+                border.Focus();
             }
         }
 

@@ -88,9 +88,9 @@ namespace Vector.HardwareConfigurator.ConfigurationInterface.Item.View
         {
             // Focusing the border before the menu opens makes the right-clicked segment the
             // selected one.
-            if (sender is Border primWindow)
+            if (sender is Border border)
             {
-                primWindow.Focus();
+                border.Focus();
             }
         }
     }
