@@ -243,7 +243,7 @@ namespace Vector.HardwareConfigurator.ConfigurationInterface.Resource.Template
             }
         }
 
-        private FilterProperty GetNewFilter(FilterType type, Filter fg)
+        private FilterProperty CreateFilterProperty(FilterType type, Filter fg)
         {
             return new FilterProperty(type, fg);
         }
@@ -291,15 +291,15 @@ namespace Vector.HardwareConfigurator.ConfigurationInterface.Resource.Template
                     // Port ranges and message direction have their own property types, shown as
                     // combo boxes. All other types use the text-box FilterProperty.
                     case FilterType.Port:
-                        BasicFilterProperty propLog = new FilterPorts(filter);
-                        filter.AddProperty(propLog);
+                        BasicFilterProperty portsProperty = new FilterPorts(filter);
+                        filter.AddProperty(portsProperty);
                         break;
                     case FilterType.Direction:
                         BasicFilterProperty propDir = new FilterDirection(filter);
                         filter.AddProperty(propDir);
                         break;
                     default:
-                        FilterProperty prop = this.GetNewFilter((FilterType)menuItem.Tag, filter);
+                        FilterProperty prop = this.CreateFilterProperty((FilterType)menuItem.Tag, filter);
                         filter.AddProperty(prop);
                         break;
                 }
@@ -528,9 +528,9 @@ namespace Vector.HardwareConfigurator.ConfigurationInterface.Resource.Template
             {
                 CopyPaste = new FilterProperty(property);
             }
-            else if (selected is FilterPorts logFilter)
+            else if (selected is FilterPorts portsFilter)
             {
-                CopyPaste = new FilterPorts(logFilter);
+                CopyPaste = new FilterPorts(portsFilter);
             }
             else if (selected is FilterDirection dirFilter)
             {
@@ -575,9 +575,9 @@ namespace Vector.HardwareConfigurator.ConfigurationInterface.Resource.Template
                 {
                     fg.AddProperty(new FilterProperty(fprop, fg));
                 }
-                else if (bfilter is FilterPorts logfilter)
+                else if (bfilter is FilterPorts portsFilter)
                 {
-                    fg.AddProperty(new FilterPorts(logfilter, fg));
+                    fg.AddProperty(new FilterPorts(portsFilter, fg));
                 }
                 else if (bfilter is FilterDirection filterDirection)
                 {
