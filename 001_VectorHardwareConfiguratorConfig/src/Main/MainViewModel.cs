@@ -1335,10 +1335,10 @@ namespace Vector.HardwareConfigurator.ConfigurationInterface.Main
 
             bool needForceDirty = false;
 
-            var valdtr = new ConfigurationVersusVariantValidator(mXlApiService);
+            var validator = new ConfigurationVersusVariantValidator(mXlApiService);
 
             List<string> moduleErrorMessages;
-            if (!valdtr.Validate(newConfiguration, HardwareVariant, out moduleErrorMessages))
+            if (!validator.Validate(newConfiguration, HardwareVariant, out moduleErrorMessages))
             {
                 int errNum = 1;
                 string errMsg = STRResourceManager.Instance.GetString(Resources.ChannelFindingHeader) + "\n\n";
@@ -2103,7 +2103,7 @@ namespace Vector.HardwareConfigurator.ConfigurationInterface.Main
             return result;
         }
 
-        public bool ConnectToDevice(int serialNumber, int forcefIndex = -1)
+        public bool ConnectToDevice(int serialNumber, int forcedIndex = -1)
         {
             // Serial number 0 is refused before the XL lookup.
             if (serialNumber == 0)
@@ -2123,10 +2123,10 @@ namespace Vector.HardwareConfigurator.ConfigurationInterface.Main
             GetHardwareInfoFromPlugIn();
 
             // A caller-given index overrides the index the XL API found for this serial number.
-            if(forcefIndex == -1)
+            if(forcedIndex == -1)
                 this.HardwareIndex = mXlApiService.DevIndex.Value;
             else
-                this.HardwareIndex = forcefIndex;
+                this.HardwareIndex = forcedIndex;
 
             // A new connection starts with no unsaved changes of either kind.
             IsDirtyHardware = false;
