@@ -85,7 +85,7 @@ namespace Vector.HardwareConfigurator.ConfigurationInterface.View
             {
                // A property name is matched first, then a category name. The first item that
                // matches wins.
-               if ( ( item as PropertyDescriptorPropertyModel ) is PropertyDescriptorPropertyModel model && model.Name == AutoSelectProperty.Item2 )
+               if ( item is PropertyDescriptorPropertyModel model && model.Name == AutoSelectProperty.Item2 )
                {
 
                   propGrid.SelectedItem = item;
@@ -94,7 +94,7 @@ namespace Vector.HardwareConfigurator.ConfigurationInterface.View
                   AutoSelectProperty = null;
                   return;
                }
-               else if ( ( item as CategoryModel ) is CategoryModel category && category.Name == AutoSelectProperty.Item2 )
+               else if ( item is CategoryModel category && category.Name == AutoSelectProperty.Item2 )
                {
                   propGrid.SelectedItem = item;
                   propGrid.Focus( );
@@ -134,7 +134,7 @@ namespace Vector.HardwareConfigurator.ConfigurationInterface.View
                   {
                      foreach ( var item in ( sender as PropertyGrid ).Items )
                      {
-                        if ( ( item as PropertyDescriptorPropertyModel ) is PropertyDescriptorPropertyModel model && model.Name == AutoSelectProperty.Item2 )
+                        if ( item is PropertyDescriptorPropertyModel model && model.Name == AutoSelectProperty.Item2 )
                         {
                            // The request is cleared only if the grid already had a selection. If
                            // it had none, the request is kept, so the next SelectionChanged
@@ -148,7 +148,7 @@ namespace Vector.HardwareConfigurator.ConfigurationInterface.View
                            ( sender as PropertyGrid ).Focus( );
                            return;
                         }
-                        else if ( ( item as CategoryModel ) is CategoryModel category && category.Name == AutoSelectProperty.Item2 )
+                        else if ( item is CategoryModel category && category.Name == AutoSelectProperty.Item2 )
                         {
                            if ( propGrid.SelectedItem != null )
                            {
@@ -197,7 +197,7 @@ namespace Vector.HardwareConfigurator.ConfigurationInterface.View
          // A property is shown only if its category is in Filter. A category editor is shown only
          // if its parent category is in Filter. Any other item, and everything when Filter is
          // empty, is hidden.
-         if ( ( model as IPropertyModel ) is IPropertyModel property )
+         if ( model is IPropertyModel property )
          {
             return Filter.Contains( property.Category );
          }
@@ -430,9 +430,9 @@ namespace Vector.HardwareConfigurator.ConfigurationInterface.View
       {
          // Only descriptor-based properties shown for a Port get a custom editor. Every other case
          // returns null, so the grid uses its default template.
-         if ( ( item as PropertyDescriptorPropertyModel ) is PropertyDescriptorPropertyModel model )
+         if ( item is PropertyDescriptorPropertyModel model )
          {
-            if ( container as FrameworkElement is FrameworkElement element)
+            if ( container is FrameworkElement element)
             {
                PropertyGrid propGrid = Search.FindParent<PropertyGrid>(container);
                if ( propGrid.DataObject is Port port)

@@ -561,7 +561,7 @@ namespace Vector.HardwareConfigurator.ConfigurationInterface.Resource.Template
 
                 if (Search.FindChild<TreeView>(grid) is TreeView tree)
                 {
-                    if (tree.SelectedItem as BasicFilter is BasicFilter f)
+                    if (tree.SelectedItem is BasicFilter f)
                     {
                         pass = f.IsPass;
                     }
@@ -616,7 +616,7 @@ namespace Vector.HardwareConfigurator.ConfigurationInterface.Resource.Template
 
                     if (Search.FindChild<TreeView>(grid) is TreeView tree)
                     {
-                        if (tree.SelectedItem as BasicFilter is BasicFilter f)
+                        if (tree.SelectedItem is BasicFilter f)
                         {
                             pass = f.IsPass;
                         }
@@ -646,7 +646,7 @@ namespace Vector.HardwareConfigurator.ConfigurationInterface.Resource.Template
 
                     if (Search.FindChild<TreeView>(grid) is TreeView tree)
                     {
-                        if (tree.SelectedItem as BasicFilter is BasicFilter f)
+                        if (tree.SelectedItem is BasicFilter f)
                         {
                             pass = f.IsPass;
                         }
