@@ -153,9 +153,7 @@ namespace Vector.HardwareConfigurator.ConfigurationInterface.AllUserControl
         {
             // Every property gets a CustomPropertyModel, so each grid row uses the provider-based
             // visibility and enabled lookups.
-            CustomPropertyModel customPropertyModel = new CustomPropertyModel(target, propertyDescriptor);
-
-            return customPropertyModel;
+            return new CustomPropertyModel(target, propertyDescriptor);
         }
     }
 }

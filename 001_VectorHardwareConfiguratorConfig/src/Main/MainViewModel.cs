@@ -385,14 +385,13 @@ namespace Vector.HardwareConfigurator.ConfigurationInterface.Main
                 // Example: remote "pc1", type "X", S/N 42, file C:\a\b.xml with unsaved changes
                 // gives "Connected remotely via pc1 - X S/N 000042 - b.xml * - Vector Ethernet
                 // Device Configuration".
-                string applicationName =
+                return
                     (string.IsNullOrEmpty(mRemoteInfo) ? string.Empty : ("Connected remotely via " + mRemoteInfo + " - ")) +
                     HardwareConnected +
                     (SerialNumber != -1 ? string.Format(" S/N {0:d6}", SerialNumber) : "") +
                     (ConfigName != "" ? (" - " + System.IO.Path.GetFileName(ConfigName) +
                     (IsDirtyFile ? " *" : "")) : "") +
                     " - Vector Ethernet Device Configuration";
-                return applicationName;
             }
         }
 

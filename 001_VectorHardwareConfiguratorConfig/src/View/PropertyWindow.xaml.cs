@@ -183,7 +183,7 @@ namespace Vector.HardwareConfigurator.ConfigurationInterface.View
          {
             var filterBinding = new Binding( "Filter" ) { Source = viewModel };
 
-            var result = SetBinding( FilterProperty, filterBinding );
+            SetBinding( FilterProperty, filterBinding );
 
             // The category filter is installed only when the DataContext is a
             // PropertyWindowViewModel. Filter is bound to that view model before the predicate is

@@ -317,8 +317,7 @@ namespace Vector.HardwareConfigurator.ConfigurationInterface.ViewModel
             // Selects the device first, because the buffer read works on the device chosen here.
             mXlApiService.SetHwTypeAndIndex(serialNumber);
             var data = mXlApiService.ReadGpbConfigurationAsBuffer();
-            Config config = Config.Parser.ParseFrom(data);
-            return config;
+            return Config.Parser.ParseFrom(data);
         }
     }
 }
