@@ -38,12 +38,12 @@ public unsafe struct s_xl_channel_drv_config_int
 
 // Callback roots: each holds one GCHandle (as IntPtr) to the managed delegate a native callback object calls.
 /// <summary>Root of an Action&lt;ControlEvent&gt;.</summary>
-public struct ji { public IntPtr Handle; }
+public struct ControlEventCallbackRoot { public IntPtr Handle; }
 /// <summary>Root of an Action&lt;LogEvent&gt;.</summary>
-public struct jx { public IntPtr Handle; }
+public struct LogEventCallbackRoot { public IntPtr Handle; }
 /// <summary>Root of an Action.</summary>
-public struct jy { public IntPtr Handle; }
+public struct ChangeCallbackRoot { public IntPtr Handle; }
 /// <summary>Root of a ProgressUpdateDelegate.</summary>
-public struct mf { public IntPtr Handle; }
+public struct ProgressUpdateCallbackRoot { public IntPtr Handle; }
 /// <summary>Root of a ProgressNotificationHandler.</summary>
-public struct mg { public IntPtr Handle; }
+public struct ProgressNotificationCallbackRoot { public IntPtr Handle; }

@@ -159,7 +159,7 @@ internal static unsafe class NativeInterop
     {
         // The native event value is cast straight to the managed enum, so both must keep the same
         // numeric values.
-        GetCallback((ji*)((byte*)handler + 4)).Invoke((Vector.VTP.Control.ControlEvent)controlEvent);
+        GetCallback((ControlEventCallbackRoot*)((byte*)handler + 4)).Invoke((Vector.VTP.Control.ControlEvent)controlEvent);
     }
 
     internal static ushort AddRef(Vector.VTP.Control.ControlEventHandler* handler)
@@ -182,7 +182,7 @@ internal static unsafe class NativeInterop
         // after this.
         if (remaining == 0)
         {
-            FreeCallback((ji*)((byte*)handler + 4));
+            FreeCallback((ControlEventCallbackRoot*)((byte*)handler + 4));
             FreeNative(handler, 12u);
             return 0;
         }
@@ -195,11 +195,11 @@ internal static unsafe class NativeInterop
     /// </summary>
     internal static void Destroy(Vector.VTP.Control.ControlEventHandler* handler)
     {
-        FreeCallback((ji*)((byte*)handler + 4));
+        FreeCallback((ControlEventCallbackRoot*)((byte*)handler + 4));
     }
 
     [SecuritySafeCritical]
-    internal static Action<Vector.VTP.Control.ControlEvent> GetCallback(ji* root)
+    internal static Action<Vector.VTP.Control.ControlEvent> GetCallback(ControlEventCallbackRoot* root)
     {
         // This assumes SetCallback has stored a handle at the root and it has not yet been freed.
         GCHandle handle = GCHandle.FromIntPtr(*(IntPtr*)root);
@@ -208,7 +208,7 @@ internal static unsafe class NativeInterop
 
     [DebuggerStepThrough]
     [SecurityCritical]
-    internal static void FreeCallback(ji* root)
+    internal static void FreeCallback(ControlEventCallbackRoot* root)
     {
         // The root holds a GCHandle as an IntPtr. Afterwards it is zeroed so the freed handle
         // value is not left behind in native memory.
@@ -217,7 +217,7 @@ internal static unsafe class NativeInterop
         *(IntPtr*)root = IntPtr.Zero;
     }
 
-    internal static ji* SetCallback(ji* root, Action<Vector.VTP.Control.ControlEvent> callback)
+    internal static ControlEventCallbackRoot* SetCallback(ControlEventCallbackRoot* root, Action<Vector.VTP.Control.ControlEvent> callback)
     {
         *(IntPtr*)root = GCHandle.ToIntPtr(GCHandle.Alloc(callback));
         return root;
@@ -308,16 +308,16 @@ internal static unsafe class NativeInterop
     // Change notification handler: callback root at +4.
     internal static void Notify(Vector.VTP.Control.ChangeNotificationHandler* handler)
     {
-        GetCallback((jy*)((byte*)handler + 4)).Invoke();
+        GetCallback((ChangeCallbackRoot*)((byte*)handler + 4)).Invoke();
     }
 
     internal static void Destroy(Vector.VTP.Control.ChangeNotificationHandler* handler)
     {
-        FreeCallback((jy*)((byte*)handler + 4));
+        FreeCallback((ChangeCallbackRoot*)((byte*)handler + 4));
     }
 
     [SecuritySafeCritical]
-    internal static Action GetCallback(jy* root)
+    internal static Action GetCallback(ChangeCallbackRoot* root)
     {
         GCHandle handle = GCHandle.FromIntPtr(*(IntPtr*)root);
         return (Action)handle.Target;
@@ -325,14 +325,14 @@ internal static unsafe class NativeInterop
 
     [DebuggerStepThrough]
     [SecurityCritical]
-    internal static void FreeCallback(jy* root)
+    internal static void FreeCallback(ChangeCallbackRoot* root)
     {
         GCHandle handle = GCHandle.FromIntPtr(*(IntPtr*)root);
         handle.Free();
         *(IntPtr*)root = IntPtr.Zero;
     }
 
-    internal static jy* SetCallback(jy* root, Action callback)
+    internal static ChangeCallbackRoot* SetCallback(ChangeCallbackRoot* root, Action callback)
     {
         *(IntPtr*)root = GCHandle.ToIntPtr(GCHandle.Alloc(callback));
         return root;
@@ -386,7 +386,7 @@ internal static unsafe class NativeInterop
     }
 
     [SecuritySafeCritical]
-    internal static Vector.VTP.Control.ProgressUpdateDelegate GetCallback(mf* root)
+    internal static Vector.VTP.Control.ProgressUpdateDelegate GetCallback(ProgressUpdateCallbackRoot* root)
     {
         GCHandle handle = GCHandle.FromIntPtr(*(IntPtr*)root);
         return (Vector.VTP.Control.ProgressUpdateDelegate)handle.Target;
@@ -394,21 +394,21 @@ internal static unsafe class NativeInterop
 
     [DebuggerStepThrough]
     [SecurityCritical]
-    internal static void FreeCallback(mf* root)
+    internal static void FreeCallback(ProgressUpdateCallbackRoot* root)
     {
         GCHandle handle = GCHandle.FromIntPtr(*(IntPtr*)root);
         handle.Free();
         *(IntPtr*)root = IntPtr.Zero;
     }
 
-    internal static mf* SetCallback(mf* root, Vector.VTP.Control.ProgressUpdateDelegate callback)
+    internal static ProgressUpdateCallbackRoot* SetCallback(ProgressUpdateCallbackRoot* root, Vector.VTP.Control.ProgressUpdateDelegate callback)
     {
         *(IntPtr*)root = GCHandle.ToIntPtr(GCHandle.Alloc(callback));
         return root;
     }
 
     [SecuritySafeCritical]
-    internal static Vector.VTP.Control.ProgressNotificationHandler GetCallback(mg* root)
+    internal static Vector.VTP.Control.ProgressNotificationHandler GetCallback(ProgressNotificationCallbackRoot* root)
     {
         GCHandle handle = GCHandle.FromIntPtr(*(IntPtr*)root);
         return (Vector.VTP.Control.ProgressNotificationHandler)handle.Target;
@@ -416,14 +416,14 @@ internal static unsafe class NativeInterop
 
     [DebuggerStepThrough]
     [SecurityCritical]
-    internal static void FreeCallback(mg* root)
+    internal static void FreeCallback(ProgressNotificationCallbackRoot* root)
     {
         GCHandle handle = GCHandle.FromIntPtr(*(IntPtr*)root);
         handle.Free();
         *(IntPtr*)root = IntPtr.Zero;
     }
 
-    internal static mg* SetCallback(mg* root, Vector.VTP.Control.ProgressNotificationHandler callback)
+    internal static ProgressNotificationCallbackRoot* SetCallback(ProgressNotificationCallbackRoot* root, Vector.VTP.Control.ProgressNotificationHandler callback)
     {
         *(IntPtr*)root = GCHandle.ToIntPtr(GCHandle.Alloc(callback));
         return root;
@@ -446,7 +446,7 @@ internal static unsafe class NativeInterop
         logEvent.mMessage = new string((sbyte*)(data + 212));
         // The managed LogEvent is fully built before the handler is invoked, so the handler never
         // reads native memory directly.
-        GetCallback((jx*)((byte*)handler + 4)).Invoke(logEvent);
+        GetCallback((LogEventCallbackRoot*)((byte*)handler + 4)).Invoke(logEvent);
     }
 
     internal static ushort AddRef(Vector.VTP.Control.LogNotificationHandler* handler)
@@ -464,7 +464,7 @@ internal static unsafe class NativeInterop
         *refCount = remaining;
         if (remaining == 0)
         {
-            FreeCallback((jx*)((byte*)handler + 4));
+            FreeCallback((LogEventCallbackRoot*)((byte*)handler + 4));
             FreeNative(handler, 12u);
             return 0;
         }
@@ -473,11 +473,11 @@ internal static unsafe class NativeInterop
 
     internal static void Destroy(Vector.VTP.Control.LogNotificationHandler* handler)
     {
-        FreeCallback((jx*)((byte*)handler + 4));
+        FreeCallback((LogEventCallbackRoot*)((byte*)handler + 4));
     }
 
     [SecuritySafeCritical]
-    internal static Action<Vector.VTP.Control.LogEvent> GetCallback(jx* root)
+    internal static Action<Vector.VTP.Control.LogEvent> GetCallback(LogEventCallbackRoot* root)
     {
         GCHandle handle = GCHandle.FromIntPtr(*(IntPtr*)root);
         return (Action<Vector.VTP.Control.LogEvent>)handle.Target;
@@ -485,14 +485,14 @@ internal static unsafe class NativeInterop
 
     [DebuggerStepThrough]
     [SecurityCritical]
-    internal static void FreeCallback(jx* root)
+    internal static void FreeCallback(LogEventCallbackRoot* root)
     {
         GCHandle handle = GCHandle.FromIntPtr(*(IntPtr*)root);
         handle.Free();
         *(IntPtr*)root = IntPtr.Zero;
     }
 
-    internal static jx* SetCallback(jx* root, Action<Vector.VTP.Control.LogEvent> callback)
+    internal static LogEventCallbackRoot* SetCallback(LogEventCallbackRoot* root, Action<Vector.VTP.Control.LogEvent> callback)
     {
         *(IntPtr*)root = GCHandle.ToIntPtr(GCHandle.Alloc(callback));
         return root;

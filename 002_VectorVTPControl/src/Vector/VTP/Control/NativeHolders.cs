@@ -45,7 +45,7 @@ namespace Vector.VTP.Control
     public struct ChangeNotificationHandler { }
     public struct NativeInstallationProgressHandler { }
     /// <summary>The IProgressNotificationHandler that 002 hands to every Start… call.</summary>
-    public unsafe struct NativeProgressNotificationHandler { public void** mVtbl; public mg mRoot; public ushort mRefCount; }
+    public unsafe struct NativeProgressNotificationHandler { public void** mVtbl; public ProgressNotificationCallbackRoot mRoot; public ushort mRefCount; }
 
     // The per-type parts of VtpControl.VConnectionInfo.specialInfo.
     public struct __USB { public uint hwType; public uint hwIndex; }
