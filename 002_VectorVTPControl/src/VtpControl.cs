@@ -101,9 +101,6 @@ public class VConnectionInfo : __ConnectionInfo
 		unsafe
 		{
 			VtpControl.VConnectionInfo* native;
-			VtpControl.VConnectionInfo* temp1;
-			VtpControl.VConnectionInfo* temp2;
-			VtpControl.VConnectionInfo* temp3;
 			
 			native = mNative;
 			// specialInfo holds a different layout per connectionType: 0 reads it as USB, 1 as IP,
@@ -111,16 +108,13 @@ public class VConnectionInfo : __ConnectionInfo
 			switch(native->connectionType) 
 			{
 			case 0:
-				temp1 = native;
 				// A USB entry is valid only with a nonzero hardware type.
-				return ((__USB*) &temp1->specialInfo)->hwType != 0;
+				return ((__USB*) &native->specialInfo)->hwType != 0;
 			case 1:
-				temp2 = native;
-				return ((__IP*) &temp2->specialInfo)->ipV4Address != 0;
+				return ((__IP*) &native->specialInfo)->ipV4Address != 0;
 			case 2:
-				temp3 = native;
 				// A host name entry is valid only when the name is not empty.
-				return ((__Hostname*) &temp3->specialInfo)->name[0] != '\0';
+				return ((__Hostname*) &native->specialInfo)->name[0] != '\0';
 			default:
 				return false;
 			}
