@@ -107,12 +107,12 @@ public class VConnectionInfo : __ConnectionInfo
 			// 2 as host name. Any other type counts as invalid.
 			switch(native->connectionType) 
 			{
-			case 0:
+			case (int) ConnectionType.Usb:
 				// A USB entry is valid only with a nonzero hardware type.
 				return ((__USB*) &native->specialInfo)->hwType != 0;
-			case 1:
+			case (int) ConnectionType.IP:
 				return ((__IP*) &native->specialInfo)->ipV4Address != 0;
-			case 2:
+			case (int) ConnectionType.Hostname:
 				// A host name entry is valid only when the name is not empty.
 				return ((__Hostname*) &native->specialInfo)->name[0] != '\0';
 			default:
