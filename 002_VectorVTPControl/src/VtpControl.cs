@@ -58,7 +58,7 @@ public class VAppExecAutostartConfiguration: __AppExecAutostartConfiguration
 		{
 			unsafe
 			{
-				return (uint) mNative->restartOn;
+				return mNative->restartOn;
 			}
 		}
 		set
@@ -148,7 +148,7 @@ public class VConnectionInfo : __ConnectionInfo
 			{
 				// Reads specialInfo as USB whatever connectionType says, so check ConnectionType
 				// before using this value.
-				return (uint) ((__USB*) &mNative->specialInfo)->hwIndex;
+				return ((__USB*) &mNative->specialInfo)->hwIndex;
 			}
 		}
 	}
@@ -158,7 +158,7 @@ public class VConnectionInfo : __ConnectionInfo
 		{
 			unsafe
 			{
-				return (uint) ((__USB*) &mNative->specialInfo)->hwType;
+				return ((__USB*) &mNative->specialInfo)->hwType;
 			}
 		}
 	}
@@ -168,7 +168,7 @@ public class VConnectionInfo : __ConnectionInfo
 		{
 			unsafe
 			{
-				return (uint) ((__IP*) &mNative->specialInfo)->ipV4Address;
+				return ((__IP*) &mNative->specialInfo)->ipV4Address;
 			}
 		}
 	}
