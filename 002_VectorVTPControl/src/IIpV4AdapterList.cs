@@ -10,14 +10,14 @@ namespace Vector.VTP.Control
 		}
 		public override unsafe ushort Release()
 		{
-			ushort num = base.Release();
+			ushort remaining = base.Release();
 			// Frees the native holder only when the base Release returns zero.
-			if (num == 0)
+			if (remaining == 0)
 			{
 				NativeInterop.FreeNative(mNative, 4u);
 				mNative = null;
 			}
-			return num;
+			return remaining;
 		}
 	}
 }
