@@ -54,7 +54,7 @@ namespace Vector.VTP.Control
 	/// </summary>
 	public override bool Equals(object other)
 	{
-		IConnectionInfo objA = other as IConnectionInfo; if(objA != null) { return Equals(objA); }
+		IConnectionInfo otherInfo = other as IConnectionInfo; if(otherInfo != null) { return Equals(otherInfo); }
 		return false;
 	}	}
 }
