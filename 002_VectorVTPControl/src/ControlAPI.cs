@@ -448,7 +448,7 @@ namespace Vector.VTP.Control
         {
             // If any step below throws, the finally block frees the native block before the
             // exception leaves the constructor.
-            bool flag = false;
+            bool constructed = false;
             try
             {                
                 *((int*) mNative) = (int) autoStartMode;
@@ -456,11 +456,11 @@ namespace Vector.VTP.Control
                 // RestartOn, 0x204.
                 this.CmdLineArgs = CmdLineArgs;
                 *((uint*) ((byte*) mNative + 0x204)) = restartOn;
-                flag = true;
+                constructed = true;
             }
             finally
             {
-                if (!flag)
+                if (!constructed)
                 {
                     base.Dispose(true);
                 }
@@ -557,17 +557,17 @@ namespace Vector.VTP.Control
         // Methods
         public VAppExecutableInformation(string alias, string execPath, VAppExecutableStartConfiguration startOptions)
         {
-            bool flag = false;
+            bool constructed = false;
             try
             {		        
                 this.Alias = alias;
                 this.ExecPath = execPath;
                 this.StartOptions = startOptions;
-                flag = true;
+                constructed = true;
             }
             finally
             {
-                if (!flag)
+                if (!constructed)
                 {
                     base.Dispose(true);
                 }
