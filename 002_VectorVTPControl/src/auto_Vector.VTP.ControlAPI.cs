@@ -184,11 +184,11 @@ namespace Vector.VTP.Control
 				// bytes fit.
 				uint				SIZE 	= 64;
 				// A null value yields a null source pointer for strcpy_s.
-				IntPtr				ptr 	= System.Runtime.InteropServices.Marshal.StringToHGlobalAnsi(value);
-				NativeInterop.strcpy_s(((VtpControl.VAppChannelAssignment*)mNative)->AppName, SIZE, (sbyte*)ptr.ToPointer());
+				IntPtr				ansi 	= System.Runtime.InteropServices.Marshal.StringToHGlobalAnsi(value);
+				NativeInterop.strcpy_s(((VtpControl.VAppChannelAssignment*)mNative)->AppName, SIZE, (sbyte*)ansi.ToPointer());
 				// The temporary ANSI copy is freed only after strcpy_s has copied it into the
 				// native field.
-				System.Runtime.InteropServices.Marshal.FreeHGlobal(ptr);
+				System.Runtime.InteropServices.Marshal.FreeHGlobal(ansi);
 			}
 		}
 		public unsafe uint AppChannelIdx
