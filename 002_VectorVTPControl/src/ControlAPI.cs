@@ -610,10 +610,9 @@ namespace Vector.VTP.Control
                 // This returns a new, separately owned copy on every call. Changes to it are not
                 // written back to this block, and the caller should dispose it.
                 VAppExecutableStartConfiguration config = new VAppExecutableStartConfiguration();
-                VtpControl.VAppExecutableInformation* infoPtr = mNative;
                 // The embedded configuration starts at 0x3FC. Args are at 0x3FC + 4 = 0x400, and
                 // RestartOn is at 0x3FC + 0x204 = 0x600.
-                config.CmdLineArgs = new String((char*) ((byte*) infoPtr + 0x400));
+                config.CmdLineArgs = new String((char*) ((byte*) mNative + 0x400));
                 config.RestartOn = *((uint*) ((byte*) mNative + 0x600));
                 config.AutoStartMode = (VAutostartMode) (*((int*) ((byte*) mNative + 0x3fc)));
                 return config;
