@@ -411,7 +411,7 @@ namespace Vector.VTP.Control
         private unsafe void ReleaseNative()
         {
             // The size passed here must match the block layout above.
-            NativeInterop.FreeNative((void*) mNative, 520u);
+            NativeInterop.FreeNative(mNative, 520u);
             // After release, Native() returns null instead of the freed address.
             mNative = null;
         }
@@ -528,7 +528,7 @@ namespace Vector.VTP.Control
         private unsafe void ReleaseNative()
         {
             // This size must equal the layout total described above.
-            NativeInterop.FreeNative((void*) mNative, 1540u);
+            NativeInterop.FreeNative(mNative, 1540u);
             mNative = null;
         }
 
@@ -640,7 +640,7 @@ namespace Vector.VTP.Control
         private unsafe void ReleaseNative()
         {
             // This owns a 1584-byte native block. The size passed to delete must match it.
-            NativeInterop.FreeNative((void*) mNative, 1584u);
+            NativeInterop.FreeNative(mNative, 1584u);
             mNative = null;
         }
 
