@@ -27,10 +27,9 @@ namespace Vector.VTP
             unsafe {
                 // The cast picks ChannelLogBase's Native() accessor, and the native call fills
                 // that object in place. Nothing is returned through a separate value.
-                var lNativeVtpResult = NativeInterop.GetFileLoggerConfigurationClient(((ChannelLogBase) config).Native());
                 // The native status is wrapped and returned without being checked here, so callers
                 // must inspect the VtpResult.
-                return new VtpResult(lNativeVtpResult);
+                return new VtpResult(NativeInterop.GetFileLoggerConfigurationClient(((ChannelLogBase) config).Native()));
             }
         }
         /// <summary>
@@ -44,8 +43,7 @@ namespace Vector.VTP
             unsafe {
                 // A null config makes the Native() call throw before native code is reached,
                 // because the cast keeps the null.
-                var lNativeVtpResult = NativeInterop.SetFileLoggerConfigurationClient(((ChannelLogBase) config).Native());
-                return new VtpResult(lNativeVtpResult);
+                return new VtpResult(NativeInterop.SetFileLoggerConfigurationClient(((ChannelLogBase) config).Native()));
             }
         }
         /// <summary>
@@ -61,8 +59,7 @@ namespace Vector.VTP
             unsafe {
                 // The cast picks DeviceLogBase's Native() accessor, and the native call fills that
                 // object in place.
-                var lNativeVtpResult = NativeInterop.GetDebuggerLoggerConfigurationClient(((DeviceLogBase) config).Native());
-                return new VtpResult(lNativeVtpResult);
+                return new VtpResult(NativeInterop.GetDebuggerLoggerConfigurationClient(((DeviceLogBase) config).Native()));
             }
         }
         /// <summary>
@@ -75,8 +72,7 @@ namespace Vector.VTP
         {
             unsafe {
                 // A null config makes the Native() call throw before native code is reached.
-                var lNativeVtpResult = NativeInterop.SetDebuggerLoggerConfigurationClient(((DeviceLogBase) config).Native());
-                return new VtpResult(lNativeVtpResult);
+                return new VtpResult(NativeInterop.SetDebuggerLoggerConfigurationClient(((DeviceLogBase) config).Native()));
             }
         }
     }
