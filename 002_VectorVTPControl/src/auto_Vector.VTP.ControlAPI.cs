@@ -15,22 +15,21 @@ namespace Vector.VTP.Control
 	{
 		public unsafe uint IpV4Address
 		{
-			// mNative from the base is reinterpreted as the native VBroadcastDevice.
-			get { return ((VtpControl.VBroadcastDevice*)mNative)->IpV4Address	; }
+			get { return mNative->IpV4Address	; }
 		}
 		public unsafe uint IpV4Mask
 		{
-			get { return ((VtpControl.VBroadcastDevice*)mNative)->IpV4Mask	; }
+			get { return mNative->IpV4Mask	; }
 		}
 		public unsafe string Hostname
 		{
 			// new string(char*) copies UTF-16 characters up to the first null, so the native field
 			// must be a null-terminated wide string.
-			get { return new string(((VtpControl.VBroadcastDevice*)mNative)->Hostname)	; }
+			get { return new string(mNative->Hostname)	; }
 		}
 		public unsafe string Description
 		{
-			get { return new string(((VtpControl.VBroadcastDevice*)mNative)->Description)	; }
+			get { return new string(mNative->Description)	; }
 		}
 		public VBroadcastDevice(){}	}
 }
@@ -177,7 +176,7 @@ namespace Vector.VTP.Control
 	{
 		public unsafe string AppName
 		{
-			get { return new string(((VtpControl.VAppChannelAssignment*)mNative)->AppName)	; }
+			get { return new string(mNative->AppName)	; }
 			set
 			{
 				// 64 is the destination capacity including the terminator, so at most 63 ANSI
@@ -185,7 +184,7 @@ namespace Vector.VTP.Control
 				uint				SIZE 	= 64;
 				// A null value yields a null source pointer for strcpy_s.
 				IntPtr				ansi 	= System.Runtime.InteropServices.Marshal.StringToHGlobalAnsi(value);
-				NativeInterop.strcpy_s(((VtpControl.VAppChannelAssignment*)mNative)->AppName, SIZE, (sbyte*)ansi.ToPointer());
+				NativeInterop.strcpy_s(mNative->AppName, SIZE, (sbyte*)ansi.ToPointer());
 				// The temporary ANSI copy is freed only after strcpy_s has copied it into the
 				// native field.
 				System.Runtime.InteropServices.Marshal.FreeHGlobal(ansi);
@@ -193,29 +192,29 @@ namespace Vector.VTP.Control
 		}
 		public unsafe uint AppChannelIdx
 		{
-			get { return ((VtpControl.VAppChannelAssignment*)mNative)->AppChannelIdx	; }
-			set { ((VtpControl.VAppChannelAssignment*)mNative)->AppChannelIdx = value;}
+			get { return mNative->AppChannelIdx	; }
+			set { mNative->AppChannelIdx = value;}
 		}
 		public unsafe VXlBusType BusType
 		{
 			// The enums are cast numerically in both directions without a range check.
-			get { return (VXlBusType)((VtpControl.VAppChannelAssignment*)mNative)->BusType	; }
-			set { ((VtpControl.VAppChannelAssignment*)mNative)->BusType = (XLbusType)value;}
+			get { return (VXlBusType)mNative->BusType	; }
+			set { mNative->BusType = (XLbusType)value;}
 		}
 		public unsafe VXlHwType HwType
 		{
-			get { return (VXlHwType)((VtpControl.VAppChannelAssignment*)mNative)->HwType	; }
-			set { ((VtpControl.VAppChannelAssignment*)mNative)->HwType = (XL_HWTYPE)value;}
+			get { return (VXlHwType)mNative->HwType	; }
+			set { mNative->HwType = (XL_HWTYPE)value;}
 		}
 		public unsafe uint HwIndex
 		{
-			get { return ((VtpControl.VAppChannelAssignment*)mNative)->HwIndex	; }
-			set { ((VtpControl.VAppChannelAssignment*)mNative)->HwIndex = value;}
+			get { return mNative->HwIndex	; }
+			set { mNative->HwIndex = value;}
 		}
 		public unsafe uint HwChannel
 		{
-			get { return ((VtpControl.VAppChannelAssignment*)mNative)->HwChannel	; }
-			set { ((VtpControl.VAppChannelAssignment*)mNative)->HwChannel = value;}
+			get { return mNative->HwChannel	; }
+			set { mNative->HwChannel = value;}
 		}
 		public VAppChannelAssignment(){}
 	}
