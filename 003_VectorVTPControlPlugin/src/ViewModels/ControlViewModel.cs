@@ -335,16 +335,16 @@ namespace Vector.VTP.ControlPlugin.ViewModels
                     break;
             }
 
-            Process p_mProcessSupportProviderGUI = new Process();
-            p_mProcessSupportProviderGUI.StartInfo.FileName = Path.Combine(SupportAssistantPath, "SupportAssistant");
+            Process supportAssistantProcess = new Process();
+            supportAssistantProcess.StartInfo.FileName = Path.Combine(SupportAssistantPath, "SupportAssistant");
             // Only the provider argument is quoted, because its path may contain spaces. The other
             // two arguments are fixed tokens.
-            p_mProcessSupportProviderGUI.StartInfo.Arguments = "\"" + supportProviderPathArgument + "\""
-                                                               + " " + crashArgument
-                                                               + " " + languageArgument;
-            p_mProcessSupportProviderGUI.Start();
-            p_mProcessSupportProviderGUI.EnableRaisingEvents = true;
-            p_mProcessSupportProviderGUI.Exited += (s, e) =>
+            supportAssistantProcess.StartInfo.Arguments = "\"" + supportProviderPathArgument + "\""
+                                                          + " " + crashArgument
+                                                          + " " + languageArgument;
+            supportAssistantProcess.Start();
+            supportAssistantProcess.EnableRaisingEvents = true;
+            supportAssistantProcess.Exited += (s, e) =>
             {
                 // Runs on a thread-pool thread when the assistant exits. It removes the files
                 // CollectSupportFiles extracted for it.
