@@ -363,8 +363,8 @@ namespace Vector.VTP.ControlPlugin.ViewModels
         {
             // CodeBase is a file URI. The path is unescaped so that characters such as spaces,
             // encoded as %20, become a usable file system path.
-            UriBuilder fi = new UriBuilder(Assembly.GetExecutingAssembly().CodeBase);
-            return Path.GetDirectoryName(Uri.UnescapeDataString(fi.Path)) ?? string.Empty;
+            UriBuilder codeBaseUri = new UriBuilder(Assembly.GetExecutingAssembly().CodeBase);
+            return Path.GetDirectoryName(Uri.UnescapeDataString(codeBaseUri.Path)) ?? string.Empty;
         }
 
         /// <summary>
