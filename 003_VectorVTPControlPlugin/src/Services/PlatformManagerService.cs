@@ -211,14 +211,14 @@ namespace Vector.VTP.ControlPlugin.Services
                 int? status = null;
                 // The value from IsAdminAccessUnlocked is stored here and passed on as the
                 // callback's bool, false when there is no proxy.
-                bool isLocked = false;
+                bool isUnlocked = false;
                 if (RpcManager != null)
                 {
-                    status = RpcManager.IsAdminAccessUnlocked(out isLocked);
+                    status = RpcManager.IsAdminAccessUnlocked(out isUnlocked);
                 }
 
                 NotifyRequestEnd("IsAdminAccessUnlocked");
-                return new Response(status, isLocked);
+                return new Response(status, isUnlocked);
             },
                 response =>
                 {
