@@ -321,9 +321,9 @@ namespace Vector.VTP.ControlPlugin.Services
             {
                 using (var zipArchive = new ZipFile(path))
                 {
-                    foreach (var filePath in zipArchive)
+                    foreach (var entry in zipArchive)
                     {
-                        filePath.Extract(dirPath);
+                        entry.Extract(dirPath);
                     }
                 }
             }
@@ -384,14 +384,14 @@ namespace Vector.VTP.ControlPlugin.Services
         /// <summary>
         /// Service method to get all files recursive in a specified folder.
         /// </summary>
-        /// <param name="filePath">Base path to the folder.</param>
+        /// <param name="directoryPath">Base path to the folder.</param>
         /// <param name="currentDirectory">Current directory of recursion process.</param>
         /// <returns>All files of specified folder.</returns>
-        private static IEnumerable<Tuple<string, string>> GetFilesRecursive(string filePath, string currentDirectory = @"")
+        private static IEnumerable<Tuple<string, string>> GetFilesRecursive(string directoryPath, string currentDirectory = @"")
         {
             List<Tuple<string, string>> paths = new List<Tuple<string, string>>();
 
-                var subfolders = Directory.EnumerateDirectories(filePath);
+                var subfolders = Directory.EnumerateDirectories(directoryPath);
             foreach (var subfolder in subfolders)
             {
                 if (subfolder == null)
@@ -403,9 +403,9 @@ namespace Vector.VTP.ControlPlugin.Services
                 paths.AddRange(GetFilesRecursive(subfolder, newDirectory));
             }
 
-            foreach (var folder in Directory.EnumerateFiles(filePath))
+            foreach (var file in Directory.EnumerateFiles(directoryPath))
             {
-                var tuple = new Tuple<string, string>(folder, currentDirectory);
+                var tuple = new Tuple<string, string>(file, currentDirectory);
                 paths.Add(tuple);
             }
 
