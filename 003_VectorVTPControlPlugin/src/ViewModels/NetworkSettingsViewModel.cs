@@ -312,20 +312,20 @@ namespace Vector.VTP.ControlPlugin.ViewModels
             {
                 mSelectedInterruptModeration = value;
                 RaisePropertyChanged("SelectedInterruptModeration");
-                IAdvancedNetworkParameters interruptModerationState;
+                IAdvancedNetworkParameters advancedNetworkParameters;
                 
-                if ((mSelectedNetworkAdapter != null) && mSelectedNetworkAdapter.GetAdvancedNetworkParameters(out interruptModerationState).Succeeded)
+                if ((mSelectedNetworkAdapter != null) && mSelectedNetworkAdapter.GetAdvancedNetworkParameters(out advancedNetworkParameters).Succeeded)
                 {
                     // Only the Disable and Enable entries exist in the list, so any other state
                     // has no branch and is not written.
                     switch (mSelectedInterruptModeration.InterruptModerationState)
                     {
                         case VInterruptModerationState.Disabled:
-                            interruptModerationState.DisableInterruptModeration();
+                            advancedNetworkParameters.DisableInterruptModeration();
                             break;
 
                         case VInterruptModerationState.Enabled:
-                            interruptModerationState.EnableInterruptModeration();
+                            advancedNetworkParameters.EnableInterruptModeration();
                             break;
                     }
 
@@ -377,14 +377,14 @@ namespace Vector.VTP.ControlPlugin.ViewModels
                 mSelectedMaximumTransmissionUnit = value;
                 RaisePropertyChanged("SelectedMaximumTransmissionUnit");
 
-                IAdvancedNetworkParameters selectedMtuSize;
+                IAdvancedNetworkParameters advancedNetworkParameters;
 
-                if ((mSelectedNetworkAdapter != null) && mSelectedNetworkAdapter.GetAdvancedNetworkParameters(out selectedMtuSize).Succeeded)
+                if ((mSelectedNetworkAdapter != null) && mSelectedNetworkAdapter.GetAdvancedNetworkParameters(out advancedNetworkParameters).Succeeded)
                 {
                     VMtuSize mtuSize = mSelectedMaximumTransmissionUnit.MtuSize;
                     // The size goes by ref because that is how the adapter call is declared; the
                     // local copy keeps the selected item from being changed through it.
-                    selectedMtuSize.SetMaximumTransmissionUnitSize(ref mtuSize);
+                    advancedNetworkParameters.SetMaximumTransmissionUnitSize(ref mtuSize);
                     RaisePropertyChanged("AdapterSettings");
                 }
             }
@@ -726,14 +726,14 @@ namespace Vector.VTP.ControlPlugin.ViewModels
         /// </summary>
         private void UpdateAdvancedSettings()
         {
-            IAdvancedNetworkParameters interruptModerationState;
-            if (!(SelectedNetworkAdapter == null) && SelectedNetworkAdapter.GetAdvancedNetworkParameters(out interruptModerationState).Succeeded)
+            IAdvancedNetworkParameters advancedNetworkParameters;
+            if (!(SelectedNetworkAdapter == null) && SelectedNetworkAdapter.GetAdvancedNetworkParameters(out advancedNetworkParameters).Succeeded)
             {
                 VInterruptModerationState currentInterruptModeationState;
                 VMtuSize currentMtuSize;
                 // Both values have to be read and known. Otherwise the section stays hidden and
                 // the previous selections are kept.
-                if (interruptModerationState.GetInterruptModerationState(out currentInterruptModeationState).Succeeded && interruptModerationState.GetMaximumTransmissionUnitSize(out currentMtuSize).Succeeded && (!currentInterruptModeationState.Equals(VInterruptModerationState.Unknown) && !currentMtuSize.Equals(VMtuSize.Unknown)))
+                if (advancedNetworkParameters.GetInterruptModerationState(out currentInterruptModeationState).Succeeded && advancedNetworkParameters.GetMaximumTransmissionUnitSize(out currentMtuSize).Succeeded && (!currentInterruptModeationState.Equals(VInterruptModerationState.Unknown) && !currentMtuSize.Equals(VMtuSize.Unknown)))
                 {
                     // Assigned to the backing fields so that the setters do not write the values
                     // just read back to the adapter. Single throws if the device reports a value
