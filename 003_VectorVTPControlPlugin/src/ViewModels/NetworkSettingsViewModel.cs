@@ -784,18 +784,18 @@ namespace Vector.VTP.ControlPlugin.ViewModels
         /// <returns>true, if data was modified and is ready to be committed</returns>
         public bool IsDirty()
         {
-            VIpv4Config networkAdapter;
-            if (SelectedNetworkAdapter != null && SelectedNetworkAdapter.GetIpv4Config(out networkAdapter).Succeeded)
+            VIpv4Config ipv4Config;
+            if (SelectedNetworkAdapter != null && SelectedNetworkAdapter.GetIpv4Config(out ipv4Config).Succeeded)
             {
                 // The adapter counts as using a manual DNS server when DHCP is off or a non-zero
                 // server is stored for it, which matches the rule in the SelectedDhcp setter.
-                bool manualDnsServer = !networkAdapter.DhcpEnabled || DnsServersPerAdapters[mSelectedNetworkAdapterIndex] != 0;
-                if (SelectedDhcp != networkAdapter.DhcpEnabled) return true;
+                bool manualDnsServer = !ipv4Config.DhcpEnabled || DnsServersPerAdapters[mSelectedNetworkAdapterIndex] != 0;
+                if (SelectedDhcp != ipv4Config.DhcpEnabled) return true;
                 if (SelectedManualDNSServer != manualDnsServer) return true;
 
-                if (StringToIp(SelectedIpAddress) != networkAdapter.Ipv4Address) return true;
-                if (StringToIp(SelectedSubnetMask) != networkAdapter.Ipv4Netmask) return true;
-                if (StringToIp(SelectedGateway) != networkAdapter.Ipv4Gateway) return true;
+                if (StringToIp(SelectedIpAddress) != ipv4Config.Ipv4Address) return true;
+                if (StringToIp(SelectedSubnetMask) != ipv4Config.Ipv4Netmask) return true;
+                if (StringToIp(SelectedGateway) != ipv4Config.Ipv4Gateway) return true;
                 // StringToIp turns an empty DNS field into 0, so empty text counts as unchanged
                 // when the stored IP is 0.
                 if (StringToIp(SelectedDnsServerAddress) != SelectedDnsServerIp) return true;
