@@ -508,10 +508,10 @@ namespace Vector.VTP.ControlPlugin.ViewModels
 
         public bool SelectedAutomaticDNSServer
         {
-            get { return mSelectedAutomaticDNSServerAddress; }
+            get { return mSelectedAutomaticDNSServer; }
             set
             {
-                mSelectedAutomaticDNSServerAddress = value;
+                mSelectedAutomaticDNSServer = value;
                 RaisePropertyChanged("SelectedAutomaticDNSServer");
                 RaisePropertyChanged("SelectedManualDNSServer");
             }
@@ -843,7 +843,7 @@ namespace Vector.VTP.ControlPlugin.ViewModels
 
         // Network Adapter Information
         private bool mSelectedDhcp;
-        private bool mSelectedAutomaticDNSServerAddress;
+        private bool mSelectedAutomaticDNSServer;
         private bool mIsAdapterSuitableForCustomDnsServer;
         private string mSelectedIpAddress;
         private string mSelectedSubnetMask;
