@@ -1364,7 +1364,7 @@ namespace Vector.VTP.ControlPlugin.ViewModels
                     // The mode is read back after the switch request, and the hotspot adapter is
                     // only used once the device confirms AccessPoint; otherwise a warning is
                     // posted.
-                    mService.GetWiFiMode((i1, mode) =>
+                    mService.GetWiFiMode((status, mode) =>
                     {
                         if (mode == VTPModule.WiFiMode.AccessPoint)
                         {
@@ -1871,9 +1871,9 @@ namespace Vector.VTP.ControlPlugin.ViewModels
                                      };
                 }
             });
-            mService.GetCurrentWiFiConnection((i, connection) =>
+            mService.GetCurrentWiFiConnection((status, connection) =>
             {
-                if (i == (int) VResults.OK && HotspotNetwork != null && connection.ProfileName == HotspotNetwork.SSID)
+                if (status == (int) VResults.OK && HotspotNetwork != null && connection.ProfileName == HotspotNetwork.SSID)
                 {
                     HotspotNetwork.ConnectionStatus = VTPModule.WiFiConnectionStatus.WiFiConnectionStatusConnected;
                 }
@@ -1944,7 +1944,7 @@ namespace Vector.VTP.ControlPlugin.ViewModels
                 return;
             }
 
-            mEthernetManagerService.GetWiFiAdapterSettings((i, settings) =>
+            mEthernetManagerService.GetWiFiAdapterSettings((status, settings) =>
             {
                 DispatcherHelper.CheckBeginInvokeOnUI(() =>
                 {
