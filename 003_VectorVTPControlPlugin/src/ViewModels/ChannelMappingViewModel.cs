@@ -1383,8 +1383,8 @@ namespace Vector.VTP.ControlPlugin.ViewModels
 
                 // Launching needs a selected hardware node for the device name and index.
                 // Otherwise nothing starts, even after a download.
-                var tmp_ndRow = mSelectedItemTreeView as HardwareNode;
-                if (tmp_ndRow == null)
+                var hardwareNode = mSelectedItemTreeView as HardwareNode;
+                if (hardwareNode == null)
                     return;
 
                 // A TCP kernel passes its IP address. Any other connection is cast to
@@ -1397,14 +1397,14 @@ namespace Vector.VTP.ControlPlugin.ViewModels
                 string HwName;
                 // Falls back to the enum name when no hardware name is known, so the tool always
                 // receives a device string.
-                if (!ControlAPI.GetXlHardwareName(VectorHwType, tmp_ndRow.HwType, out HwName).Succeeded)
-                    HwName = tmp_ndRow.HwType.ToString();
+                if (!ControlAPI.GetXlHardwareName(VectorHwType, hardwareNode.HwType, out HwName).Succeeded)
+                    HwName = hardwareNode.HwType.ToString();
 
                 var processStartInfo = new ProcessStartInfo
                 {
                     FileName = CfgExePath,
                     Arguments = string.Format("-vobjectidentifier /device:\"{0}\"/hwIndex:{1}", HwName,
-                        tmp_ndRow.Info.TreeNodeIndex) + string.Format(" -caller vCanConf {0}", RemoteServerParameter)
+                        hardwareNode.Info.TreeNodeIndex) + string.Format(" -caller vCanConf {0}", RemoteServerParameter)
                 };
 
                 // The tool runs through the window service as a dialog, while the wait cursor
@@ -1447,8 +1447,8 @@ namespace Vector.VTP.ControlPlugin.ViewModels
                 }
 
                 // Needs a selected hardware node to pass its name and index to the tool.
-                var tmp_ndRow = mSelectedItemTreeView as HardwareNode;
-                if (tmp_ndRow == null)
+                var hardwareNode = mSelectedItemTreeView as HardwareNode;
+                if (hardwareNode == null)
                     return;
 
                 // The time sync tool uses double-dash options and joins type and index with a
@@ -1458,14 +1458,14 @@ namespace Vector.VTP.ControlPlugin.ViewModels
                                                string.Format("--usbRemoteTypeAndIndex {0}:{1}", ((IUsbConnection)KernelConnection).HwType,
                                                                                                ((IUsbConnection)KernelConnection).HwIndex);
                 string HwName;
-                if (!ControlAPI.GetXlHardwareName(VectorHwType, tmp_ndRow.HwType, out HwName).Succeeded)
-                    HwName = tmp_ndRow.HwType.ToString();
+                if (!ControlAPI.GetXlHardwareName(VectorHwType, hardwareNode.HwType, out HwName).Succeeded)
+                    HwName = hardwareNode.HwType.ToString();
 
                 var processStartInfo = new ProcessStartInfo
                 {
                     FileName = CfgExePath,
                     Arguments = string.Format("/device:\"{0}\"/hwIndex:{1} {2}", HwName,
-                        tmp_ndRow.Info.TreeNodeIndex, RemoteServerParameter)
+                        hardwareNode.Info.TreeNodeIndex, RemoteServerParameter)
                 };
 
                 ServiceLocator.Current.GetInstance<IWindowService>().ShowDialog(new ProcessWindowService(processStartInfo));
