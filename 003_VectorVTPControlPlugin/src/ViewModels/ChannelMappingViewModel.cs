@@ -1029,20 +1029,20 @@ namespace Vector.VTP.ControlPlugin.ViewModels
             var assignmentsOfSpecificApp = AssignmentList.Where(x => x.ApplicationType == rowItem.Type
                                                                     && x.ApplicationName == rowItem.ApplicationName
                                                                     && x.BusType == bus.BusType);
-            uint iterator = 0;
+            uint highestAssignmentNumber = 0;
             var itemsOfAppAndBus = assignmentsOfSpecificApp.ToList();
 
             if (itemsOfAppAndBus.Any())
                 foreach (var item in itemsOfAppAndBus)
                 {
-                    if (item.AssignmentNumber > iterator)  // find highest assignment number
-                        iterator = item.AssignmentNumber;
+                    if (item.AssignmentNumber > highestAssignmentNumber)  // find highest assignment number
+                        highestAssignmentNumber = item.AssignmentNumber;
                 }
 
             // Starts after the highest existing number. With rows 1 and 2 present and a maximum of
             // 4, rows 3 and 4 are added.
-            if (iterator < bus.MaxNumberOfChannels)
-                for (uint assignmentNumber = (iterator + 1); assignmentNumber <= bus.MaxNumberOfChannels; assignmentNumber++)
+            if (highestAssignmentNumber < bus.MaxNumberOfChannels)
+                for (uint assignmentNumber = (highestAssignmentNumber + 1); assignmentNumber <= bus.MaxNumberOfChannels; assignmentNumber++)
                 {
                     var assignmentBeforeNewAssignment = TreeNodeFactory.CreateAssignmentNode(rowItem.ApplicationName + " " + bus.BusName, rowItem.ApplicationName,
                                                         bus.BusType, bus.ApplicationType, new ObservableCollection<Topic>(), null, null, assignmentNumber);
