@@ -1625,15 +1625,15 @@ namespace Vector.VTP.ControlPlugin.ViewModels
         /// <summary>
         /// This function handles the error handling for setting the Device Driver Synchronization state in the Common Drivers from the UI
         /// </summary>
-        /// <param name="f">bool for Setter or Getter</param>
-        /// <param name="succeeded">Getter or Setter succeeded or not</param>
-        private void DriverSyncErrorMessage(DriverFunctions f, VtpResult succeeded)
+        /// <param name="functionType">bool for Setter or Getter</param>
+        /// <param name="result">Getter or Setter succeeded or not</param>
+        private void DriverSyncErrorMessage(DriverFunctions functionType, VtpResult result)
         {
             // Copied to a local so that an unsubscribe between the check and the call cannot make
             // it null.
             var handler = DriverSyncErrorHandler;
             if (handler != null)
-                handler(null, new DriverSyncEventArgs(f, succeeded));
+                handler(null, new DriverSyncEventArgs(functionType, result));
         }
             
         /// <summary>
@@ -1713,12 +1713,12 @@ namespace Vector.VTP.ControlPlugin.ViewModels
             /// <summary>
             /// Constructor of DriverSyncEventArgs
             /// </summary>
-            /// <param name="f">Function that failed: Get or Set device driver sync state</param>
-            /// <param name="succeeded">Error code of function which failed</param>
-            public DriverSyncEventArgs(DriverFunctions f, VtpResult succeeded)
+            /// <param name="functionType">Function that failed: Get or Set device driver sync state</param>
+            /// <param name="result">Error code of function which failed</param>
+            public DriverSyncEventArgs(DriverFunctions functionType, VtpResult result)
             {
-                Result = succeeded;
-                FunctionType = f;
+                Result = result;
+                FunctionType = functionType;
             }
         }
 
