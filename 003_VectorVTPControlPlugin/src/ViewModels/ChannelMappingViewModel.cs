@@ -392,7 +392,7 @@ namespace Vector.VTP.ControlPlugin.ViewModels
                     {
                         // save parent items for this assignment, in case the hardware is not actually connected (Only saved in mUnavailabletHardwarelist)
                         ObservableCollection<Topic> hwTopics = new ObservableCollection<Topic>();
-                        ObservableCollection<object> HwCh = new ObservableCollection<object>();
+                        ObservableCollection<object> hwChildren = new ObservableCollection<object>();
                         HardwareNode parentHw;
                         // One placeholder node per missing hardware type. Later assignments of the
                         // same type reuse it and add channels under it.
@@ -403,7 +403,7 @@ namespace Vector.VTP.ControlPlugin.ViewModels
                                 hwName = string.Format(Resources.ChannelMappingUnknownHwLabel, (uint)val.HwType);
 
                             parentHw = TreeNodeFactory.CreateHardwareNode(hwName + " " + Resources.ChannelMappingTabUnavailableHardwareHint, 0, val.HwType, 0,
-                                                                      0, "", "", false, hwTopics, HwCh);
+                                                                      0, "", "", false, hwTopics, hwChildren);
 
                             mUnavailableHardwareList.Add(parentHw);
                         }
