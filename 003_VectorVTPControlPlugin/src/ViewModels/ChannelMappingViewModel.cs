@@ -301,15 +301,15 @@ namespace Vector.VTP.ControlPlugin.ViewModels
 
                 // Each driver query stops the refresh at its first failure and reports that step's
                 // own error message.
-                IVectorDriverConfiguration tmpDrvConfig;
-                if (!ControlServiceClient.GetVectorDriverConfiguration(out tmpDrvConfig).Succeeded)
+                IVectorDriverConfiguration driverConfig;
+                if (!ControlServiceClient.GetVectorDriverConfiguration(out driverConfig).Succeeded)
                 {
                     SendStatusMessage(0, Resources.ErrorLevelError, Resources.ChannelMappingErrorDriverConfiguration);
                     return;
                 }
 
                 CommonDrvStruct cmnDrvConfig = new CommonDrvStruct();
-                if (!tmpDrvConfig.GetXlCommonDriverConfig(out cmnDrvConfig).Succeeded)
+                if (!driverConfig.GetXlCommonDriverConfig(out cmnDrvConfig).Succeeded)
                 {
                     SendStatusMessage(0, Resources.ErrorLevelError, Resources.ChannelMappingErrorXLAPICommonDrvConfig);
                     return;
@@ -329,20 +329,20 @@ namespace Vector.VTP.ControlPlugin.ViewModels
                 if (deviceCount == 0)
                     return;
 
-                if (!tmpDrvConfig.GetXlDeviceDriverConfig(out deviceCfg, ref deviceCfgSizeDll, ref deviceCount).Succeeded)
+                if (!driverConfig.GetXlDeviceDriverConfig(out deviceCfg, ref deviceCfgSizeDll, ref deviceCount).Succeeded)
                 {
                     SendStatusMessage(0, Resources.ErrorLevelError, Resources.ChannelMappingErrorDeviceDrvConfig);
                     return;
                 }
 
-                if (!tmpDrvConfig.GetXlChannelDriverConfig(out channelCfg, ref channelCfgSizeDll, ref channelCount).Succeeded)
+                if (!driverConfig.GetXlChannelDriverConfig(out channelCfg, ref channelCfgSizeDll, ref channelCount).Succeeded)
                 {
                     SendStatusMessage(0, Resources.ErrorLevelError, Resources.ChannelMappingErrorChannelDrvConfig);
                     return;
                 }
 
                 // Reapply new configuration based on XLAPI driver configuration
-                CreateTreeViewAndApplicationData(ref tmpDrvConfig, ref deviceCfg, ref channelCfg);
+                CreateTreeViewAndApplicationData(ref driverConfig, ref deviceCfg, ref channelCfg);
 
                 // Create items and structure for the hardware tree view element that is not available and is not displayed in the regular tree view as unavailable
                 CreateTreeViewForUnavailableHardware(deviceCfg);
