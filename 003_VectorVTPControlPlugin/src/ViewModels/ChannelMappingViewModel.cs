@@ -1595,14 +1595,14 @@ namespace Vector.VTP.ControlPlugin.ViewModels
 
         public void GetDriverSync()
         {
-            bool result;
-            var returnVal = ControlServiceClient.GetDriverSyncState(out result);
+            bool syncActive;
+            var returnVal = ControlServiceClient.GetDriverSyncState(out syncActive);
             if (returnVal.Succeeded) // GetDriverSync
             {
                 UsbDriverSyncStateSupported = true;
                 // Reaching the driver means sync is supported, so the flag is restored even after
                 // an earlier outdated-driver result.
-                DriverSyncIsActive = result;
+                DriverSyncIsActive = syncActive;
             }
             else if (returnVal.HRESULT == 2147500033) // Driver is outdated and not compatible
             {
