@@ -30,8 +30,7 @@ namespace Vector.VTP.ControlPlugin.Services.Models
                 var addr = IPAddress.Parse(ipAddress).GetAddressBytes();
                 // The address bytes are kept in network order and read with the machine's byte
                 // order. An IPv6 address also parses, but only its first four bytes are used.
-                var iptest = BitConverter.ToUInt32(addr, 0);
-                connectionInfo.IpV4Address = iptest;
+                connectionInfo.IpV4Address = BitConverter.ToUInt32(addr, 0);
                 // The port is truncated to 16 bits, so 65536 becomes 0.
                 connectionInfo.Port = (ushort)port;
             }
