@@ -35,8 +35,6 @@ namespace Vector.VTP.ControlPlugin
     using View = Vector.VTP.Core.Plugin.AddInViews_V2.View;
     using EnumVHardwareType = Vector.VTP.Control.VHardwareType;
     using EnumVtpResult = Vector.VTP.Control.VtpResult;
-    using IVApplication = Vector.VTP.Control.IVtpApplication;
-    using IILogger = Core.Logging.Logger.ILogger;
     using Messages;
     using MessageBox = System.Windows.Forms.MessageBox;
 
@@ -132,7 +130,7 @@ namespace Vector.VTP.ControlPlugin
         private bool mHasBeenCleanedUp = false;
         #endregion
 
-        private static IILogger mLogger = null;
+        private static Core.Logging.Logger.ILogger mLogger = null;
 
         #endregion
         
@@ -1710,7 +1708,7 @@ namespace Vector.VTP.ControlPlugin
             }
         }
 
-        private void RemoveApplication(IVApplication app)
+        private void RemoveApplication(Control.IVtpApplication app)
         {
             if (app != null)
             {
@@ -1907,7 +1905,7 @@ namespace Vector.VTP.ControlPlugin
         /// registry value that parses is used, with missing parts set to 0. For example, "1.2"
         /// becomes 1.2.0.0.
         /// </summary>
-        private Version GetCorrectVersionFromApp(IVApplication application)
+        private Version GetCorrectVersionFromApp(Control.IVtpApplication application)
         {
             if (application == null)
             {
@@ -1997,7 +1995,7 @@ namespace Vector.VTP.ControlPlugin
         /// <seealso cref="Core.Logging.LoggerInitializer.CreateLogFolderPath(string)"/>
         /// <seealso cref="Core.Logging.LogWriterConfigurationBuilder.CreateVTPCoreLogWriterConfiguration(string)"/>
         /// <seealso cref="Core.Logging.LogWriterConfigurationBuilder.CreateSiLogWriterConfigurationWithLifecycleLogs(string)"/>
-        internal static IILogger InitLogging(bool includeConsoleOutput = true)
+        internal static Core.Logging.Logger.ILogger InitLogging(bool includeConsoleOutput = true)
         {
             // A logging setup failure is written to the console and leaves the logger null.
             // Callers must cope with a null logger. The last 10 log files are kept.
