@@ -1055,9 +1055,9 @@ namespace Vector.VTP.ControlPlugin
                         {
                             mDeviceSettingsViewModel.RemoteDate = utcOnDevice.ToString("d");
                             mDeviceSettingsViewModel.RemoteTime = utcOnDevice.ToString("T");
-                            var timeZone = timeZoneInfo.BaseUtcOffset;
-                            var timeZoneAbbreviation = timeZone.Duration();
-                            mDeviceSettingsViewModel.RemoteTimeZone = $"UTC{(timeZone.TotalMinutes < 0 ? "-" : "+")}{timeZoneAbbreviation.Hours:D2}:{timeZoneAbbreviation.Minutes:D2}";
+                            var baseOffset = timeZoneInfo.BaseUtcOffset;
+                            var absoluteOffset = baseOffset.Duration();
+                            mDeviceSettingsViewModel.RemoteTimeZone = $"UTC{(baseOffset.TotalMinutes < 0 ? "-" : "+")}{absoluteOffset.Hours:D2}:{absoluteOffset.Minutes:D2}";
                             mDeviceSettingsViewModel.RemoteAutoClockChange = timeZoneInfo.SupportsDaylightSavingTime
                                 ? Properties.Resources.DeviceSettingsTabYesLabel
                                 : Properties.Resources.DeviceSettingsTabNoLabel;
