@@ -775,9 +775,7 @@ namespace Vector.VTP.ControlPlugin
                 // The parent is disabled by hand for the dialog's lifetime and re-enabled in
                 // finally even if the dialog throws.
                 EnableWindow(dialogParent.Handle, false);
-                var result = dlg.ShowDialog(dialogParent) == DialogResult.OK;
-
-                if (result == true)
+                if (dlg.ShowDialog(dialogParent) == DialogResult.OK)
                 {
                     return dlg.FileName;
                 }
@@ -828,9 +826,7 @@ namespace Vector.VTP.ControlPlugin
             try
             {
                 EnableWindow(dialogParent.Handle, false);
-                var result = dlg.ShowDialog(dialogParent) == DialogResult.OK;
-
-                if (result == true)
+                if (dlg.ShowDialog(dialogParent) == DialogResult.OK)
                 {
                     return dlg.FileName;
                 }
