@@ -1421,7 +1421,7 @@ namespace Vector.VTP.ControlPlugin
                 {
                     foreach (var application in appList)
                     {
-                        // Fixes MSRDIF-35810 - do not even show hidden applications
+                        // Hidden applications are not shown
                         if (application.IsHidden)
                         {
                             continue;
@@ -1437,7 +1437,7 @@ namespace Vector.VTP.ControlPlugin
                                            partition == Control.VInstallationPartition.Removable);
 
                         var hasPlugin = application.PluginInformation.Exists;
-                        var correctVersion = GetCorrectVersionFromApp(application); //Fixes MSR-8940
+                        var correctVersion = GetCorrectVersionFromApp(application); // Falls back to the registry "Version" value when the version is 0.0.0.0
                         // The executable shown as selected is chosen in this order: the single
                         // running one, then the single auto-start one, then the user's previous
                         // choice, then any running one, then the first available one. Applications
