@@ -3,7 +3,7 @@ namespace Vector.VTP.ControlPlugin.Services
     using System.Windows;
 
     /// <summary>
-    /// Interface declaring the functionality offered by the <see cref="WindowService"/>.
+    /// Interface declaring the functionality offered by the <see cref="ControlPlugin"/>.
     /// </summary>
 
     public interface IWindowService
