@@ -61,19 +61,19 @@ namespace Vector.VTP.ControlPlugin.Services.Models
                 // whatever its type.
                 switch (this.Type)
                 {
-                    case (VXlBusType)0x1:
-                    case (VXlBusType)0x2:
-                    case (VXlBusType)0x4:
-                    case (VXlBusType)0x8:
-                    case (VXlBusType)0x10:
-                    case (VXlBusType)0x40:
-                    case (VXlBusType)0x100:
-                    case (VXlBusType)0x800:
-                    case (VXlBusType)0x1000:
-                    case (VXlBusType)0x2000:
-                    case (VXlBusType)0x4000:
-                    case (VXlBusType)0x8000:
-                    case (VXlBusType)0x10000:
+                    case VXlBusType.XlBusTypeCan:
+                    case VXlBusType.XlBusTypeLin:
+                    case VXlBusType.XlBusTypeFlexray:
+                    case VXlBusType.XlBusTypeMost:
+                    case VXlBusType.XlBusTypeJ1708:
+                    case VXlBusType.XlBusTypeKline:
+                    case VXlBusType.XlBusTypeAfdx:
+                    case VXlBusType.XlBusTypeEthernet:
+                    case VXlBusType.XlBusTypeIo:
+                    case VXlBusType.XlBusTypeA429:
+                    case VXlBusType.XlBusTypeW11P:
+                    case VXlBusType.XlBusTypeGnss:
+                    case VXlBusType.XlBusTypeSent:
                         if (!IsAvailable)
                             return new BitmapImage(new System.Uri("pack://application:,,,/Vector.VTP.ControlPlugin;component/Resources/channelEmptyNotAvailable_16.png"));
                         return new BitmapImage(new System.Uri("pack://application:,,,/Vector.VTP.ControlPlugin;component/Resources/ChannelDefault.png"));
