@@ -17,7 +17,7 @@ namespace Vector.VTP.ControlPlugin.ViewModels
             {
                     // Only an MTU of exactly 1500 is labelled as jumbo frames disabled. Any other
                     // size, smaller or larger, gets the enabled label.
-                    string mtuSizeDecription = (int)MtuSize == 1500 ? Resources.NetworkSettingsTabJumboFrameDisabled : Resources.NetworkSettingsTabJumboFrameEnabled;
+                    string mtuSizeDecription = MtuSize == VMtuSize.Bytes1500 ? Resources.NetworkSettingsTabJumboFrameDisabled : Resources.NetworkSettingsTabJumboFrameEnabled;
                     // The D format prints the enum's integer value, not its member name. For
                     // example, 1500 gives "<disabled label> (1500 Bytes)".
                     return String.Format("{0} ({1:D} Bytes)", mtuSizeDecription, MtuSize);
