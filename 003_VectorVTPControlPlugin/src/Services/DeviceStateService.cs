@@ -123,7 +123,7 @@ namespace Vector.VTP.ControlPlugin.Services
         {
             mPlatformManagerService.IsAdminAccessUnlocked((status, unlocked) =>
             {
-                if (status != 0) { return; }
+                if (status != (int)VResults.OK) { return; }
 
                 if (!unlocked)
                 {
@@ -138,7 +138,7 @@ namespace Vector.VTP.ControlPlugin.Services
                 mPlatformManagerService.GetAccessMask((maskStatus, mask) => UpdateState(state =>
                 {
                     state.AdminAccessUnlocked = true;
-                    if (maskStatus == 0 && mask != null)
+                    if (maskStatus == (int)VResults.OK && mask != null)
                     {
                         state.AccessMask = mask;
                     }

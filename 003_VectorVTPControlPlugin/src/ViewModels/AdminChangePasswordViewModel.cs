@@ -103,7 +103,7 @@ namespace Vector.VTP.ControlPlugin.ViewModels
                 DispatcherHelper.CheckBeginInvokeOnUI(() =>
                 {
                     SetChangingPassword(false);
-                    if (status == 0)
+                    if (status == (int)VResults.OK)
                     {
                         DialogResult = true;
                     }

@@ -388,7 +388,7 @@ namespace Vector.VTP.ControlPlugin.ViewModels
             // leaves the previous value in place.
             mPlatformManagerService.IsAdminPasswordSet((status, set) =>
             {
-                if ((status == 0) && set)
+                if ((status == (int)VResults.OK) && set)
                 {
                     mAdminPasswordIsSet = true;
                 }
@@ -427,7 +427,7 @@ namespace Vector.VTP.ControlPlugin.ViewModels
                     mPlatformManagerService.UnlockAdminAccess(password, 
                         (status) => {
                             // validate if password was accepted
-                            if (status == 0)
+                            if (status == (int)VResults.OK)
                             {
                                 // After a successful unlock, the password state is queried again;
                                 // the unlock state itself is expected from a later device state

@@ -196,7 +196,7 @@ namespace Vector.VTP.ControlPlugin.ViewModels
                         // A refresh runs only after a successful write (status 0), so the display
                         // shows what the device actually stored. The outer busy count is released
                         // only after that refresh has finished.
-                        if (task.Status == TaskStatus.RanToCompletion && task.Result.Status == 0)
+                        if (task.Status == TaskStatus.RanToCompletion && task.Result.Status == (int)VResults.OK)
                         {
                             this.RefreshSettingsAsync().ContinueWith(
                                 (task2) =>
@@ -235,7 +235,7 @@ namespace Vector.VTP.ControlPlugin.ViewModels
                     {
                         StatusResult<VTPModule.RemoteCoreSettings> outcome = task.Result;
                         
-                        if (outcome.Status == 0)
+                        if (outcome.Status == (int)VResults.OK)
                         {
                             // Display properties are changed on the UI thread. success is set
                             // before that update has actually run.
