@@ -659,7 +659,7 @@ namespace Vector.VTP.ControlPlugin.ViewModels
             string channelTopicHeader = Resources.ChannelMappingDetailViewDeviceNameLabel + " (" + channel.TreeNodeParent.Name + ")";
             var channelTopicDetails = new ObservableCollection<Detail>();
 
-            var ChannelInx = new Detail { Name = Resources.ChannelMappingDetailViewChannelLabel, Value = ((uint)(channel.Index + 1)).ToString() };
+            var ChannelInx = new Detail { Name = Resources.ChannelMappingDetailViewChannelLabel, Value = (channel.Index + 1).ToString() };
             var ChannelTrx = new Detail { Name = Resources.ChannelMappingDetailViewTransceiverLabel, Value = channel.TrxName };
 
             channelTopicDetails.Add(ChannelInx);
