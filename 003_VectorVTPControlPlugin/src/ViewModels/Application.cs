@@ -385,8 +385,7 @@ namespace Vector.VTP.ControlPlugin.ViewModels
             {
                 // Enum.Parse is case-sensitive here and also accepts numeric strings, so a name
                 // like "2" maps to a member value.
-                ApplicationType appType = (ApplicationType)Enum.Parse(typeof(ApplicationType), appName);
-                return appType;
+                return (ApplicationType)Enum.Parse(typeof(ApplicationType), appName);
             }
             catch
             {
