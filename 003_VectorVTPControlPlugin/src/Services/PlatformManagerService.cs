@@ -31,12 +31,8 @@ namespace Vector.VTP.ControlPlugin.Services
 		        Messenger.Default.Send(new ServiceNotificationMessage<IPlatformManagerService>(Resources.ProxyServiceAvailable,
 		            ServiceNotificationType.Available));
 
-		        // Signals a running check loop so it exits its wait; a new loop is then started
-		        // for the new proxy.
-		        if (mConnectionCheckTask != null && mConnectionCheckTask.Status == TaskStatus.Running)
-		        {
-		            mConnectivityEvent.Set();
-		        }
+		        // Ends a running check loop; a new loop is then started for the new proxy.
+		        StopRunningCheckLoop();
 
                 // The loop method is Synchronized, so the new task blocks until the old loop has
                 // returned from its wait and released the lock.
@@ -46,12 +42,19 @@ namespace Vector.VTP.ControlPlugin.Services
 		    {
 		        Messenger.Default.Send(new ServiceNotificationMessage<IPlatformManagerService>(Resources.ProxyServiceUnavailable,
 		            ServiceNotificationType.NotReachable));
-                // Stops a running check loop on a failed proxy creation; with no loop running,
-                // the event is left unset so the next started loop keeps checking.
-                if (mConnectionCheckTask != null && mConnectionCheckTask.Status == TaskStatus.Running)
-                {
-                    mConnectivityEvent.Set();
-                }
+                StopRunningCheckLoop();
+            }
+        }
+
+        /// <summary>
+        /// Signals a running check loop so it exits its wait. With no loop running the event is
+        /// left unset, so the next started loop keeps checking.
+        /// </summary>
+        private void StopRunningCheckLoop()
+        {
+            if (mConnectionCheckTask != null && mConnectionCheckTask.Status == TaskStatus.Running)
+            {
+                mConnectivityEvent.Set();
             }
         }
 
