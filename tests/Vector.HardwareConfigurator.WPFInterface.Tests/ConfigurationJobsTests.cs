@@ -124,6 +124,18 @@ namespace Vector.HardwareConfigurator.WPFInterface.Tests
         }
 
         [Fact]
+        public void Write_WithAnInvalidFilter_AnsweredNo_LeavesTheDeviceAsItWas()
+        {
+            byte[] before = mDevice.Configuration;
+            UsbUplink.Add(VidFilter("no vid"));
+            mDialogs.Answer = CloseOptions.No;
+
+            mMain.WriteHardwareConfigurationCommand.Execute(null);
+
+            Assert.Same(before, mDevice.Configuration);
+        }
+
+        [Fact]
         public void AddFilterProperty_PastThePortsByteBudget_IsLeftOut()
         {
             var filter = new Filter(true);
@@ -200,6 +212,23 @@ namespace Vector.HardwareConfigurator.WPFInterface.Tests
 
             Assert.True(closing.Cancel);
             Assert.Equal(Resources.FlashBeforeClosing, mDialogs.Shown.Single());
+        }
+
+        [Fact]
+        public void Closing_WithUnsavedFileChanges_StaysOpenWhenTheSaveFails()
+        {
+            string folder = Path.Combine(mFolder, "gone");
+            Directory.CreateDirectory(folder);
+            string file = Path.Combine(folder, "lab.xml");
+            File.Copy(TemplateFile, file);
+            mMain.OpenConfiguration(file);
+            Directory.Delete(folder, true);
+            mRoot.LayoutService.Networks.Single().Name = "Changed";
+            var closing = new CancelEventArgs();
+
+            mMain.AskBeforeClosingCommand.Execute(closing);
+
+            Assert.True(closing.Cancel);
         }
 
         [Fact]

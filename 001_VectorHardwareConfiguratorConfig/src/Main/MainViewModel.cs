@@ -1010,14 +1010,17 @@ namespace Vector.HardwareConfigurator.ConfigurationInterface.Main
         {
             if ((DirtyMode == DirtyModes.kFile) && IsDirtyFile)
             {
-                // Both No and closing the dialog (Cancel) are possible results. Cancel returns
-                // false, which stops the close or the pending command.
+                // Both No and closing the dialog (Cancel) are possible results. Cancel, or a save
+                // that does not happen, returns false, which stops the close or the pending command.
                 CloseOptions closeOption = mDialogService.ShowPopUp(STRResourceManager.Instance.GetString(Resources.SaveBeforeClosing), ButtonOptions.YesNo, "", "Save_32.png").Item2;
 
                 switch (closeOption)
                 {
                     case CloseOptions.Yes:
-                        Save();
+                        if (!Save())
+                        {
+                            return false;
+                        }
                         break;
 
                     case CloseOptions.No:
@@ -1163,10 +1166,13 @@ namespace Vector.HardwareConfigurator.ConfigurationInterface.Main
 
             try
             {
-                // The validity flag is discarded: declining the wrong-filter prompt still flashes,
-                // but without the invalid filters, because GetFilterListFromUplinks leaves them
-                // out.
-                var (_, hwCfg) = WriteLayoutAndFilterIntoConfiguration();
+                // Declining the wrong-filter prompt stops the write; otherwise it flashes without
+                // the invalid filters, because GetFilterListFromUplinks leaves them out.
+                var (isValid, hwCfg) = WriteLayoutAndFilterIntoConfiguration();
+                if (!isValid)
+                {
+                    return;
+                }
                 var configs = mTransformerService.TransformToGpbConfigurations(hwCfg);
                 var vals = HardwareVariant.Validate(configs.First()).ToList();
 

@@ -183,14 +183,14 @@ namespace Vector.VTP.ControlPlugin.ViewModels
 
             if (this.CanApplySettings(settings))
             {
-                // The edited values are written into the stored device object itself. If the set
-                // call fails, that object already holds them, so Revert has nothing to restore
-                // afterwards.
-                CopyEditableProperties(settings, this.mSettingsOnDevice);
+                // The edited values are written into a copy of the stored device object, so a
+                // failed set call leaves the baseline as it was and Revert can restore it.
+                VTPModule.RemoteCoreSettings settingsToWrite = Clone(this.mSettingsOnDevice);
+                CopyEditableProperties(settings, settingsToWrite);
 
                 this.BeforeAsyncOperation();
 
-                this.mService.SetRemoteCoreSettings(this.mSettingsOnDevice).ContinueWith(
+                this.mService.SetRemoteCoreSettings(settingsToWrite).ContinueWith(
                     task =>
                     {
                         // A refresh runs only after a successful write (status 0), so the display
